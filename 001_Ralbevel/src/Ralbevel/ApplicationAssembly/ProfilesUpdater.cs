@@ -1,0 +1,9 @@
+namespace Ralbevel.ApplicationAssembly
+{
+    public class ProfilesUpdater
+    {
+        public ProfilesUpdater()
+        {
+        }
+    }
+}

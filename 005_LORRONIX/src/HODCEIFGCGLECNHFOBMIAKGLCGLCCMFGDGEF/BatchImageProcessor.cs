@@ -1,0 +1,168 @@
+namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+{
+    using System.Collections.Generic;
+    using System;
+    class BatchImageProcessor : LORRONIX.ImageProcessor2.AsyncBatchProcessor
+    {
+        private IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> items;
+        private object owner;
+        private IP2ViewModel.IP2BatchType batchType;
+        private void OnBatchFinished()
+        {
+            if ((object)((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
+                this)
+            {
+                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).IsMultiProcessing = false;
+            }
+            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).PCMOFJIHKHPCNIFCNOGCBMLGGILMGKCDCJKC(batchType, items);
+        }
+        private void OnBatchStopped()
+        {
+            if ((object)((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
+                this)
+            {
+                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).IsMultiProcessing = false;
+            }
+            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).HEDKFALHJCJLEAGLNPFPKLBHPHGPLPEBCMFP(batchType, items);
+        }
+        private void OnItemProgress(int index, Uri source, 
+        LORRONIX.ImageProcessor2.AsyncBatchProcessor.ProcessStage stage, float progress)
+        {
+            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).CKNKMFJLCICNNGCCHCNFFAELPKKOPNMOBFNK(batchType, items, index == items.Count ? 
+                items[index - 1] : 
+                items[index], 
+                progress);
+        }
+        private void OnBatchProgress(float progress)
+        {
+            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).KNOKKOEJDPHKPBNFIOGCHDDLJLDFOBMOBJJG(batchType, items, progress);
+        }
+        private void OnItemSaved(int index, Uri source, Uri destination)
+        {
+            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).GMEHGIDAOHFLDABDIDMEBAKCNIPFCALKLLPH(batchType, items, index == items.Count ? 
+                items[index - 1] : 
+                items[index], 
+                destination);
+        }
+
+        protected override bool ApproveSourceAndDestination(Uri source, 
+        ref LORRONIX.ImageProcessor2.Interop.ImageFileFormat sourceFormat, ref LORRONIX.ImageProcessor2.Interop.IFrameJob job, 
+        ref Uri destination, 
+        ref LORRONIX.ImageProcessor2.Interop.ImageFileFormat destinationFormat, 
+        object state)
+        {
+            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN item = (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)state;
+            if (item != null)
+            {
+                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).KOHHKAIPMPAGNGDFLOHFEEHLDNCPPGFMNPNC(items, item, ref job, ref destination, ref destinationFormat);
+                return true;
+            }
+            return false;
+        }
+
+        protected override bool ApproveSavingFrame(Uri source, 
+        Uri destination, uint frameIndex, 
+        ref LORRONIX.ImageProcessor2.Interop.IImageMetadata metadata, 
+        ref LORRONIX.ImageProcessor2.Interop.IImageFrame frame, 
+        ref System.Windows.Media.Color? background)
+        {
+            background = System.Windows.Media.Color.FromRgb(255, 0, 255);
+            return frameIndex == 0;
+        }
+
+        protected override void AsyncAfterJobExecution(
+        ref LORRONIX.ImageProcessor2.Interop.IImageMetadata metadata, ref LORRONIX.ImageProcessor2.Interop.IImageFrame frame)
+        {
+        }
+
+        protected override bool HandleItemError(Uri source, Uri destination, LORRONIX.ImageProcessor2.AsyncBatchProcessor.ProcessStage stage, Exception exception)
+        {
+            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN item = null;
+            DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error;
+            for (int index = 0; index < items.Count; index++)
+            {
+                if (items[index].File.LocalPath == source.LocalPath)
+                {
+                    item = items[index];
+                }
+            }
+            error = new DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK();
+            error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.BATCH;
+            error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
+            error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = exception;
+            error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = item;
+            return ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, item, error, dispatcher);
+        }
+
+        protected override void HandleBatchError(Exception exception)
+        {
+            DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error;
+            error = new DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK();
+            error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.BATCH;
+            error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
+            error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = exception;
+            error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = null;
+            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, null, error, dispatcher);
+        }
+
+        protected override bool HandleWarning(int index, Uri source, 
+        LORRONIX.ImageProcessor2.AsyncBatchProcessor.ProcessStage stage, string message, 
+        LORRONIX.ImageProcessor2.Interop.ResultCode code)
+        {
+            return true;
+        }
+
+        protected override bool ApproveLoading(Uri source, 
+        LORRONIX.ImageProcessor2.Interop.ImageFileFormat format, ulong size, out bool loadFrames, ref bool deferLoading)
+        {
+            loadFrames = true;
+            deferLoading = false;
+            return batchType == IP2ViewModel.IP2BatchType.LOADING || batchType == IP2ViewModel.IP2BatchType.SAVING;
+        }
+
+        protected override bool ApproveLoadingFrame(Uri source, 
+        uint frameIndex, uint width, 
+        uint height, LORRONIX.ImageProcessor2.Interop.PixelFormat pixelFormat, 
+        LORRONIX.ImageProcessor2.Interop.IImageMetadata metadata)
+        {
+            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN item = null;
+            for (int index = 0; index < items.Count; index++)
+            {
+                if (items[index].File.LocalPath == source.LocalPath)
+                {
+                    item = items[index];
+                }
+            }
+            item.MetaData = metadata;
+            item.MetaHeight = height;
+            item.MetaWidth = width;
+            item.PixelFormat = pixelFormat;
+            return batchType == IP2ViewModel.IP2BatchType.SAVING || batchType == IP2ViewModel.IP2BatchType.TRANSORMING;
+        }
+
+        protected override bool ApproveJobExecution(Uri source, uint frameIndex, 
+        LORRONIX.ImageProcessor2.Interop.IImageFrame frame, 
+        LORRONIX.ImageProcessor2.Interop.IImageMetadata metadata, 
+        ref LORRONIX.ImageProcessor2.Interop.IFrameJob job)
+        {
+            return batchType == IP2ViewModel.IP2BatchType.SAVING || batchType == IP2ViewModel.IP2BatchType.TRANSORMING;
+        }
+
+        protected override bool ApproveSaving(Uri source, 
+        ref Uri destination, LORRONIX.ImageProcessor2.Interop.ImageFileFormat format, 
+        ref float quality, 
+        LORRONIX.ImageProcessor2.Interop.IImageMetadata metadata, object state)
+        {
+            if (batchType == IP2ViewModel.IP2BatchType.SAVING)
+            {
+                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(items, 
+                    (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)state, ref destination, ref format);
+                return true;
+            }
+            return false;
+        }
+    }
+
+}

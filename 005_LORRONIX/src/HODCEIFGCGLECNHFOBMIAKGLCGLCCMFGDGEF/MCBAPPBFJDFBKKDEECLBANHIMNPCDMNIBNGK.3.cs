@@ -1,0 +1,351 @@
+using LORRONIX.ImageProcessor2.Interop;
+using IP2ViewModel;
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+{
+    internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ExecuteSave(
+            object e)
+        {
+            IFrameJob frameJob;
+            IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> list;
+            IEnumerator<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> enumerator;
+
+            if (!ij((object)SaveDir))
+            {
+                string message = (string)jw(jv(ii(), AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3722)), (object)SaveDir);
+                MessageBoxResult result = MessageBoxResult.None;
+                if (MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN != null)
+                {
+                    result = AJCPDOHKHKBEIFCOEMHDOPKOKDFFOMBEHMCE(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
+                }
+                if (result != MessageBoxResult.OK)
+                {
+                    return;
+                }
+                ip((object)SaveDir);
+            }
+
+            frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
+            list = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+            enumerator = Images.GetEnumerator();
+            try
+            {
+                while (iw((object)enumerator))
+                {
+                    MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN cb = enumerator.Current;
+                    cb.PKEHIGFHPDIDIOPPDBEMGMCLFFEAGOCNKOEF = true;
+                    list.Add(cb);
+                }
+            }
+            finally
+            {
+                if (enumerator != null)
+                {
+                    ix((object)enumerator);
+                }
+            }
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new LDCIJAJGKFJICCOELGIDCHBICPFFAILIAONI(this, IP2BatchType.SAVING, list, frameJob, new Uri(SaveDir), TargetFileFormat));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool CanExecuteSave(object e)
+        {
+            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null && iy((object)Images) > 0)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Runtime.CompilerServices.SpecialName]
+        public virtual ICommand GetLoadFolderCommand()
+        {
+            if (AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN == null)
+            {
+                AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                    ExecuteLoadFolder,
+                    CanExecuteLoadFolder);
+            }
+            return (ICommand)AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ExecuteLoadFolder(
+            object e)
+        {
+            Ralbevel.Util.EMFolderBrowserDialog eMFolderBrowserDialog;
+            Uri result;
+            IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> list;
+            IEnumerator<string> enumerator;
+
+            if (!ij((object)InputDir))
+            {
+                InputDir = (string)AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(Environment.SpecialFolder.MyPictures);
+            }
+
+            eMFolderBrowserDialog = new Ralbevel.Util.EMFolderBrowserDialog();
+            kb((object)eMFolderBrowserDialog, jv(ii(), AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3846)));
+            kc((object)eMFolderBrowserDialog, jv(ii(), AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3910)));
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)eMFolderBrowserDialog, false);
+            km((object)eMFolderBrowserDialog, false);
+            kd((object)eMFolderBrowserDialog, (object)InputDir);
+            kn((object)eMFolderBrowserDialog, true);
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)eMFolderBrowserDialog, Environment.SpecialFolder.MyComputer);
+
+            if (iz((object)eMFolderBrowserDialog) != System.Windows.Forms.DialogResult.OK)
+            {
+                return;
+            }
+
+            result = new Uri((string)ja((object)eMFolderBrowserDialog));
+            InputDir = (string)io((object)result);
+
+            list = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+            enumerator = ((IEnumerable<string>)AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)InputDir, AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3974), SearchOption.AllDirectories))
+                .Where(new Func<string, bool>(ICCIGMEKEDDHGNFMNJCFKKBNCGMPLHBPKIAL))
+                .AsEnumerable()
+                .GetEnumerator();
+            try
+            {
+                while (iw((object)enumerator))
+                {
+                    string filePath = enumerator.Current;
+                    MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN mainClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+                    Uri uri = new Uri(filePath);
+                    string relativePath = (string)ke(AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(iq((object)filePath), 0, jb((object)InputDir)), (object)new char[] { '\\' });
+                    kf((object)mainClass, (object)uri);
+                    kg((object)mainClass, jc((object)filePath));
+                    kh((object)mainClass, jd((object)filePath));
+                    AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(uri));
+                    ki((object)mainClass, (object)relativePath);
+                    list.Add(mainClass);
+                }
+            }
+            finally
+            {
+                if (enumerator != null)
+                {
+                    ix((object)enumerator);
+                }
+            }
+            ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, list, true));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool CanExecuteLoadFolder(object e)
+        {
+            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Runtime.CompilerServices.SpecialName]
+        public virtual ICommand GetLoadFilesCommand()
+        {
+            if (MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM == null)
+            {
+                MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                    ExecuteLoadFiles,
+                    CanExecuteLoadFiles);
+            }
+            return (ICommand)MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ExecuteLoadFiles(object e)
+        {
+            OpenFileDialog openFileDialog;
+            bool? flag;
+            IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> list;
+            string[] array;
+
+            openFileDialog = new OpenFileDialog();
+            if (!ij((object)InputDir))
+            {
+                InputDir = (string)AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(Environment.SpecialFolder.MyPictures);
+            }
+            if (ij((object)InputDir))
+            {
+                jx((object)openFileDialog, (object)InputDir);
+            }
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)openFileDialog, OpenFileFilterIndex);
+            try
+            {
+                jz((object)openFileDialog, jv(ii(), AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3980)));
+            }
+            catch (Exception ex)
+            {
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(ik((object)Ralbevel.ApplicationUtils.AppHelper.Instance), TraceEventType.Warning, 0, il((object)ex));
+                jz((object)openFileDialog, (object)OpenFileFilter);
+            }
+            ko((object)openFileDialog, true);
+            kp((object)openFileDialog, true);
+
+            flag = openFileDialog.ShowDialog((Window)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC);
+            if (!flag.HasValue || !flag.Value)
+            {
+                return;
+            }
+            if (je((object)openFileDialog) == null || ((Array)je((object)openFileDialog)).Length == 0)
+            {
+                return;
+            }
+
+            list = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+            array = (string[])je((object)openFileDialog);
+            for (int i = 0; i < array.Length; i++)
+            {
+                string filePath = array[i];
+                MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN mainClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+                Uri uri = new Uri(filePath);
+                kf((object)mainClass, (object)uri);
+                kg((object)mainClass, jc((object)filePath));
+                kh((object)mainClass, jd((object)filePath));
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(uri));
+                list.Add(mainClass);
+            }
+            if (jf((object)list) > 0)
+            {
+                InputDir = (string)iq(io(im((object)list.First())));
+            }
+            ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, list, true));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool CanExecuteLoadFiles(object e)
+        {
+            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public ICommand LoadFileCommand
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                if (JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK == null)
+                {
+                    JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                        ExecuteLoadFile,
+                        CanExecuteLoadFile);
+                }
+                return (ICommand)JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ExecuteLoadFile(
+            object e)
+        {
+            OpenFileDialog openFileDialog;
+            bool? flag;
+            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN mainClass;
+            Uri uri;
+
+            if (e != null)
+            {
+                MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN droppedClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+                Uri droppedUri = new Uri(e.ToString());
+                kf((object)droppedClass, (object)droppedUri);
+                kg((object)droppedClass, jc((object)e.ToString()));
+                kh((object)droppedClass, jd((object)e.ToString()));
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)droppedClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(droppedUri));
+                HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BMHLJHEJBEIABDJIKAHOPJKBLKNPFEOMHFEM(this, droppedClass));
+                return;
+            }
+
+            openFileDialog = new OpenFileDialog();
+            try
+            {
+                if (!ij((object)InputDir))
+                {
+                    InputDir = (string)AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(Environment.SpecialFolder.MyPictures);
+                }
+            }
+            catch
+            {
+                InputDir = (string)AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(Environment.SpecialFolder.MyPictures);
+            }
+            if (ij((object)InputDir))
+            {
+                jx((object)openFileDialog, (object)InputDir);
+            }
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)openFileDialog, OpenFileFilterIndex);
+            try
+            {
+                jz((object)openFileDialog, jv(ii(), AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3980)));
+            }
+            catch (Exception ex)
+            {
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(ik((object)Ralbevel.ApplicationUtils.AppHelper.Instance), TraceEventType.Warning, 0, il((object)ex));
+                jz((object)openFileDialog, (object)OpenFileFilter);
+            }
+            ko((object)openFileDialog, true);
+            kp((object)openFileDialog, false);
+
+            flag = openFileDialog.ShowDialog((Window)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC);
+            if (!flag.HasValue || !flag.Value)
+            {
+                return;
+            }
+            if (iu((object)openFileDialog) == null || jb(iu((object)openFileDialog)) <= 0)
+            {
+                return;
+            }
+            if (jg((object)openFileDialog) != OpenFileFilterIndex)
+            {
+                OpenFileFilterIndex = jg((object)openFileDialog);
+            }
+
+            mainClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+            uri = new Uri((string)iu((object)openFileDialog));
+            kf((object)mainClass, (object)uri);
+            kg((object)mainClass, jc(iu((object)openFileDialog)));
+            kh((object)mainClass, jd(iu((object)openFileDialog)));
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(uri));
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BMHLJHEJBEIABDJIKAHOPJKBLKNPFEOMHFEM(this, mainClass));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool CanExecuteLoadFile(object e)
+        {
+            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Runtime.CompilerServices.SpecialName]
+        public ICommand GetExtraCommand()
+        {
+            if (OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN == null)
+            {
+                OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                    ALIEGLPFIPGDHDJIOFMIBNNPACBCBOFLMJMC,
+                    LJMGOEMBDJAJOEMIGHJHBBCLLJDLJMJIILEB);
+            }
+            return (ICommand)OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN;
+        }
+    }
+}

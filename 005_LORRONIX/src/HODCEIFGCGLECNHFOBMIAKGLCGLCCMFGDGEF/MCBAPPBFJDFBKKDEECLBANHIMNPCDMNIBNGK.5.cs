@@ -1,0 +1,285 @@
+/*
+ * Publishes batch-processing notifications to any number of subscribers. Each event keeps its
+ * handler list in its own private delegate field, and the matching On method reads that field and
+ * invokes every attached handler synchronously on the caller's thread. Subscribing and
+ * unsubscribing update those fields with a compare-and-swap retry loop, so concurrent add and
+ * remove calls do not overwrite each other's changes. Most notifications are fire-and-forget. The
+ * job-start notification instead returns a result and passes the frame job, output Uri and image
+ * format by reference, so listeners can fill in or replace them before the job goes on. A handler
+ * only receives raises made after it was added.
+ */
+using LORRONIX.ImageProcessor2.Interop;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+{
+	internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+	{
+		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM InputDirChanged
+		{
+			add
+			{
+				// Takes a snapshot of the current handler list; the loop below builds the new list
+				// from this snapshot and retries if another thread changes the field in between.
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					// Delegates are immutable, so Combine returns a new list and leaves the
+					// snapshot untouched; adding null returns the snapshot unchanged.
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Combine(eventHandler2, value);
+					// The field is written only if it still equals the snapshot, and
+					// CompareExchange returns what it actually found. For example, two threads add
+					// A and B at once to an empty field: both snapshot null, one stores A, and the
+					// other gets A back, sees it differs from null, and retries, storing A+B.
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			remove
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				// Same retry loop as add, so a removal racing with an add or another removal is
+				// not lost.
+				do
+				{
+					eventHandler2 = eventHandler;
+					// Remove drops the last occurrence of the handler; a handler that was never
+					// added leaves the list unchanged. Removing the only handler yields null,
+					// which the raise method treats as having no subscribers.
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void OnInputDirChanged(string value)
+		{
+			// Raising with no subscribers does nothing.
+			if (this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD != null)
+			{
+				// Sends this instance as sender and the InputDir property value as read at the
+				// moment of the call.
+				this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD(this, this.InputDir);
+			}
+		}
+
+		/// <summary>
+		/// Backed by its own field with the same add and remove loop as InputDirChanged, so the two
+		/// events never share subscribers.
+		/// </summary>
+		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM SaveDirChanged
+		{
+			add
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			remove
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void OnSaveDirChanged(string value)
+		{
+			// Raising with no subscribers does nothing.
+			if (this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE != null)
+			{
+				// Listeners receive the SaveDir property value current at the time of the call.
+				this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE(this, this.SaveDir);
+			}
+		}
+
+		/// <summary>
+		/// Handlers receive the sender, the job concerned and a string value for that job.
+		/// </summary>
+		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD FoundAspectRatio
+		{
+			add
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			remove
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void OnFoundAspectRatio(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN job, string value)
+		{
+			// Clears the view model's ViewProcessed flag before any listener runs, so handlers
+			// already observe it as false; the flag is cleared even when nobody is subscribed.
+			if (this.JobViewModel.ViewProcessed)
+			{
+				this.JobViewModel.ViewProcessed = false;
+			}
+			// Forwards the job and value unchanged to every subscriber.
+			if (this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB != null)
+			{
+				this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB(this, job, value);
+			}
+		}
+
+		/// <summary>
+		/// Raised once before a batch begins, with the whole job list, rather than once per job.
+		/// </summary>
+		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA WillStartRun
+		{
+			add
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			remove
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void OnWillStartRun(IP2ViewModel.IP2BatchType batchType, IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> jobs, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN job, Uri uri)
+		{
+			// Without subscribers the run notification is skipped entirely.
+			if (this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG != null)
+			{
+				// Passes the batch type, the full job list, a single job and a Uri to each handler
+				// in subscription order.
+				this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG(this, batchType, jobs, job, uri);
+			}
+		}
+
+		/// <summary>
+		/// A handler delegate that returns a bool and takes the frame job, Uri and format by
+		/// reference, so listeners can supply these values for the job about to start.
+		/// </summary>
+		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD WillStartJob
+		{
+			add
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			remove
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool OnWillStartJob(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> jobs, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN job, ref IFrameJob frameJob, ref Uri uri, ref ImageFileFormat format)
+		{
+			// With no subscribers this returns false without touching the ref arguments. Otherwise
+			// every handler runs in subscription order on the same ref variables, so a later
+			// handler sees what an earlier one assigned. The bool returned is the one from the
+			// last handler invoked; earlier results are discarded.
+			return this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL != null && this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL(this, jobs, job, ref frameJob, ref uri, ref format);
+		}
+
+		/// <summary>
+		/// Progress event using the same compare-and-swap add and remove pattern as the others,
+		/// over its own backing field.
+		/// </summary>
+		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL ReportChangedProgress
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			add
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			// Removal mirrors add: it retries until the field still holds the snapshot the new
+			// list was built from.
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			remove
+			{
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
+				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+	}
+}

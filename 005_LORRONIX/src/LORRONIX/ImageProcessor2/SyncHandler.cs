@@ -1,0 +1,19 @@
+using LORRONIX.ImageProcessor2.Interop;
+
+namespace LORRONIX.ImageProcessor2
+{
+    /// <summary>
+    /// Callback handler for synchronous calls that never cancels on progress and accepts every
+    /// warning.
+    /// </summary>
+    internal class SyncHandler : CommonCallbackHandler
+    {
+        public override bool HandleProgress(float PC) { return true; }
+        public override bool HandleWarning(string WS, ResultCode EC, IParamsContainer AI) { return true; }
+
+        public SyncHandler()
+            : base(1u, 1000u)
+        {
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using LORRONIX.ImageProcessor2;
+using LORRONIX.ImageProcessor2.Interop;
+using System;
+using System.Windows.Media.Imaging;
+using PhotoBoost;
+using System.Runtime.CompilerServices;
+using System.Windows.Threading;
+
+namespace PhotoBoost
+{
+    class PreviewLoadJob: AsyncJobExecutor
+    {
+        private MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK viewModel;
+        private MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN file;
+        private object context;
+        private bool isFullImage;
+        private string filePath;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void ReceiveResult(IImageMetadata metadata, IImageFrame frame, WriteableBitmap bitmap, WriteableBitmap thumbnail)
+        {
+            if (isFullImage)
+            {
+                file.Bitmap = bitmap;
+                return;
+            }
+            file.PreviewFrame = frame ?? file.PreviewFrame;
+            file.PreviewBitmap = bitmap;
+            file.PreviewMetaData = metadata;
+            if (viewModel.LoadThumbnails && file.Thumbnail == null)
+            {
+                file.Thumbnail = thumbnail;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void HandleError(Exception e)
+        {
+            DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error = default(DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK);
+            error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.EXECUTING;
+            error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
+            error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = e;
+            error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = file;
+            viewModel.DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, this.dispatcher);
+            if (viewModel.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == this)
+            {
+                viewModel.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void AsyncBeforeReceive(ref IImageMetadata e, ref IImageFrame i)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override bool HandleWarning(string e, ResultCode i)
+        {
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal PreviewLoadJob(MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK viewModel, Dispatcher dispatcher, DDJOBNEKGHHEHLLDEOFJOCBHGPLMPFOLCGEO processor, LIEIHDMBAKOBOAOMHCAJCCDCBMEOOKPMEHGK eventManager, IImageMetadata metadata, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN file, int orientation, bool is_preview, bool load_thumbnails) : base(processor, eventManager, dispatcher)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ReportProgress(float progress)
+        {
+            viewModel.PKGLOIJIFBACFHHOLDNCOGBMCMINIJFOHKMM(file, progress);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void CancelJob()
+        {
+            viewModel.PNBJJKLHNEGKIJMLHAELNCHNEGPNPIFMKAGC(file, filePath);
+            if (viewModel.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == this)
+            {
+                viewModel.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void CompleteJob()
+        {
+            viewModel.MJIEIHENKGPCNKNILIKFEOJJJMOFBIALNJEJ(file, filePath);
+            if (viewModel.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == this)
+            {
+                viewModel.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+            }
+        }
+    }
+}
