@@ -18,6 +18,7 @@ namespace LORRONIX.ImageProcessor2
 	using ImageFileFormat = Interop.ImageFileFormat;
 	using PixelFormat = Interop.PixelFormat;
 	using ResultCode = Interop.ResultCode;
+	using CommonCallbackHandler = Interop.CommonCallbackHandler;
 	using ICallbackHandler = Interop.ICallbackHandler;
 
 	public abstract class AsyncImageLoader : CancelableOperation

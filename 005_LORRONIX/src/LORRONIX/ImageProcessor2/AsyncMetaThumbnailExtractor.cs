@@ -266,7 +266,8 @@ namespace LORRONIX.ImageProcessor2
 							WPFInterop.CreateWBitmap(dispatcher, 
 													 image_processor, 
 													 _tb, 
-													 new WPFInterop.Resolution(96, 96));
+													 new WPFInterop.Resolution(96, 96),
+													 WPFInterop.DefaultMaxBitmapSize);
 
 						dispatcher.AsyncInvoke(new Action(delegate ()
 						{

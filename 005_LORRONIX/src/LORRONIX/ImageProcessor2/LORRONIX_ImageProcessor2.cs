@@ -20,6 +20,13 @@ namespace LORRONIX.ImageProcessor2
         Frame = 1,
         Bitmap = 2,
         Thumbnail = 4,
+        RequestFormatConversion = 8,
+        NoColorConversion = 16,
+        Reject = None,
+        Approve_All = Frame | Bitmap | Thumbnail,
+        AsWPF = Frame | Bitmap | Thumbnail,
+        ApproveNative = Frame,
+        ApproveLandscapePortrait = Bitmap,
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ namespace LORRONIX.ImageProcessor2
         /// <param name="Method">Delegate to call</param>
         /// <param name="args">Arguments to pass, if it is an instance method, then first must be the caller object</param>
         /// <returns>Whatever the method returns</returns>
-        public object Invoke(Delegate Method, object[] args)
+        public object Invoke(Delegate Method, params object[] args)
         {
             // Compares thread IDs so a call already on the UI thread runs directly; a synchronous
             // dispatch to its own thread would be pointless.

@@ -20,7 +20,7 @@ namespace LORRONIX.ImageProcessor2.Interop
 			CallbackInterval = 200;
 		}
 
-		public CommonCallbackHandler(uint MaxInternalThreadCount, uint msCallbackInterval)
+		public CommonCallbackHandler(uint MaxInternalThreadCount, uint msCallbackInterval = 200)
 		{
 			m_max_thread_count = MaxInternalThreadCount;
 			m_callback_interval = msCallbackInterval;
