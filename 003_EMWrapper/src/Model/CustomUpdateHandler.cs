@@ -1,7 +1,6 @@
 using AbApi.Models;
 using AbCommons.Helper;
 using AbLog.Commons.Interfaces;
-using AbLog.Managers;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Windows;
