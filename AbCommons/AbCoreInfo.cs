@@ -1,3 +1,7 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion("1.0.0.0")]
+
 namespace AbCommons
 {
     /// <summary>
