@@ -3,6 +3,7 @@ namespace Ralbevel.ApplicationAssembly
 	using System;
 	using System.Diagnostics;
 	using System.IO;
+	using System.Linq;
 	using System.Net;
 	using System.Runtime.Versioning;
 	using System.Text.RegularExpressions;
@@ -10,8 +11,11 @@ namespace Ralbevel.ApplicationAssembly
 	using System.Windows.Controls;
 	using System.Windows.Input;
 	using System.Windows.Interop;
+	using System.Xml.Linq;
 	using Ralbevel.ApplicationUtils;
 	using Ralbevel.InternetUtils;
+	using Ralbevel.Registration.RegSys;
+	using Ralbevel.Registration.RegSys4;
 	using Ralbevel.ThemeUtils;
 	using SyreFen.ViewModels;
 	using Localization;
@@ -46,6 +50,7 @@ namespace Ralbevel.ApplicationAssembly
 		public EMRegistrationDialog(Window owner, int demodays, int trialdays, string serial = null, bool closeAble = true, bool showInitialLicenseOverview = false, string sAdditionalMessage = "")
 		{
 			this.InitializeComponent();
+			this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
 			this.Resources.MergeThemeFromApplication();
 			this.showInitialLicenseOverview = showInitialLicenseOverview;
 			this.sAdditionalMessage = sAdditionalMessage;
@@ -149,6 +154,18 @@ namespace Ralbevel.ApplicationAssembly
 					// try to get the news panel (visible)
 					if (SyreFenViewModel.Instance.MessagesVisibility == Visibility.Visible)
 					{
+						// One News element with TEXT and URL per message, as EMUpdateDialog reads them;
+						// the first three fill the news buttons, the others stay hidden.
+						XElement[] news = XElement.Parse(RegSysModel.IsVersion4 ? RegSys4.Instance.GetNewsXML() : RegSys.Instance.GetNewsXML()).Descendants("News").Where(n => n.Element("TEXT") != null).ToArray();
+						TextBlock[] newsTexts = { this.txtNews1, this.txtNews2, this.txtNews3 };
+						Button[] newsButtons = { this.btnNews1, this.btnNews2, this.btnNews3 };
+						for (int i = 0; i < newsButtons.Length; i++)
+						{
+							newsButtons[i].Visibility = i < news.Length ? Visibility.Visible : Visibility.Collapsed;
+							newsTexts[i].Text = i < news.Length ? (string)news[i].Element("TEXT") : null;
+							newsButtons[i].Tag = i < news.Length ? (string)news[i].Element("URL") : null;
+						}
+						this.txtNewsCount.Text = string.Format("{0} ({1})", TranslationManager.Instance.GetString("IDS_DLG_T0_NEWS"), news.Length);
 					}
 				}
 			}
@@ -260,9 +277,10 @@ namespace Ralbevel.ApplicationAssembly
 			this.sFreeKey = AppHelper.Instance.GetRegistryString("", "FreeURL", null, new RegistryKey[] { Registry.LocalMachine, Registry.CurrentUser });
 			this.sTrialKey = AppHelper.Instance.GetRegistryString("", "TrialURL", null, new RegistryKey[] { Registry.LocalMachine, Registry.CurrentUser });
 			this.sRegisterEmailForFreeSerialKey = AppHelper.Instance.GetRegistryString("", "RegisterEmailForFreeSerialURL", null, new RegistryKey[] { Registry.LocalMachine, Registry.CurrentUser });
+			this.sRegisterEmailForFreeSerialTypeKey = AppHelper.Instance.GetRegistryString("", "RegisterEmailForFreeSerialType", null, new RegistryKey[] { Registry.LocalMachine, Registry.CurrentUser });
+			this.sBuyKey = CheckDigitalRiverBuyNow();
 			// These checks run in order and the last one that applies wins: a trial URL overrides
-			// a buy URL, which overrides a free URL. sBuyKey is never assigned in this class, so
-			// that branch stays inactive unless it is set elsewhere.
+			// a buy URL, which overrides a free URL.
 			if (this.sFreeKey != null)
 			{
 				this.registerType = RegistrationType.e_FREE_VERSION;
@@ -384,9 +402,9 @@ namespace Ralbevel.ApplicationAssembly
 			{
 				Process.Start(sTrialKey);
 			}
-			else if (sFreeKey.IsValidPath())
+			else if (sTrialKey.IsValidPath())
 			{
-				Process.Start(sFreeKey);
+				Process.Start(sTrialKey);
 			}
 			else
 			{
@@ -400,9 +418,9 @@ namespace Ralbevel.ApplicationAssembly
 			{
 				Process.Start(this.sBuyKey);
 			}
-			else if (this.sFreeKey.IsValidPath())
+			else if (this.sBuyKey.IsValidPath())
 			{
-				Process.Start(this.sFreeKey);
+				Process.Start(this.sBuyKey);
 			}
 			else
 			{
@@ -539,6 +557,38 @@ namespace Ralbevel.ApplicationAssembly
 				return;
 			}
 
+			// The key goes to the licence engine of the entry assembly's model and its answer is
+			// shown beside the key; the refresh then shows the start button the new state allows.
+			// Without the engine the registration throws, so the key is refused as invalid.
+			string sResultKey = "IDS_MSG_T0_INVALIDKEY";
+			try
+			{
+				if (RegSysModel.IsVersion4)
+				{
+					RegSys4.Instance.RegisterSerial(sKey);
+					sResultKey = "IDS_MSG_T0_KEY_REGISTERED";
+				}
+				else
+				{
+					switch (RegSys.Instance.registerSerial(sKey))
+					{
+						case RegSys.KeyType.DEMOKEY: sResultKey = "IDS_MSG_T0_DEMOKEY"; break;
+						case RegSys.KeyType.FULLKEY: sResultKey = "IDS_MSG_T0_FULLKEY"; break;
+						case RegSys.KeyType.ALREADYDEMO: sResultKey = "IDS_MSG_T0_ALREADY_DEMO"; break;
+						case RegSys.KeyType.PLUGINKEY: sResultKey = "IDS_MSG_T0_PLUGINKEY"; break;
+						case RegSys.KeyType.UNKOWN_BECAUSE_OFFLINE: sResultKey = "IDS_MSG_T0_REGISTER_NO_INTERNET"; break;
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Trace.WriteLine(string.Format("The key could not be registered: {0}", ex.Message), typeof(EMRegistrationDialog).FullName);
+			}
+
+			bool bAccepted = sResultKey != "IDS_MSG_T0_INVALIDKEY" && sResultKey != "IDS_MSG_T0_ALREADY_DEMO" && sResultKey != "IDS_MSG_T0_REGISTER_NO_INTERNET";
+			this.imgKeyInfo.Source = bAccepted ? null : new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/SyreFen;component/GarneRen/Images/key_invalid.png"));
+			this.txtKeyInfo.Text = TranslationManager.Instance.GetString(sResultKey);
+			this.dockKeyInfo.Visibility = Visibility.Visible;
 			this.RefreshRegistrationDialog();
 		}
 
@@ -553,6 +603,46 @@ namespace Ralbevel.ApplicationAssembly
 		{
 			Mouse.OverrideCursor = null;
 			this.txtLICENSETypeLabel.Visibility = Visibility.Visible;
+
+			// A running demo or trial may start the demo version and a full licence the full
+			// version; an expired, missing or unreadable state (no licence engine) starts nothing.
+			string sState = "NOT_REGISTERED";
+			try
+			{
+				sState = RegSysModel.IsVersion4 ? RegistrationState(RegSys4.Instance.AppState) : RegistrationState(RegSys.Instance.RegState);
+			}
+			catch (Exception ex)
+			{
+				Trace.WriteLine(string.Format("Couldn't get the licence state: {0}", ex.Message), typeof(EMRegistrationDialog).FullName);
+			}
+
+			this.btnStartDemoVersion.Visibility = sState == "DEMOLICENSE" ? Visibility.Visible : Visibility.Collapsed;
+			this.btnStartFullVersion.Visibility = sState == "FULLVERSION" ? Visibility.Visible : Visibility.Collapsed;
+			this.txtRegisterStatus.Text = TranslationManager.Instance.GetString("IDS_DLG_T1_REGISTRATION_" + sState);
+			this.txtLICENSEType.Text = TranslationManager.Instance.GetString("IDS_DLG_T0_REGISTRATION_" + sState);
+		}
+
+		private static string RegistrationState(RegSys.RegStates state)
+		{
+			if (state == RegSys.RegStates.REGISTERED)
+			{
+				return "FULLVERSION";
+			}
+
+			return state == RegSys.RegStates.REGISTEREDDEMO || state == RegSys.RegStates.FREEDEMO ? "DEMOLICENSE" : "NOT_REGISTERED";
+		}
+
+		private static string RegistrationState(RegSys4.ApplicationState state)
+		{
+			// Each running state has an odd number and is followed by its expired twin; the demo and
+			// trial states come before FULL. A pure feature licence holds no licence for the
+			// application itself.
+			if ((int)state % 2 == 0 || state == RegSys4.ApplicationState.PURE_FEATURE)
+			{
+				return "NOT_REGISTERED";
+			}
+
+			return state < RegSys4.ApplicationState.FULL ? "DEMOLICENSE" : "FULLVERSION";
 		}
 
 		#region News

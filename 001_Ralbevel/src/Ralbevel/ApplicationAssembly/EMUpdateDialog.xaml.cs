@@ -1,6 +1,8 @@
 using Ralbevel.ApplicationUtils;
 using Ralbevel.Localization;
 using Ralbevel.InternetUtils;
+using Ralbevel.Registration.RegSys;
+using Ralbevel.Registration.RegSys4;
 using SyreFen.ViewModels;
 using Ralbevel.ThemeUtils;
 using SyreFenAssembly;
@@ -65,6 +67,7 @@ namespace Ralbevel.ApplicationAssembly
         public EMUpdateDialog(Window owner, int demodays, int trialdays, string sVersion = null, string sUrl = null, string sChangeLogUrl = null)
         {
             this.InitializeComponent();
+            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
             // merge themes
             ThemeExtensions.MergeThemeFromApplication(this.Resources);
             this.Owner = owner;
@@ -122,7 +125,7 @@ namespace Ralbevel.ApplicationAssembly
             this.btnShowChangeLog.Visibility = Visibility.Hidden;
             if (isConnected && this.sVersion.IsNullOrWhiteSpace() && this.sUrl.IsNullOrWhiteSpace())
             {
-                this.bgUpdater_Done();
+                this.bgUpdater.RunWorkerAsync();
             }
             else
             {
@@ -204,10 +207,17 @@ namespace Ralbevel.ApplicationAssembly
 
         private void bgUpdater_DoWork(object sender, DoWorkEventArgs e)
         {
+            e.Result = RegSysModel.IsVersion4 ? RegSys4.Instance.GetUpdateInfoXML() : RegSys.Instance.GetUpdateInfoXML();
         }
 
         private void bgUpdater_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // Without the licence engine the check fails and no newer version is offered.
+            if (e.Error == null)
+            {
+                this.updateInfoXML = e.Result as string;
+            }
+            this.bgUpdater_Done();
         }
 
         private void bgUpdater_Done()
@@ -248,6 +258,11 @@ namespace Ralbevel.ApplicationAssembly
             catch
             {
                 version = null;
+            }
+            if (string.IsNullOrEmpty(version))
+            {
+                // Registry or assembly version, as the constructor found it
+                version = this.txtProductVersion.Text;
             }
             if (!string.IsNullOrEmpty(sVersion) && !string.IsNullOrEmpty(version))
             {
@@ -556,7 +571,7 @@ namespace Ralbevel.ApplicationAssembly
         {
             this.btnMessage.Visibility = Visibility.Visible;
             this.gridMessages.Visibility = Visibility.Visible;
-            string response = null;
+            string response = RegSysModel.IsVersion4 ? RegSys4.Instance.GetNewsXML() : RegSys.Instance.GetNewsXML();
             // do nothing when we got an error from server
             if (!response.IsNullOrWhiteSpace() && response.Contains("E_FAIL"))
             {
