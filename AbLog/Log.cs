@@ -16,13 +16,12 @@ namespace AbLog
     {
         private readonly object _lock = new object();
         private readonly AbLogLevel _minimumLevel;
-
-        public string FilePath { get; }
+        private readonly string _filePath;
 
         public Log(AppInformation appInformation, string coreVersion, AbLogLevel minimumLevel)
         {
             _minimumLevel = minimumLevel;
-            FilePath = Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(appInformation), "Logs", appInformation.AppName + ".log");
+            _filePath = Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(appInformation), "Logs", appInformation.AppName + ".log");
             Write(AbLogLevel.Fatal, string.Format(CultureInfo.InvariantCulture, "{0} {1} started (Ab {2}, level {3})", appInformation.AppName, appInformation.Version, coreVersion, minimumLevel), true);
         }
 
@@ -43,8 +42,8 @@ namespace AbLog
                 DateTime.Now, header ? "START" : level.ToString().ToUpperInvariant(), message, Environment.NewLine);
             lock (_lock) {
                 try {
-                    Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-                    File.AppendAllText(FilePath, line);
+                    Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
+                    File.AppendAllText(_filePath, line);
                 }
                 catch (IOException) {
                 }
