@@ -1,6 +1,10 @@
+using System;
+using System.Drawing;
+using System.IO;
 using LORRONIX.ImageProcessor2;
 using LORRONIX.ImageProcessor2.Interop;
 using Xunit;
+using Engine = ImageEngine.HDX4ImageProcessor;
 
 namespace PhotoBoost.Tests
 {
@@ -40,6 +44,63 @@ namespace PhotoBoost.Tests
             WPFInterop.EncodeCompressionQuality(container, ratio);
             Assert.Equal("Encode.Quality", container.Key);
             Assert.Equal(expected, container.Value);
+        }
+    
+        /// <summary>
+        /// A JPEG whose JFIF header gives 300 x 150 dots per inch (set in the header, because
+        /// libgdiplus does not write the resolution).
+        /// </summary>
+        static string WriteJpeg()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
+            var stream = new MemoryStream();
+            using (var bitmap = new Bitmap(40, 20))
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+            byte[] bytes = stream.ToArray();
+            int jfif = System.Text.Encoding.ASCII.GetString(bytes).IndexOf("JFIF\0");
+            bytes[jfif + 7] = 1; // dots per inch
+            bytes[jfif + 8] = 300 >> 8; bytes[jfif + 9] = 300 & 0xFF;
+            bytes[jfif + 10] = 0; bytes[jfif + 11] = 150;
+            File.WriteAllBytes(path, bytes);
+            return path;
+        }
+
+        [Fact]
+        public void ResolutionIsReadFromTheExtractedMetadata()
+        {
+            string path = WriteJpeg();
+            try
+            {
+                IHDX4ImageProcessor2 engine = new Engine();
+                IImageMetadata metadata = engine.CreateEmptyImageMetadata();
+                engine.CreateImageSerializer().ExtractThumbnailFromFile(path, engine, engine.CreateStorageManager(),
+                    metadata, new SyncHandler(), 16, false, null);
+
+                WPFInterop.Resolution resolution = new ResolutionReader(metadata).Resolution;
+                Assert.Equal(300, resolution.DpiX, 1);
+                Assert.Equal(150, resolution.DpiY, 1);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void StorageSizeIsReadAndTruncated()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[1234]);
+            try
+            {
+                IStorageManager storage_manager = new Engine().CreateStorageManager();
+                IConstStorage source = storage_manager.OpenFileForReading(path, uint.MaxValue, uint.MaxValue, null);
+                Assert.Equal(1234UL, WPFInterop.GetStorageSize(source));
+                source.Close();
+
+                IMutableStorage target = storage_manager.OpenFileForWriting(path, uint.MaxValue, uint.MaxValue, null);
+                Assert.Equal(1234UL, WPFInterop.GetStorageSize(target));
+                WPFInterop.TruncateStorage(target);
+                Assert.Equal(0UL, WPFInterop.GetStorageSize(target));
+            }
+            finally { File.Delete(path); }
         }
     }
 }

@@ -168,6 +168,7 @@ namespace LORRONIX.ImageProcessor2
             public IFrameJob FrameJob;
             public Uri DestinationPath;
             public ImageFileFormat DestinationFormat;
+            public object Context;
 
             /// <summary>
             /// Constructor
@@ -194,6 +195,7 @@ namespace LORRONIX.ImageProcessor2
             for (int i = 0; i < total_count; ++i)
             {
                 var the_file = ApprovedFiles.Dequeue();
+                int item = i;
 
                 // do this file
                 var source_storage = storage_manager.OpenFileForReading(the_file.SourcePath.LocalPath);
@@ -213,7 +215,7 @@ namespace LORRONIX.ImageProcessor2
                     if ((bool)dispatcher.Invoke(new ApproveDelegate(() => ApproveLoading(the_file.SourcePath, the_file.SourceFormat, file_size, out need_metadata, ref priority_is_raw_loader))))
                     {
                         var local_receiver = new image_receiver(this, i,
-                            the_file.SourcePath, the_file.DestinationPath, the_file.DestinationFormat);
+                            the_file.SourcePath, the_file.DestinationPath, the_file.DestinationFormat, the_file.Context) { FrameJob = the_file.FrameJob };
                         try
                         {
                             serializer.LoadFromStorage(source_storage,
@@ -241,7 +243,7 @@ namespace LORRONIX.ImageProcessor2
                             // FileItemCompleted fires only after both commits succeed, so a
                             // listener never sees a file that was not fully written.
                             dispatcher.AsyncInvoke(
-                                new Action(() => FileItemCompleted?.Invoke(i, the_file.SourcePath, the_file.DestinationPath)));
+                                new Action(() => FileItemCompleted?.Invoke(item, the_file.SourcePath, the_file.DestinationPath)));
                         }
                         finally
                         {
@@ -251,7 +253,7 @@ namespace LORRONIX.ImageProcessor2
                             should_close = local_receiver.OutputStorage != null;
 
                             if (local_receiver.Transmitter != null)
-                                Marshal.ReleaseComObject(local_receiver.Transmitter);
+                                if (Marshal.IsComObject(local_receiver.Transmitter)) Marshal.ReleaseComObject(local_receiver.Transmitter);
 
                             // block file access
                             if (should_close) local_receiver.OutputStorage.Close();
@@ -283,7 +285,7 @@ namespace LORRONIX.ImageProcessor2
                 // Progress uses the zero-based index, so the last file reports (n-1)*100/n, for
                 // example 75 for four files, never 100; completion is signalled by BatchSucceeded.
                 dispatcher.AsyncInvoke(
-                    new Action(() => BatchOverallProgressed?.Invoke((float)(i * 100) / total_count)));
+                    new Action(() => BatchOverallProgressed?.Invoke((float)(item * 100) / total_count)));
             }
         }
         #endregion
@@ -373,7 +375,7 @@ namespace LORRONIX.ImageProcessor2
                             Directory.CreateDirectory(Path.GetDirectoryName(suggested_dest_uri.LocalPath));
                             approved_files.Enqueue(
                                 new ImageFileInfo(FilePathCandidateList[i].FilePath,
-                                    estimated_source_format, suggested_frame_job, suggested_dest_uri, dest_format));
+                                    estimated_source_format, suggested_frame_job, suggested_dest_uri, dest_format) { Context = FilePathCandidateList[i].Context });
                         }
                     }
 
@@ -509,7 +511,7 @@ namespace LORRONIX.ImageProcessor2
         /// <param name="Context">사용자 지정 변수</param>
         /// <returns>처리할 경우 true, 그렇지 않으면 자연히 모든 처리가 종료되고 다음 파일을 처리 함</returns>
         protected virtual bool ApproveSaving(Uri SourcePath, ref Uri DestinationPath,
-            ImageFileFormat DestinationFileFormat, ref float CompressionRatio, IImageMetadata GlobalMetadata, object Context)
+            ref ImageFileFormat DestinationFileFormat, ref float CompressionRatio, IImageMetadata GlobalMetadata, object Context)
             => true;
 
         /// <param name="SourcePath">원본 파일의 경로</param>
@@ -660,6 +662,7 @@ namespace LORRONIX.ImageProcessor2
 
             public IMutableStorage OutputStorage;
             public IImageTransmitter Transmitter;
+            public IFrameJob FrameJob;
 
             /// <summary>
             /// Constructor
@@ -700,7 +703,7 @@ namespace LORRONIX.ImageProcessor2
                 {
                     if (batch_processor.user_canceled) return;
                     // I don't want to use mix-up but this one might not be a bad one
-                    var the_job = this.batch_processor.frame_job;
+                    var the_job = this.FrameJob;
 
                     // current_stage is shared with process_files so that HandleItemError is told
                     // the stage where the failure happened.
@@ -738,7 +741,7 @@ namespace LORRONIX.ImageProcessor2
                     // frames reuse the same Transmitter and are appended to it, so ApproveSaving
                     // runs at most once per file.
                     if (Transmitter == null && (bool)batch_processor.dispatcher.Invoke(new ApproveDelegate(() =>
-                        batch_processor.ApproveSaving(this.source_path, ref destination_path, this.destination_format, ref compress_ratio,
+                        batch_processor.ApproveSaving(this.source_path, ref destination_path, ref this.destination_format, ref compress_ratio,
                             this.destination_format == ImageFileFormat.Gif ? this.global_metadata : null, this.context))))
                     {
                         var use_compress_params = compress_params;
@@ -772,7 +775,7 @@ namespace LORRONIX.ImageProcessor2
                         }
                         finally
                         {
-                            Marshal.ReleaseComObject(pipe);
+                            if (Marshal.IsComObject(pipe)) Marshal.ReleaseComObject(pipe);
                         }
                         this.save_handler = new callback_handler(batch_processor,
                                 destination_path, item_number, ProcessStage.Saving);
@@ -818,7 +821,7 @@ namespace LORRONIX.ImageProcessor2
                     // 사용자 코드에서 프레임을 변경하지 않았다면 이 프레임은 반드시 제거되어야 합니다.
                     // 직렬기가 도중에 오류를 발생시키면 작업 파일이 남아서 COM 객체를 해제하지 않는 한
                     // 이미지 처리 엔진에서는 계속 파일 핸들을 유지합니다(STG_E_SHAREVIOLATION(0x80030020) STG_E_ACCESSDENIED(0x80070005)).
-                    Marshal.ReleaseComObject(ImageFrame);
+                    if (Marshal.IsComObject(ImageFrame)) Marshal.ReleaseComObject(ImageFrame);
                 }
             }
 

@@ -232,7 +232,7 @@ namespace LORRONIX.ImageProcessor2
 					// the receiver a dead COM object. This also runs when the callback was skipped
 					// because of cancelation.
 					if ((last_approval & ApprovalOptions.Frame) == 0)
-						Marshal.ReleaseComObject(ImageFrame);
+						if (Marshal.IsComObject(ImageFrame)) Marshal.ReleaseComObject(ImageFrame);
 				}
 			}
 

@@ -354,7 +354,7 @@ namespace LORRONIX.ImageProcessor2
                 }
                 finally
                 {
-                  if (ultimate_frame != null) { Marshal.ReleaseComObject(ultimate_frame); }
+                  if (ultimate_frame != null) { if (Marshal.IsComObject(ultimate_frame)) Marshal.ReleaseComObject(ultimate_frame); }
                 }
                 check_if_canceled();
               }
@@ -368,7 +368,7 @@ namespace LORRONIX.ImageProcessor2
               if (com_exc.ErrorCode != unchecked((int)0xa0000200)) throw;
             }
           }
-          finally { Marshal.ReleaseComObject(img_transmitter); }
+          finally { if (Marshal.IsComObject(img_transmitter)) Marshal.ReleaseComObject(img_transmitter); }
           check_if_canceled();
 
           // The file is committed only when every frame was added and no cancelation was flagged.
@@ -379,6 +379,7 @@ namespace LORRONIX.ImageProcessor2
             SavingSucceeded?.Invoke();
           });
         }
+        catch (TaskCanceledException) { }  //check_if_canceled has already closed and reported it.
         catch (Exception exc)
         {
           // Errors are reported here and not rethrown, so the task ends without faulting.

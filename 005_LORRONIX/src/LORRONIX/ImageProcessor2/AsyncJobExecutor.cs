@@ -223,13 +223,13 @@ namespace LORRONIX.ImageProcessor2
         finally
         {
           if (result_frame != null) {
-            Marshal.ReleaseComObject(result_frame);
+            if (Marshal.IsComObject(result_frame)) Marshal.ReleaseComObject(result_frame);
           }
           // A frame created from a bitmap is released after every run, so this executor cannot run
           // an extern execution on it a second time.
           if (m_cleanup_frame)
           {
-            Marshal.ReleaseComObject(m_imageframe);
+            if (Marshal.IsComObject(m_imageframe)) Marshal.ReleaseComObject(m_imageframe);
           }
         }
       });

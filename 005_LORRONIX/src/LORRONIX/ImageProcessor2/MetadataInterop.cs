@@ -481,7 +481,7 @@ namespace LORRONIX.ImageProcessor2
         /// </summary>
         public void FreeWriter()
         {
-            Marshal.ReleaseComObject(m_visitor);
+            if (Marshal.IsComObject(m_visitor)) Marshal.ReleaseComObject(m_visitor);
             m_visitor = null;
         }
     }

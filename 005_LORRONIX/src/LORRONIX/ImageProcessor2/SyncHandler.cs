@@ -1,5 +1,7 @@
 using LORRONIX.ImageProcessor2.Interop;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("PhotoBoost.Tests")]
+
 namespace LORRONIX.ImageProcessor2
 {
     /// <summary>

@@ -112,7 +112,7 @@ namespace LORRONIX.ImageProcessor2
 			}
 			finally
 			{
-				Marshal.ReleaseComObject(read_stream);
+				if (Marshal.IsComObject(read_stream)) Marshal.ReleaseComObject(read_stream);
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace LORRONIX.ImageProcessor2
 			}
 			finally
 			{
-				Marshal.ReleaseComObject(read_stream);
+				if (Marshal.IsComObject(read_stream)) Marshal.ReleaseComObject(read_stream);
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace LORRONIX.ImageProcessor2
 			}
 			finally
 			{
-				Marshal.ReleaseComObject(read_stream);
+				if (Marshal.IsComObject(read_stream)) Marshal.ReleaseComObject(read_stream);
 			}
 		}
 
@@ -323,7 +323,7 @@ namespace LORRONIX.ImageProcessor2
 
 			// Only frames created here are released. The caller keeps ownership of ImageFrame.
 			if(ImageFrame != frame)
-				Marshal.ReleaseComObject(frame);
+				if (Marshal.IsComObject(frame)) Marshal.ReleaseComObject(frame);
 
 			return dest_bitmap;
 		}
@@ -362,7 +362,7 @@ namespace LORRONIX.ImageProcessor2
 				(int)width, (int)height, wpf_custom_adj * ThumbnailSize, ThumbnailSize, converted_format.Value));
 			thumbnail_frame.CopyToBuffer(dest_bitmap.BufferPtr, (UIntPtr)((ulong)dest_bitmap.Stride * height),
 				(uint)dest_bitmap.Stride, null);
-			Marshal.ReleaseComObject(thumbnail_frame);
+			if (Marshal.IsComObject(thumbnail_frame)) Marshal.ReleaseComObject(thumbnail_frame);
 
 			return dest_bitmap;
 		}
