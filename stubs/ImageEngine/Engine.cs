@@ -12,6 +12,9 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using LORRONIX.ImageProcessor2.Interop;
 
+// Only the engine class is registered; its other objects are reached through the engine's interfaces.
+[assembly: ComVisible(false)]
+
 namespace ImageEngine
 {
     [ComVisible(true)]
