@@ -109,7 +109,7 @@ namespace IP2ViewModel
                 TheBitmap.UnlockBits(BitmapData1);
             }
             // Only the clone made above is released. The caller keeps ownership of TheFrame.
-            if (PreparedFrame != TheFrame)
+            if (PreparedFrame != TheFrame && Marshal.IsComObject(PreparedFrame))
                 Marshal.ReleaseComObject(PreparedFrame);
             return TheBitmap;
         }

@@ -222,7 +222,7 @@ namespace IP2ViewModel
             return false;
         }
 
-        override protected bool ApproveSaving(Uri SourcePath, ref Uri DestinationPath, ImageFileFormat DestinationFileFormat, ref float CompressionRatio, IImageMetadata GlobalMetadata, object Context)
+        override protected bool ApproveSaving(Uri SourcePath, ref Uri DestinationPath, ref ImageFileFormat DestinationFileFormat, ref float CompressionRatio, IImageMetadata GlobalMetadata, object Context)
         {
             // Only SAVING batches write output; the view model may change the destination path and
             // format here.

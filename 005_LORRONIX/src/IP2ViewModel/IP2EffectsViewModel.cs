@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Ralbevel.Localization;
 using System.Globalization;
+using IP2BaseViewModel = PhotoBoost.ObservableObject;
 
 namespace IP2ViewModel
 {

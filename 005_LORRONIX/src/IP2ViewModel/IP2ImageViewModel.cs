@@ -6,6 +6,7 @@ using System.Windows.Media.Imaging;
 using Ralbevel.ApplicationUtils;
 using Ralbevel.Localization;
 using LORRONIX.ImageProcessor2.Interop;
+using IP2BaseViewModel = PhotoBoost.ObservableObject;
 
 namespace IP2ViewModel
 {

@@ -16,9 +16,9 @@ using System.Windows.Input;
 using System.Windows.Forms;
 
 
-using Ralbevel.ApplicationWrappers;
-
 using Ralbevel.ApplicationUtils;
+using IP2BaseViewModel = PhotoBoost.ObservableObject;
+using IP2RelayCommand = PhotoBoost.RelayCommand;
 
 namespace IP2ViewModel
 {
@@ -284,6 +284,8 @@ namespace IP2ViewModel
             this.RedEyesIntensity = 80.0;
 
             this.DistortionEffectIntensity = 100.0;
+
+            this.RotateIsEnabled = true;
 
             this.AnalogEffects = new ObservableCollection<IP2EffectsViewModel>();
             AnalogEffects.Add(new IP2EffectsViewModel(this, IP2EFFECTS.PRINT_100));
@@ -1688,6 +1690,17 @@ namespace IP2ViewModel
             AppHelper.Instance.Tracer.TraceData(TraceEventType.Verbose, 2, commands);
 
             return commands;
+        }
+
+        /// <summary>
+        /// the per-image options back to their defaults, for a newly loaded image
+        /// </summary>
+        public void Reset()
+        {
+            this.RotateValue = 0;
+            this.CutIsEnabled = false;
+            this.RedEyesValues = new List<RedEyeValueContainer>();
+            this.TiltShiftIsTechnicalEnabled = false;
         }
 
         /// <summary>
