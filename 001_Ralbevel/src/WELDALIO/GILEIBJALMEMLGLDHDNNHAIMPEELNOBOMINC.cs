@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Ralbevel.Commandline;
+using KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ = WELDALIO.Token;
 
 namespace WELDALIO
 {
@@ -34,15 +35,15 @@ namespace WELDALIO
 			{
 				KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ next = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(characters.Current, separator, null);
 				KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ token = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(current, separator, null);
-				token.KENOFLACMIMNNNIDFFIEIOIHLLIKNAPOHPBJ(previous);
-				token.NABMCCAKOBGNOFDOAPJFKFIBIAIBPIDEGPBF(next);
+				token.Previous = previous;
+				token.Next = next;
 				yield return token;
 				previous = token;
 				current = next.Value;
 			}
 			KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ last = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(current, separator, null);
-			last.KENOFLACMIMNNNIDFFIEIOIHLLIKNAPOHPBJ(previous);
-			last.NABMCCAKOBGNOFDOAPJFKFIBIAIBPIDEGPBF(null);
+			last.Previous = previous;
+			last.Next = null;
 			yield return last;
 		}
 
@@ -53,11 +54,11 @@ namespace WELDALIO
 			int index = 0;
 			foreach (KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ token in GetTokens())
 			{
-				if (!token.DIDNPHNMHGJJBLOKAFJEIOIKJMBEKPDGOHLC() && !token.GFPDGPIPLKLEJHANBONPOAFKNNNHIJFIPNNF())
+				if (token.IsLiteral)
 				{
 					tokens.Add(token);
 				}
-				if (token.HBKJFHFELGHCPGEOPLECOEGPDNAJLFPHPMKG() && tokens.Any())
+				if (token.IsFirstArgumentSeparator && tokens.Any())
 				{
 					yield return new Parameter(tokens, index);
 					tokens = new List<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ>();

@@ -20,10 +20,8 @@ using System.Security.Principal;
 using System.Windows;
 using Ralbevel.Commandline;
 using Ralbevel.Exceptions;
-using Ralbevel.IO;
 using Ralbevel.TraceListener;
 using Microsoft.Win32;
-using Ralbevel.Security;
 using System.Xml;
 
 namespace Ralbevel.ApplicationUtils
@@ -559,6 +557,7 @@ namespace Ralbevel.ApplicationUtils
                                 if (_subkey.GetValueKind(key) != registryValueKind)
                                 {
                                     System.Diagnostics.Trace.WriteLine("inproper registryValueKind", "Ralbevel.Common.Registry " + Path.Combine(subKey, key));
+                                    ret = null;
                                     continue;
                                 }
                                 break;

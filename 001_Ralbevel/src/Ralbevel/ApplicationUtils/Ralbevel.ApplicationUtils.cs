@@ -89,3 +89,107 @@ namespace Ralbevel.ApplicationUtils
 		}
 	}
 }
+
+namespace Ralbevel.ApplicationUtils
+{
+	/// <summary>
+	/// The settings layouts that AppHelper can use for the registry key and data folder of the product.
+	/// </summary>
+	public enum USE_FEATURES
+	{
+		USE_PRODUCTID_FOR_SETTINGS,					// <Title>_<AssemblyDescription>
+		USE_PRODUCTCODE_FOR_SETTINGS				// <Title>_<SetupUpgradeCode>
+	}
+
+	[AttributeUsage(AttributeTargets.Assembly)]
+	public class AssemblyUseFeaturesAttribute :Attribute
+	{
+		private USE_FEATURES[] _UseFeatures;
+
+		public AssemblyUseFeaturesAttribute(params USE_FEATURES[] features)
+		{
+			_UseFeatures = features;
+		}
+
+		/// <summary>
+		/// Gets the features
+		/// </summary>
+		/// <value>UseFeatures</value>
+		public USE_FEATURES[] UseFeatures
+		{
+			get 
+			{ 
+				return _UseFeatures; 
+			}
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Assembly)]
+	public class AssemblySetupUpgradeCode :Attribute
+	{
+		private string _SetupUpgradeCode;
+
+		public AssemblySetupUpgradeCode(string setupUpgradeCode)
+		{
+			_SetupUpgradeCode = setupUpgradeCode;
+		}
+
+		/// <summary>
+		/// Gets the upgrade code of the setup
+		/// </summary>
+		/// <value>SetupUpgradeCode</value>
+		public string SetupUpgradeCode
+		{
+			get 
+			{ 
+				return _SetupUpgradeCode; 
+			}
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Assembly)]
+	public class AssemblyEMRegSysFreeDemoDays :Attribute
+	{
+		private int _EMRegSysFreeDemoDays;
+
+		public AssemblyEMRegSysFreeDemoDays(int days)
+		{
+			_EMRegSysFreeDemoDays = days;
+		}
+
+		/// <summary>
+		/// Gets the number of demo days during the unregistered phase
+		/// </summary>
+		/// <value>EMRegSysFreeDemoDays</value>
+		public int EMRegSysFreeDemoDays
+		{
+			get 
+			{ 
+				return _EMRegSysFreeDemoDays; 
+			}
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Assembly)]
+	public class AssemblyEMRegSysRegisteredDemoDays :Attribute
+	{
+		private int _EMRegSysRegisteredDemoDays;
+
+		public AssemblyEMRegSysRegisteredDemoDays(int days)
+		{
+			_EMRegSysRegisteredDemoDays = days;
+		}
+
+		/// <summary>
+		/// Gets the number of demo days during the registered demo phase
+		/// </summary>
+		/// <value>EMRegSysRegisteredDemoDays</value>
+		public int EMRegSysRegisteredDemoDays
+		{
+			get 
+			{ 
+				return _EMRegSysRegisteredDemoDays; 
+			}
+		}
+	}
+}

@@ -16,8 +16,8 @@ namespace SyreFen.ViewModels
     {
         #region Private member
 
-        ObservableCollection<LicenseViewModel> licenses;
-        ObservableCollection<LicenseViewModel> teasers;
+        ObservableCollection<LicenseViewModel> licenses = new ObservableCollection<LicenseViewModel>();
+        ObservableCollection<LicenseViewModel> teasers = new ObservableCollection<LicenseViewModel>();
 
         #endregion
 
@@ -242,11 +242,12 @@ namespace SyreFen.ViewModels
                         lvm.BuyLink = buyLink;
                         if (regSys4.IsNamedLicenseAvailable(licenseName))
                             lvm.Bought = true;
-                        if (!string.IsNullOrWhiteSpace(imageUri))
-                            lvm.Visibility = regSys4.EvaluateCondition(imageUri);
+                        lvm.ImageUri = imageUri;
                         this.Teasers.Add(lvm);
                     }
                 }
+                OnPropertyChanged("BoughtLicenses");
+                OnPropertyChanged("AvailableLicenses");
             }
             catch (Exception ex)
             {

@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 
 namespace UpdateLibrary.Notifiers
 {
-  internal partial class NotifierChecker
+  public partial class NotifierChecker
   {
     public EMREGSYSMODEL RegSysModel;
     private int firstValue;
@@ -144,13 +144,12 @@ namespace UpdateLibrary.Notifiers
         return;
       if (e.Error != null)
         Trace.WriteLine(e.Error.Message);
-      string result = e.Result as string;
+      string result = e.Error == null ? e.Result as string : null;
       if (!string.IsNullOrEmpty(result))
       {
         if (result.StartsWith(GetString(672)) || result.StartsWith(GetString(11264)))
         {
-          OJENKIFBMKKEEBIAPAPKFHNOCHGIPONJMGME handler = new OJENKIFBMKKEEBIAPAPKFHNOCHGIPONJMGME();
-          handler.IBNNEFJAHDINLMDHGLKMLDOOAOJGBIDNEHAN(result);
+          new Ralbevel.WebServices.WebWindow().ShowDialog(result);
         }
         else
         {

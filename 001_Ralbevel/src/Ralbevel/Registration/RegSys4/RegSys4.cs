@@ -60,6 +60,43 @@ namespace Ralbevel.Registration.RegSys4
         private EMRegSys _RegSys;
         private ComObject.LibraryModule _EMRegSys44Module;
 
+        // private constructor: creates the engine as RegSys does; without it every licence is refused
+        private RegSys4()
+        {
+            try
+            {
+                IClassFactory2 cf = null;
+                try
+                {
+                    cf = CoGetClassObject(typeof(EMRegSysClass).GUID, CLSCTX.CLSCTX_INPROC_SERVER, IntPtr.Zero, typeof(IClassFactory2).GUID) as IClassFactory2;
+                }
+                catch (COMException e)
+                {
+                    AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Error, 0, e.Message);
+                    _EMRegSys44Module = ComObject.LibraryModule.LoadModule("EMRegSys44.dll");
+                    cf = GetClassFactory2(_EMRegSys44Module, typeof(EMRegSysClass).GUID);
+                }
+
+                string applicationInstances = cf.RequestLicKey(0);
+                string header = "{00000000-0000-0000-0000-000000000000}_LICENSE_HEADER_PLACEHOLDER_";
+                string licKey = "";
+                for (int i = 0, j = 0; i < header.Length; i++, j++)
+                {
+                    if (j >= applicationInstances.Length)
+                        j = 0;
+                    licKey += header.Substring(i, 1) + applicationInstances.Substring(j, 1);
+                }
+
+                _RegSys = (EMRegSys)cf.CreateInstanceLic(null, null, typeof(EMRegSys).GUID, licKey);
+            }
+            catch (Exception e)
+            {
+                AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Critical, 0, e.Message);
+                Trace.WriteLine(e.Message);
+                throw new Exceptions.MissingComponentException("EMRegSys44.dll", Exceptions.ActionType.OfferRepairAndOrUpdateFromBugreport);
+            }
+        }
+
         public static RegSys4 Instance
         {
             get { return Nested.instance; }
