@@ -8,6 +8,7 @@ using Ralbevel.ApplicationUtils;
 using Ralbevel.Commandline;
 using Ralbevel.Exceptions;
 using Ralbevel.Registration.RegSys;
+using Ralbevel.Registration.RegSys4;
 using Ralbevel.TraceListener;
 using Xunit;
 
@@ -78,8 +79,10 @@ namespace PhotoBoost.Tests
             Assert.Equal(backupLength, File.ReadAllBytes(Path.Combine(_folder, "app.1.log")).Length);
         }
 
-        [Fact]
-        public void RegSys_refuses_when_the_licence_engine_is_absent()
+        [Theory]
+        [InlineData("RegSys", "EMRegSys.dll")]
+        [InlineData("RegSys4", "EMRegSys44.dll")]
+        public void Licence_wrappers_refuse_when_the_licence_engine_is_absent(string wrapper, string component)
         {
             // RegSys reads its demo days and product id from the entry assembly, so it runs in a
             // domain whose entry assembly carries them, as PhotoBoost.exe does.
@@ -102,8 +105,9 @@ namespace PhotoBoost.Tests
             var domain = AppDomain.CreateDomain("RegSysProbe", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
             try
             {
+                domain.SetData("wrapper", wrapper);
                 domain.ExecuteAssembly(Path.Combine(_folder, "RegSysProbe.exe"));
-                Assert.Equal(typeof(MissingComponentException).FullName + ": EMRegSys.dll", domain.GetData("result"));
+                Assert.Equal(typeof(MissingComponentException).FullName + ": " + component, domain.GetData("result"));
             }
             finally
             {
@@ -130,7 +134,7 @@ namespace PhotoBoost.Tests
                 string result;
                 try
                 {
-                    result = "licence state " + RegSys.Instance.RegState;
+                    result = "licence state " + ((string)AppDomain.CurrentDomain.GetData("wrapper") == "RegSys4" ? RegSys4.Instance.AppState.ToString() : RegSys.Instance.RegState.ToString());
                 }
                 catch (Exception e)
                 {
