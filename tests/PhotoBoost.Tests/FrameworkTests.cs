@@ -84,30 +84,44 @@ namespace PhotoBoost.Tests
         [InlineData("RegSys4", "EMRegSys44.dll")]
         public void Licence_wrappers_refuse_when_the_licence_engine_is_absent(string wrapper, string component)
         {
-            // RegSys reads its demo days and product id from the entry assembly, so it runs in a
-            // domain whose entry assembly carries them, as PhotoBoost.exe does.
+            Assert.Equal(typeof(MissingComponentException).FullName + ": " + component, RunInProductDomain(wrapper));
+        }
+
+        [Fact]
+        public void Registry_value_of_another_kind_reads_as_the_default()
+        {
+            Assert.Equal("42", RunInProductDomain("Registry"));
+        }
+
+        /// <summary>
+        /// AppHelper and RegSys read the product (title, company, id, demo days) from the entry
+        /// assembly, so the job runs in a domain whose entry assembly carries them, as
+        /// PhotoBoost.exe does. Its registry key and data folders are removed afterwards.
+        /// </summary>
+        private string RunInProductDomain(string job)
+        {
             string company = Path.GetFileName(_folder);
-            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("RegSysProbe"), AssemblyBuilderAccess.Save, _folder);
+            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ProductProbe"), AssemblyBuilderAccess.Save, _folder);
             builder.SetCustomAttribute(Attribute<AssemblyCompanyAttribute>(company));
-            builder.SetCustomAttribute(Attribute<AssemblyTitleAttribute>("RegSysProbe"));
+            builder.SetCustomAttribute(Attribute<AssemblyTitleAttribute>("ProductProbe"));
             builder.SetCustomAttribute(Attribute<AssemblyDescriptionAttribute>("PB1"));
             builder.SetCustomAttribute(Attribute<AssemblyEMRegSysFreeDemoDays>(3));
             builder.SetCustomAttribute(Attribute<AssemblyEMRegSysRegisteredDemoDays>(7));
-            var type = builder.DefineDynamicModule("RegSysProbe.exe", "RegSysProbe.exe").DefineType("Program", TypeAttributes.Public);
+            var type = builder.DefineDynamicModule("ProductProbe.exe", "ProductProbe.exe").DefineType("Program", TypeAttributes.Public);
             var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
             var il = main.GetILGenerator();
-            il.Emit(OpCodes.Call, typeof(RegSysProbe).GetMethod(nameof(RegSysProbe.Run)));
+            il.Emit(OpCodes.Call, typeof(ProductProbe).GetMethod(nameof(ProductProbe.Run)));
             il.Emit(OpCodes.Ret);
             type.CreateType();
             builder.SetEntryPoint(main, PEFileKinds.ConsoleApplication);
-            builder.Save("RegSysProbe.exe");
+            builder.Save("ProductProbe.exe");
 
-            var domain = AppDomain.CreateDomain("RegSysProbe", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            var domain = AppDomain.CreateDomain("ProductProbe", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
             try
             {
-                domain.SetData("wrapper", wrapper);
-                domain.ExecuteAssembly(Path.Combine(_folder, "RegSysProbe.exe"));
-                Assert.Equal(typeof(MissingComponentException).FullName + ": " + component, domain.GetData("result"));
+                domain.SetData("job", job);
+                domain.ExecuteAssembly(Path.Combine(_folder, "ProductProbe.exe"));
+                return (string)domain.GetData("result");
             }
             finally
             {
@@ -127,14 +141,26 @@ namespace PhotoBoost.Tests
             return new CustomAttributeBuilder(typeof(T).GetConstructors()[0], new[] { value });
         }
 
-        public static class RegSysProbe
+        public static class ProductProbe
         {
             public static void Run()
             {
                 string result;
                 try
                 {
-                    result = "licence state " + ((string)AppDomain.CurrentDomain.GetData("wrapper") == "RegSys4" ? RegSys4.Instance.AppState.ToString() : RegSys.Instance.RegState.ToString());
+                    switch ((string)AppDomain.CurrentDomain.GetData("job"))
+                    {
+                        case "RegSys":
+                            result = "licence state " + RegSys.Instance.RegState;
+                            break;
+                        case "RegSys4":
+                            result = "licence state " + RegSys4.Instance.AppState;
+                            break;
+                        default:
+                            AppHelper.Instance.SetRegistryString("Settings", "LogFileSizeInBytes", "1 MB");
+                            result = AppHelper.Instance.GetRegistryInt("Settings", "LogFileSizeInBytes", 42).ToString();
+                            break;
+                    }
                 }
                 catch (Exception e)
                 {
