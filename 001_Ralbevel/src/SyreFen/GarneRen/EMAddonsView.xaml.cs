@@ -1,4 +1,7 @@
+using Ralbevel.ApplicationAssembly;
+using Ralbevel.Localization;
 using Ralbevel.ThemeUtils;
+using SyreFen.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -13,6 +16,12 @@ namespace SyreFen.GarneRen
         {
             InitializeComponent();
             this.Resources.MergeThemeFromApplication();
+            txtBoughtLicenses.Text = TranslationManager.Instance.GetString("IDS_DLG_L0_BOUGHT_LICENSES");
+            txtAvailableLicenses.Text = TranslationManager.Instance.GetString("IDS_DLG_L0_AVAILABLE_LICENSES");
+            txtTeaserClickNow.Text = TranslationManager.Instance.GetString("IDS_DLG_T0_TEASER_CLICKNOW");
+            var overview = new LicenseOverviewViewModel();
+            overview.Init(RegSysModel.Current);
+            DataContext = overview;
         }
 
         public void SetAdditionalHeader(string sHeaderText)

@@ -98,9 +98,9 @@ namespace SyreFen.ViewModels
 
             if (fSys == EMREGSYSMODEL.EMRegSysModelVersion4)
             {
-                regSys4 = (RegSys4)RegSys4.Instance;
                 try
                 {
+                    regSys4 = (RegSys4)RegSys4.Instance;
                     if (RegSys4.Instance != null)
                         licenseInfoXML = regSys4.GetAvailableLicenseInfoXML();
                 }
