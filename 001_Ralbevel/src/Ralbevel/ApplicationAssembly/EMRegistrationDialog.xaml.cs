@@ -51,6 +51,7 @@ namespace Ralbevel.ApplicationAssembly
 		{
 			this.InitializeComponent();
 			this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
+			this.ucAddons.btnCloseLicense.Click += this.btnCloseAddons_Click;
 			this.Resources.MergeThemeFromApplication();
 			this.showInitialLicenseOverview = showInitialLicenseOverview;
 			this.sAdditionalMessage = sAdditionalMessage;
@@ -116,7 +117,7 @@ namespace Ralbevel.ApplicationAssembly
 		/// </summary>
 		/// <param name="owner">the externally running 'main' application window</param>
 		public EMRegistrationDialog(IntPtr owner, int demodays, int trialdays, string serial = null, bool closeAble = true, bool showInitialLicenseOverview = false, string sAdditionalMessage = "")
-			: this((Window)null, demodays, trialdays, serial, closeAble, showInitialLicenseOverview, "")
+			: this((Window)null, demodays, trialdays, serial, closeAble, showInitialLicenseOverview, sAdditionalMessage)
 		{
 			// A WPF window cannot own a native window handle through Owner, so the owner is set
 			// through the interop helper. The chained constructor therefore receives a null Window
@@ -780,13 +781,37 @@ namespace Ralbevel.ApplicationAssembly
 			this.borderStart.Visibility = Visibility.Collapsed;
 			this.btnKeyAddons.Visibility = Visibility.Visible;
 			this.ucHeader.txtHeaderInformation.Text = TranslationManager.Instance.Translate("IDS_DLG_T0_ADDONS").ToString();
+			this.ucAddons.SetAdditionalHeader(this.sAdditionalMessage);
+			this.ucAddons.Visibility = Visibility.Visible;
 
 			// When the dialog opens straight into the overview, the back button is relabelled as a
 			// close button.
 			if (this.showInitialLicenseOverview)
 			{
-				this.btnCloseLicenseText.Text = TranslationManager.Instance.GetString("IDS_BTN_T0_CLOSE");
+				this.ucAddons.btnCloseLicenseText.Text = TranslationManager.Instance.GetString("IDS_BTN_T0_CLOSE");
 			}
+			else
+			{
+				this.ucAddons.btnCloseLicenseText.Text = TranslationManager.Instance.GetString("IDS_DLG_T0_BACK");
+			}
+		}
+
+		private void btnCloseAddons_Click(object sender, RoutedEventArgs e)
+		{
+			// Opened straight into the overview, the button closes the dialog; otherwise it leads
+			// back to the start panel.
+			if (this.showInitialLicenseOverview)
+			{
+				this.Close();
+				return;
+			}
+
+			this.ucAddons.Visibility = Visibility.Collapsed;
+			this.btnKeyAddons.Visibility = Visibility.Collapsed;
+			this.borderStart.Visibility = Visibility.Visible;
+			this.btnKey.Visibility = Visibility.Visible;
+			this.btnMessage.Visibility = Visibility.Visible;
+			this.ucHeader.txtHeaderInformation.Text = TranslationManager.Instance.GetString("IDS_DLG_T0_REGISTRATION_AND_NEWS");
 		}
 	}
 }
