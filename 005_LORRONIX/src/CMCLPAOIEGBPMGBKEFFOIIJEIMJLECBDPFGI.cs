@@ -14,8 +14,12 @@ using Ralbevel.ApplicationAssembly;
 using TorsaVan;
 using TorsaVan.View;
 using TorsaVan.Properties;
-using TorsaVan.Commands;
-using TorsaVan.ImageProcessing;
+using ViewModelBase = PhotoBoost.ObservableObject;
+using RelayCommand = PhotoBoost.RelayCommand;
+using ImageProcessor2ViewModel = IP2ViewModel.IP2ImagesViewModel;
+using ImageJobViewModel = IP2ViewModel.IP2JobViewModel;
+using ImageViewModel = IP2ViewModel.IP2ImageViewModel;
+using ProcessingErrorEventArgs = IP2ViewModel.ProcessingErrorEventArgs;
 
 namespace
 TorsaVan.ViewModel
@@ -30,6 +34,30 @@ TorsaVan.ViewModel
         ImageJobViewModel jobViewModel;
         bool rotateRequested = false;
         static TorsaVan.View.MessageBox errorMessageBox;
+        public MainViewModel()
+        {
+            Instance = this;
+            applicationAssembly = new SyreFenAssembly(Application.Current.MainWindow);
+            ImagesViewModel = new ImageProcessor2ViewModel();
+            ImagesViewModel.mainWindow = Application.Current.MainWindow;
+            ImagesViewModel.OnImageSaved += OnImageSaved;
+            ImagesViewModel.OnImageSavedAs += OnImageSavedAs;
+            ImagesViewModel.OnImageAdded += OnImageAdded;
+            ImagesViewModel.OnImageLoaded += OnImageLoaded;
+            ImagesViewModel.OnLoadProgress += OnLoadProgress;
+            ImagesViewModel.OnLoadCanceled += OnLoadCanceled;
+            ImagesViewModel.OnProcessingProgress += OnProcessingProgress;
+            ImagesViewModel.OnProcessingCompleted += OnProcessingCompleted;
+            ImagesViewModel.OnProcessingCanceled += OnProcessingCanceled;
+            ImagesViewModel.OnTransformationProgress += OnTransformationProgress;
+            ImagesViewModel.OnProcessingError += OnProcessingError;
+            ImagesViewModel.InitializeProcessor();
+            JobViewModel = new ImageJobViewModel(ImagesViewModel);
+            OnSettingsPropertyChanged(this, null);
+            OnLanguageChanged(this, null);
+            Settings.Default.PropertyChanged += OnSettingsPropertyChanged;
+            TranslationManager.Instance.LanguageChanged += OnLanguageChanged;
+        }
         public string AppTitle
             {
                 [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -150,10 +178,10 @@ TorsaVan.ViewModel
 
             if (rotateRequested
                    && JobViewModel.RotateIsEnabled
-                   && JobViewModel.GetJobDescription(false).Contains(GetString(15442)))
+                   && JobViewModel.GetCurrentJob(false).Contains(GetString(15442)))
             {
                 rotateRequested = false;
-                ImagesViewModel.ApplyJob(i, JobViewModel.BuildJob());
+                ImagesViewModel.StartTransformationOriginal(i, JobViewModel.GetCurrentJobForOriginalImage());
             }
 
             ((MainWindow)Application.Current.MainWindow).ConvertPhotoView.ResetZoomScale(true);
@@ -161,7 +189,7 @@ TorsaVan.ViewModel
         void OnTransformationProgress(object e, ImageViewModel i, float o)
         {
             IsInPreviewProgress = true;
-            if (JobViewModel.GetJobDescription(false) != null
+            if (JobViewModel.GetCurrentJob(false) != null
                    && JobViewModel.RotateIsEnabled
                    && JobViewModel.RotateValue != 0)
             {
@@ -216,6 +244,7 @@ TorsaVan.ViewModel
             {
                 errorMessageBox = new TorsaVan.View.MessageBox();
                 errorMessageBox.SetMessage(message);
+                errorMessageBox.Closed += (sender, args) => errorMessageBox = null;
                 errorMessageBox.Show();
             }
         }
@@ -619,6 +648,10 @@ TorsaVan.ViewModel
         void ExecuteResetSettings(object e)
         {
             Settings.Default.Reset();
+            JobViewModel.AutoColorIsEnabled = Settings.Default.AutoColor;
+            JobViewModel.AutoOptimizeIsEnabled = Settings.Default.AutoOptimize;
+            JobViewModel.ColorValue = Settings.Default.ColorValue;
+            JobViewModel.OptimizeValue = Settings.Default.OptimizeValue;
             foreach (SettingsProperty property in Settings.Default.Properties)
             {
                 OnPropertyChanged("Settings" + property.Name.ToString());
@@ -661,7 +694,7 @@ TorsaVan.ViewModel
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         void ExecuteSaveFile(object e)
         {
-            ImagesViewModel.GetSaveFileCommand().Execute(e);
+            ImagesViewModel.SaveFileCommand.Execute(e);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         bool CanExecuteSaveFile(object e)
@@ -783,7 +816,7 @@ TorsaVan.ViewModel
         {
             applicationAssembly.ShowRegistrationDialog();
         }
-        public System.Windows.Visibility UpdadateCommandVisibility
+        public System.Windows.Visibility UpdateCommandVisibility
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             
@@ -813,9 +846,7 @@ TorsaVan.ViewModel
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         void ExecuteUpdate(object e)
         {
-            EMWrapper.Wrapper wrapper = new EMWrapper.Wrapper();
-            wrapper.Initialize(default(EMWrapper.Program), 2d, TranslationManager.Instance.CurrentLanguage.Name, Application.Current, true);
-            wrapper.CheckForUpdate();
+            ((MainWindow)Application.Current.MainWindow).wrapper.CheckForUpdate();
         }
         ICommand rotateLeftCommand;
         public System.Windows.Input.ICommand RotateLeftCommand

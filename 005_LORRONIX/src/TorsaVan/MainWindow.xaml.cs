@@ -23,6 +23,7 @@ namespace TorsaVan
     public partial class MainWindow : Window
     {
         private HwndSource hwndSource;
+        internal readonly Wrapper wrapper = new Wrapper();
 
         private const int GWL_STYLE = -16;
         private const int WS_SYSMENU = 0x80000;
@@ -96,13 +97,16 @@ namespace TorsaVan
         /// </summary>
         public MainWindow()
         {
+            // Attached before the handlers of the XAML, so the trial screen runs first on load.
+            this.Loaded += this.OnLoaded;
             InitializeComponent();
 
             txtAppTitle.Visibility = Visibility.Collapsed;
             pathLogo.Visibility = Visibility.Collapsed;
 
             menuMain.Margin = new Thickness(10, 22, 0, 0);
-            this.Loaded += this.OnLoaded;
+            if (Settings.Default.StartMaximized)
+                WindowState = WindowState.Maximized;
         }
 
         /// <summary>
@@ -112,7 +116,6 @@ namespace TorsaVan
         /// <param name="routedEventArgs"></param>
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
-            Wrapper wrapper = new Wrapper();
             double version = 1.0;
             AssemblyFileVersionAttribute attr = Attribute.GetCustomAttribute(Assembly.GetEntryAssembly(), typeof(AssemblyFileVersionAttribute)) as AssemblyFileVersionAttribute;
             if (attr != null)
@@ -123,14 +126,14 @@ namespace TorsaVan
 
             try
             {
-                wrapper.Initialize(Program.PHOTOBOOST, version, TranslationManager.Instance.CurrentLanguage.Name, Application.Current, showTrialLicenseMessage);
+                wrapper.Initialize(Program.PhotoBoost, version, TranslationManager.Instance.CurrentLanguage.Name, Application.Current, showTrialLicenseMessage);
+                if (!wrapper.ShowTrialScreen(this))
+                {
+                    Application.Current.Shutdown(0);
+                    return;
+                }
             }
             catch (Exception)
-            {
-                Application.Current.Shutdown(0);
-                return;
-            }
-            if (!wrapper.ShowTrialScreen(this))
             {
                 Application.Current.Shutdown(0);
                 return;

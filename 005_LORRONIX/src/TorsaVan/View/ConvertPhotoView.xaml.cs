@@ -88,15 +88,6 @@ public partial class ConvertPhotoView : UserControl
     {
         // UserControl_Loaded
 
-        MainViewModel ViewModel = (MainViewModel)DataContext;
-        if (ViewModel != null)
-        {
-            // Loads the saved strengths into the sliders; they are not bound, so this is their
-            // only source.
-            SliderOptimizeValue.Value = ViewModel.JobViewModel.OptimizeValue;
-            SliderOptimizeColorValue.Value = ViewModel.JobViewModel.ColorValue;
-        }
-
         ResetZoomScale(false);
     }
 
