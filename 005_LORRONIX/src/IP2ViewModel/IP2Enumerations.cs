@@ -1,6 +1,8 @@
 using System;
 using LORRONIX.ImageProcessor2.Interop;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("PhotoBoost.Tests")]
+
 namespace IP2ViewModel
 {
     /// <summary>
