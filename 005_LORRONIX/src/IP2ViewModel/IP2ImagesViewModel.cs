@@ -335,10 +335,12 @@ namespace IP2ViewModel
         }
 
         /// <summary>
-        /// The suggested job, destination and format are kept.
+        /// The suggested job and format are kept; the destination, the source's name without an
+        /// extension, gets the extension of the format.
         /// </summary>
         public void ExecuteOnBatchApprove(IList<IP2ImageViewModel> images, IP2ImageViewModel vm, ref IFrameJob job, ref Uri destinationPath, ref ImageFileFormat format)
         {
+            destinationPath = new Uri(destinationPath.LocalPath + WPFInterop.GetExtension(format));
         }
 
         /// <summary>
