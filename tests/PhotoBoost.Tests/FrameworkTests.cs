@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
-using Microsoft.Win32;
 using Ralbevel.ApplicationUtils;
 using Ralbevel.Commandline;
 using Ralbevel.Exceptions;
@@ -84,61 +81,13 @@ namespace PhotoBoost.Tests
         [InlineData("RegSys4", "EMRegSys44.dll")]
         public void Licence_wrappers_refuse_when_the_licence_engine_is_absent(string wrapper, string component)
         {
-            Assert.Equal(typeof(MissingComponentException).FullName + ": " + component, RunInProductDomain(wrapper));
+            Assert.Equal(typeof(MissingComponentException).FullName + ": " + component, ProductDomain.Run(ProductProbe.Run, wrapper));
         }
 
         [Fact]
         public void Registry_value_of_another_kind_reads_as_the_default()
         {
-            Assert.Equal("42", RunInProductDomain("Registry"));
-        }
-
-        /// <summary>
-        /// AppHelper and RegSys read the product (title, company, id, demo days) from the entry
-        /// assembly, so the job runs in a domain whose entry assembly carries them, as
-        /// PhotoBoost.exe does. Its registry key and data folders are removed afterwards.
-        /// </summary>
-        private string RunInProductDomain(string job)
-        {
-            string company = Path.GetFileName(_folder);
-            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ProductProbe"), AssemblyBuilderAccess.Save, _folder);
-            builder.SetCustomAttribute(Attribute<AssemblyCompanyAttribute>(company));
-            builder.SetCustomAttribute(Attribute<AssemblyTitleAttribute>("ProductProbe"));
-            builder.SetCustomAttribute(Attribute<AssemblyDescriptionAttribute>("PB1"));
-            builder.SetCustomAttribute(Attribute<AssemblyEMRegSysFreeDemoDays>(3));
-            builder.SetCustomAttribute(Attribute<AssemblyEMRegSysRegisteredDemoDays>(7));
-            var type = builder.DefineDynamicModule("ProductProbe.exe", "ProductProbe.exe").DefineType("Program", TypeAttributes.Public);
-            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
-            var il = main.GetILGenerator();
-            il.Emit(OpCodes.Call, typeof(ProductProbe).GetMethod(nameof(ProductProbe.Run)));
-            il.Emit(OpCodes.Ret);
-            type.CreateType();
-            builder.SetEntryPoint(main, PEFileKinds.ConsoleApplication);
-            builder.Save("ProductProbe.exe");
-
-            var domain = AppDomain.CreateDomain("ProductProbe", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
-            try
-            {
-                domain.SetData("job", job);
-                domain.ExecuteAssembly(Path.Combine(_folder, "ProductProbe.exe"));
-                return (string)domain.GetData("result");
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + company, false);
-                foreach (var folder in new[] { Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.CommonApplicationData })
-                {
-                    string data = Path.Combine(Environment.GetFolderPath(folder), company);
-                    if (Directory.Exists(data))
-                        Directory.Delete(data, true);
-                }
-            }
-        }
-
-        private static CustomAttributeBuilder Attribute<T>(object value)
-        {
-            return new CustomAttributeBuilder(typeof(T).GetConstructors()[0], new[] { value });
+            Assert.Equal("42", ProductDomain.Run(ProductProbe.Run, "Registry"));
         }
 
         public static class ProductProbe

@@ -1,12 +1,8 @@
 using System;
 using System.Globalization;
-using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Runtime.Serialization;
 using System.Threading;
 using IP2ViewModel;
-using Microsoft.Win32;
 using Xunit;
 
 namespace PhotoBoost.Tests
@@ -31,7 +27,7 @@ namespace PhotoBoost.Tests
         [InlineData("new image", "|<rotate angle=\"0\"/>")]
         public void JobForTheSettings(string settings, string expected)
         {
-            Assert.Equal(expected, InProductDomain(settings));
+            Assert.Equal(expected, ProductDomain.Run(Probe.Run, settings));
         }
 
         static IP2JobViewModel Job(bool autos, int optimize, int color)
@@ -54,7 +50,7 @@ namespace PhotoBoost.Tests
                 try
                 {
                     IP2JobViewModel job = Job(true, 100, 100);
-                    switch ((string)AppDomain.CurrentDomain.GetData("settings"))
+                    switch ((string)AppDomain.CurrentDomain.GetData("job"))
                     {
                         case "defaults":
                             result = job.GetCurrentJob();
@@ -85,44 +81,6 @@ namespace PhotoBoost.Tests
                     result = e.GetBaseException().ToString();
                 }
                 AppDomain.CurrentDomain.SetData("result", result);
-            }
-        }
-
-        static string InProductDomain(string settings)
-        {
-            string company = "PhotoBoostTests" + Guid.NewGuid().ToString("N");
-            string folder = Path.Combine(Path.GetTempPath(), company);
-            Directory.CreateDirectory(folder);
-            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("JobProbe"), AssemblyBuilderAccess.Save, folder);
-            builder.SetCustomAttribute(new CustomAttributeBuilder(typeof(AssemblyCompanyAttribute).GetConstructors()[0], new object[] { company }));
-            builder.SetCustomAttribute(new CustomAttributeBuilder(typeof(AssemblyTitleAttribute).GetConstructors()[0], new object[] { "JobProbe" }));
-            var type = builder.DefineDynamicModule("JobProbe.exe", "JobProbe.exe").DefineType("Program", TypeAttributes.Public);
-            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
-            ILGenerator il = main.GetILGenerator();
-            il.Emit(OpCodes.Call, typeof(Probe).GetMethod(nameof(Probe.Run)));
-            il.Emit(OpCodes.Ret);
-            type.CreateType();
-            builder.SetEntryPoint(main, PEFileKinds.ConsoleApplication);
-            builder.Save("JobProbe.exe");
-
-            var domain = AppDomain.CreateDomain("JobProbe", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
-            try
-            {
-                domain.SetData("settings", settings);
-                domain.ExecuteAssembly(Path.Combine(folder, "JobProbe.exe"));
-                return (string)domain.GetData("result");
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                Directory.Delete(folder, true);
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + company, false);
-                foreach (var data in new[] { Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.CommonApplicationData })
-                {
-                    string path = Path.Combine(Environment.GetFolderPath(data), company);
-                    if (Directory.Exists(path))
-                        Directory.Delete(path, true);
-                }
             }
         }
     }
