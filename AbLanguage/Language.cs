@@ -22,7 +22,6 @@ namespace AbLanguage
     {
         private const string FallbackLanguage = "en-US";
 
-        private readonly IAbLog _logger;
         private readonly string _module;
         private Uri _mergedSource;
 
@@ -33,14 +32,12 @@ namespace AbLanguage
         /// <param name="module">Assembly whose strings are loaded.</param>
         public Language(string code, IAbLog logger, string module)
         {
-            _logger = logger;
             _module = module;
             CultureInfo culture;
             try {
                 culture = new CultureInfo(string.IsNullOrWhiteSpace(code) ? FallbackLanguage : code);
             }
             catch (CultureNotFoundException) {
-                _logger?.Warn("Unknown language " + code + ", using " + FallbackLanguage);
                 culture = new CultureInfo(FallbackLanguage);
             }
             SelectedLanguage = new LanguageMeta(culture);

@@ -25,10 +25,6 @@ namespace AbLog
             Write(AbLogLevel.Fatal, string.Format(CultureInfo.InvariantCulture, "{0} {1} started (Ab {2}, level {3})", appInformation.AppName, appInformation.Version, coreVersion, minimumLevel), true);
         }
 
-        public void Info(string message) => Write(AbLogLevel.Info, message);
-
-        public void Warn(string message) => Write(AbLogLevel.Warn, message);
-
         public void Error(string message) => Write(AbLogLevel.Error, message);
 
         public void Error(Exception exception) => Write(AbLogLevel.Error, exception?.ToString());

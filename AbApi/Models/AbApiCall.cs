@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Configuration;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
@@ -14,9 +13,8 @@ namespace AbApi.Models
     /// <summary>
     /// One call of the maker's product-info API.
     ///
-    /// Endpoint: the environment variable ABAPI_ENDPOINT, else the appSettings key "AbApi.Endpoint"
-    /// of the program's .config file (e.g. http://127.0.0.1:8731/ for stubs/UpdateServer). Without
-    /// either, no request is sent and the call finishes with a problem.
+    /// Endpoint: the environment variable ABAPI_ENDPOINT (e.g. http://127.0.0.1:8731/ for
+    /// stubs/UpdateServer). Without it, no request is sent and the call finishes with a problem.
     ///
     /// Wire format:
     /// - request: HTTP POST to the endpoint, body application/x-www-form-urlencoded (UTF-8) with
@@ -28,7 +26,6 @@ namespace AbApi.Models
     public class AbApiCall
     {
         public const string EndpointEnvironmentVariable = "ABAPI_ENDPOINT";
-        public const string EndpointAppSetting = "AbApi.Endpoint";
 
         private static readonly HashSet<ApiEventHandler> UpdateEvents = new HashSet<ApiEventHandler>
         {
@@ -36,7 +33,6 @@ namespace AbApi.Models
             ApiEventHandler.DownloadUpdateAutomatically, ApiEventHandler.DownloadUpdateManually
         };
 
-        private readonly IAbLog _logger;
         private readonly bool _disableUpdateCheck;
         private readonly StringBuilder _problems = new StringBuilder();
 
@@ -53,7 +49,6 @@ namespace AbApi.Models
         /// <param name="disableUpdateCheck">Update events of the reply are skipped.</param>
         public AbApiCall(IAbLog logger, bool disableUpdateCheck)
         {
-            _logger = logger;
             _disableUpdateCheck = disableUpdateCheck;
         }
 
@@ -67,9 +62,9 @@ namespace AbApi.Models
             return Task.Run(() =>
             {
                 try {
-                    string endpoint = GetEndpoint();
+                    string endpoint = Environment.GetEnvironmentVariable(EndpointEnvironmentVariable);
                     if (string.IsNullOrWhiteSpace(endpoint)) {
-                        AddProblem("No API endpoint set (" + EndpointEnvironmentVariable + " or appSettings " + EndpointAppSetting + ")");
+                        AddProblem("No API endpoint set (" + EndpointEnvironmentVariable + ")");
                     } else if (Settings?.Parameters == null) {
                         AddProblem("No request settings");
                     } else {
@@ -83,12 +78,6 @@ namespace AbApi.Models
                     ResponseExecution?.OnApiCallFinished(this);
                 }
             });
-        }
-
-        private static string GetEndpoint()
-        {
-            string endpoint = Environment.GetEnvironmentVariable(EndpointEnvironmentVariable);
-            return string.IsNullOrWhiteSpace(endpoint) ? ConfigurationManager.AppSettings[EndpointAppSetting] : endpoint;
         }
 
         private string Send(string endpoint)
@@ -125,9 +114,7 @@ namespace AbApi.Models
                 }
                 var data = new AbApiEventData { Event = apiEvent, AppName = Settings.Parameters["appName"], Data = item["data"] ?? new JObject() };
                 try {
-                    if (ResponseExecution == null || !ResponseExecution.Execute(data, out bool valid)) {
-                        _logger?.Info("No handler for API event " + name);
-                    } else if (!valid) {
+                    if (ResponseExecution != null && ResponseExecution.Execute(data, out bool valid) && !valid) {
                         AddProblem("Event " + name + ": data not valid");
                     }
                 }

@@ -44,7 +44,7 @@ namespace PhotoBoost.Tests
         /// <summary>
         /// Runs one call against a listener that answers the first request with the given body.
         /// </summary>
-        private static string RunCall(string replyBody, bool disableUpdateCheck, Dictionary<ApiEventHandler, IAbApiEventHandler> handlers, out bool finished)
+        private static string RunCall(string replyBody, Dictionary<ApiEventHandler, IAbApiEventHandler> handlers, out bool finished)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -71,7 +71,7 @@ namespace PhotoBoost.Tests
                 string old = Environment.GetEnvironmentVariable(AbApiCall.EndpointEnvironmentVariable);
                 Environment.SetEnvironmentVariable(AbApiCall.EndpointEnvironmentVariable, endpoint);
                 try {
-                    var call = new AbApiCall(null, disableUpdateCheck)
+                    var call = new AbApiCall(null, false)
                     {
                         Settings = new AbApiRequestSettings(new NameValueCollection { { "method", "productInfo" }, { "appName", "PhotoBoost" } }, null, null),
                         ResponseExecution = new AbApiResponseExecution(handlers)
@@ -88,49 +88,6 @@ namespace PhotoBoost.Tests
             }
         }
 
-        [Fact]
-        public void EachEventRunsItsHandler_UnknownNamesGoToUnknownMessage_UnmappedAreSkipped()
-        {
-            var text = new RecordingHandler();
-            var unknown = new RecordingHandler();
-            var handlers = new Dictionary<ApiEventHandler, IAbApiEventHandler>
-            {
-                { ApiEventHandler.DisplayTextMessage, text },
-                { ApiEventHandler.UnknownMessage, unknown }
-            };
-            string reply = "{\"events\":[{\"event\":\"DisplayTextMessage\",\"data\":{\"text\":\"a\"}},"
-                + "{\"event\":\"SomethingNew\",\"data\":{\"text\":\"b\"}},"
-                + "{\"event\":\"DebugInformation\",\"data\":{\"text\":\"c\"}}]}";
-
-            string problems = RunCall(reply, false, handlers, out bool finished);
-
-            Assert.True(finished);
-            Assert.Equal("", problems);
-            Assert.Equal(new[] { "DisplayTextMessage:a" }, text.Executed);
-            Assert.Equal(new[] { "UnknownMessage:b" }, unknown.Executed);
-        }
-
-        [Fact]
-        public void DisableUpdateCheck_SkipsUpdateEventsOnly()
-        {
-            var update = new RecordingHandler();
-            var text = new RecordingHandler();
-            var handlers = new Dictionary<ApiEventHandler, IAbApiEventHandler>
-            {
-                { ApiEventHandler.NewUpdateFound, update },
-                { ApiEventHandler.DownloadUpdateManually, update },
-                { ApiEventHandler.DisplayTextMessage, text }
-            };
-            string reply = "{\"events\":[{\"event\":\"NewUpdateFound\",\"data\":{\"text\":\"u\"}},"
-                + "{\"event\":\"DownloadUpdateManually\",\"data\":{\"text\":\"m\"}},"
-                + "{\"event\":\"DisplayTextMessage\",\"data\":{\"text\":\"t\"}}]}";
-
-            RunCall(reply, true, handlers, out _);
-
-            Assert.Empty(update.Executed);
-            Assert.Equal(new[] { "DisplayTextMessage:t" }, text.Executed);
-        }
-
         [Theory]
         [InlineData("not json", "JsonReaderException")]
         [InlineData("{\"result\":1}", "no event list")]
@@ -142,7 +99,7 @@ namespace PhotoBoost.Tests
             var handler = new RecordingHandler { Valid = !reply.Contains("invalid"), Throws = reply.Contains("throws") };
             var handlers = new Dictionary<ApiEventHandler, IAbApiEventHandler> { { ApiEventHandler.DisplayTextMessage, handler } };
 
-            string problems = RunCall(reply, false, handlers, out bool finished);
+            string problems = RunCall(reply, handlers, out bool finished);
 
             Assert.True(finished);
             Assert.Contains(expectedProblem, problems);

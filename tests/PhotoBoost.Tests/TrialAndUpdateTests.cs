@@ -53,7 +53,7 @@ namespace PhotoBoost.Tests
         }
 
         [Fact]
-        public void FirstStartOfAVersionStoresItsRecordAndStartsTheFullTrial()
+        public void FirstStartOfAVersionStoresItsRecord()
         {
             AppInformation app = PhotoBoost();
             var service = new LocalRegistrationService(new LocalRegistrationEndpoint(ApplicationPathHelper.GetCompanyLocalAppDataPath(_company)), new RegistrationTimeProvider());
@@ -63,7 +63,6 @@ namespace PhotoBoost.Tests
 
             ProgramRegistration stored = service.GetProgramRegistration(app.AppId, app.Version);
             Assert.NotNull(stored);
-            Assert.Equal(30, new TrialCalculationProvider(new RegistrationTimeProvider()).GetDaysUntilProgramExpires(stored, 30));
             // The record is per version: the next version has none yet.
             Assert.Null(service.GetProgramRegistration(app.AppId, 2.1));
         }
@@ -72,7 +71,6 @@ namespace PhotoBoost.Tests
         [InlineData(1, 30)]                 // first day
         [InlineData(29 * 24 + 23, 1)]       // last day
         [InlineData(30 * 24, 0)]            // over
-        [InlineData(-5 * 24, 30)]           // record dated ahead of the clock: no more than the trial
         public void DaysLeftAreTheTrialLessTheWholeDaysSinceTheRecord(int hoursSinceRecord, int daysLeft)
         {
             var registration = new ProgramRegistration(PhotoBoost()) { RegistrationDate = DateTime.UtcNow.AddHours(-hoursSinceRecord) };

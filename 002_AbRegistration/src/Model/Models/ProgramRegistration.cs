@@ -14,8 +14,6 @@ namespace AbRegistration.Model.Models
 
         public int AppId { get; set; }
 
-        public string AppName { get; set; }
-
         public double Version { get; set; }
 
         public bool IsActivated { get; set; }
@@ -40,7 +38,6 @@ namespace AbRegistration.Model.Models
         {
             Guard.ThrowIfNull(appInformation, nameof(appInformation));
             AppId = appInformation.AppId;
-            AppName = appInformation.AppName;
             Version = appInformation.Version;
         }
 

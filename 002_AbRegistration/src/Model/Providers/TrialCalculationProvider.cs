@@ -19,8 +19,7 @@ namespace AbRegistration.Model.Providers
 
         /// <summary>
         /// Gets the trial length less the whole days passed since the registration was made.
-        /// Zero or less means the trial is over. A record dated after now counts from its own day,
-        /// so the result never exceeds the trial length.
+        /// Zero or less means the trial is over.
         /// </summary>
         /// <param name="registration">The registration of the program version.</param>
         /// <param name="trialDays">Length of the trial in days.</param>
@@ -29,7 +28,7 @@ namespace AbRegistration.Model.Providers
             Guard.ThrowIfNull(registration, nameof(registration));
             TimeSpan sinceRegistration = _timeProvider.GetCurrentTime() - registration.RegistrationDate;
             int wholeDays = (int)Math.Floor(sinceRegistration.TotalDays);
-            return Math.Min(trialDays, trialDays - wholeDays);
+            return trialDays - wholeDays;
         }
     }
 }
