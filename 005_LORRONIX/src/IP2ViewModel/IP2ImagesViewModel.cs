@@ -240,21 +240,7 @@ namespace IP2ViewModel
             if (image == null || image.Frame == null)
                 return;
 
-            IFrameJob frameJob;
-            try
-            {
-                frameJob = hdx4ImageProcessor.CreateFrameJobFromXml(xmlProfile, null);
-            }
-            catch (Exception ex)
-            {
-                IP2ErrorInformation err;
-                err.error = IP2Error.EXECUTING;
-                err.imageProcessorResultCode = ResultCode.ErrorUnclassified;
-                err.ex = ex;
-                err.imageViewModel = image;
-                ExecuteOnError(err, null);
-                return;
-            }
+            IFrameJob frameJob = hdx4ImageProcessor.CreateFrameJobFromXml(xmlProfile, null);
             current_operation = new IP2AsyncJobExecutor(this, image, image.Frame, frameJob, original);
         }
 
