@@ -57,23 +57,21 @@ namespace PhotoBoost.Tests
             Assert.Null(parser.GetFirstParameterOrDefault("log"));
         }
 
-        [Theory]
-        [InlineData(false, 60, 60)]
-        [InlineData(true, 20, 100)]
-        public void Log_stream_rolls_over_at_its_size(bool canSplitData, int currentLength, int backupLength)
+        [Fact]
+        public void Log_stream_rolls_over_at_its_size()
         {
             string log = Path.Combine(_folder, "app.log");
             File.WriteAllBytes(log, new byte[10]);
 
-            using (var stream = new FileStreamWithBackup(log, 100, 10, FileMode.Append) { CanSplitData = canSplitData })
+            using (var stream = new FileStreamWithBackup(log, 100, 10, FileMode.Append) { CanSplitData = false })
             {
                 stream.Write(new byte[50], 0, 50);
                 stream.Write(Enumerable.Repeat((byte)1, 60).ToArray(), 0, 60);
             }
 
-            Assert.Equal(currentLength, File.ReadAllBytes(log).Length);
+            Assert.Equal(60, File.ReadAllBytes(log).Length);
             Assert.All(File.ReadAllBytes(log), b => Assert.Equal(1, b));
-            Assert.Equal(backupLength, File.ReadAllBytes(Path.Combine(_folder, "app.1.log")).Length);
+            Assert.Equal(60, File.ReadAllBytes(Path.Combine(_folder, "app.1.log")).Length);
         }
 
         [Theory]

@@ -66,7 +66,10 @@ namespace Ralbevel.TraceListener
             Flush();
             string backup = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(fileName)),
                 Path.GetFileNameWithoutExtension(fileName) + "." + nextFileIndex + Path.GetExtension(fileName));
-            File.Copy(fileName, backup, true);
+            // This stream holds the file open for writing, so the copy reads it with that share mode.
+            using (var source = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var target = File.Create(backup))
+                source.CopyTo(target);
             SetLength(0);
             Seek(0, SeekOrigin.Begin);
             nextFileIndex = nextFileIndex + 1 >= MaxFileCount ? 1 : nextFileIndex + 1;

@@ -13,16 +13,10 @@ namespace SyreFen.ViewModels
     {
         public LicenseViewModel(int index, bool isLast)
         {
-            Index = index;
-            IsLast = isLast;
             Visibility = true;
             InfoCommand = new OpenLinkCommand(() => InfoLink);
             BuyCommand = new OpenLinkCommand(() => BuyLink);
         }
-
-        public int Index { get; private set; }
-
-        public bool IsLast { get; private set; }
 
         public string Id { get; set; }
 

@@ -1,6 +1,5 @@
 /*
- * State shared by the framework dialogs: whether the news (messages) panels are shown. Visible
- * unless the program hides them.
+ * State shared by the framework dialogs: whether the news (messages) panels are shown.
  */
 using System.Windows;
 using Ralbevel.Mvvm;
@@ -16,7 +15,6 @@ namespace SyreFen.ViewModels
         public Visibility MessagesVisibility
         {
             get { return messagesVisibility; }
-            set { messagesVisibility = value; OnPropertyChanged("MessagesVisibility"); }
         }
     }
 }
