@@ -9,7 +9,7 @@ namespace AbDefault.Model.AbApi
     /// </summary>
     public class DefaultUnknownEventHandler : AbApiEventHandler
     {
-        private string _data;
+        protected string _data;
 
         public override void Prepare()
         {
