@@ -8,8 +8,6 @@ using System;
 using System.Windows;
 using Ralbevel.ApplicationAssembly;
 using Ralbevel.ApplicationUtils;
-using Ralbevel.Registration.RegSys;
-using Ralbevel.Registration.RegSys4;
 using UpdateLibrary.Notifiers;
 
 namespace TorsaVan
@@ -42,16 +40,7 @@ namespace TorsaVan
             bool running = false;
             try
             {
-                if (RegSysModel.IsVersion4)
-                {
-                    RegSys4.ApplicationState state = RegSys4.Instance.AppState;
-                    running = (int)state % 2 == 1 && state != RegSys4.ApplicationState.PURE_FEATURE;
-                }
-                else
-                {
-                    RegSys.RegStates state = RegSys.Instance.RegState;
-                    running = state == RegSys.RegStates.REGISTERED || state == RegSys.RegStates.REGISTEREDDEMO || state == RegSys.RegStates.FREEDEMO;
-                }
+                running = RegSysModel.LicenseState != "NOT_REGISTERED";
             }
             catch (Exception ex)
             {

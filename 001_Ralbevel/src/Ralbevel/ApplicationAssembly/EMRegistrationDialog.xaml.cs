@@ -610,7 +610,7 @@ namespace Ralbevel.ApplicationAssembly
 			string sState = "NOT_REGISTERED";
 			try
 			{
-				sState = RegSysModel.IsVersion4 ? RegistrationState(RegSys4.Instance.AppState) : RegistrationState(RegSys.Instance.RegState);
+				sState = RegSysModel.LicenseState;
 			}
 			catch (Exception ex)
 			{
@@ -621,29 +621,6 @@ namespace Ralbevel.ApplicationAssembly
 			this.btnStartFullVersion.Visibility = sState == "FULLVERSION" ? Visibility.Visible : Visibility.Collapsed;
 			this.txtRegisterStatus.Text = TranslationManager.Instance.GetString("IDS_DLG_T1_REGISTRATION_" + sState);
 			this.txtLICENSEType.Text = TranslationManager.Instance.GetString("IDS_DLG_T0_REGISTRATION_" + sState);
-		}
-
-		private static string RegistrationState(RegSys.RegStates state)
-		{
-			if (state == RegSys.RegStates.REGISTERED)
-			{
-				return "FULLVERSION";
-			}
-
-			return state == RegSys.RegStates.REGISTEREDDEMO || state == RegSys.RegStates.FREEDEMO ? "DEMOLICENSE" : "NOT_REGISTERED";
-		}
-
-		private static string RegistrationState(RegSys4.ApplicationState state)
-		{
-			// Each running state has an odd number and is followed by its expired twin; the demo and
-			// trial states come before FULL. A pure feature licence holds no licence for the
-			// application itself.
-			if ((int)state % 2 == 0 || state == RegSys4.ApplicationState.PURE_FEATURE)
-			{
-				return "NOT_REGISTERED";
-			}
-
-			return state < RegSys4.ApplicationState.FULL ? "DEMOLICENSE" : "FULLVERSION";
 		}
 
 		#region News
