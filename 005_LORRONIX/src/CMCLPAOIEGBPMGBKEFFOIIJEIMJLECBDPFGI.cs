@@ -82,9 +82,10 @@ TorsaVan.ViewModel
             ImagesViewModel.CompressionRatio = (float)Settings.Default.Quality / 100f;
             ImagesViewModel.SaveFileFilterIndex = Settings.Default.Format + 1;
 
-            if (Settings.Default.LastInputDirectory == null
+            if ((Settings.Default.LastInputDirectory == null
                    || Settings.Default.LastInputDirectory.Length == 0
                    || Settings.Default.LastInputDirectory.StartsWith(GetString(300)))
+                   && Settings.Default.LastInputDirectory != Environment.GetFolderPath(Environment.SpecialFolder.MyPictures))
             {
                 Settings.Default.LastInputDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
                 Settings.Default.Save();

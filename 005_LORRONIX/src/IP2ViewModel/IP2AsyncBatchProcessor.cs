@@ -156,6 +156,11 @@ namespace IP2ViewModel
             err.ex = Error;
             err.imageViewModel = null;
             mainVM.ExecuteOnBatchError(batchType, images, null, err, dispatcher);
+            if (mainVM.current_operation == this)
+            {
+                mainVM.current_operation = null;
+                mainVM.IsMultiProcessing = false;
+            }
         }
 
         override protected bool HandleWarning(int ItemNumber, Uri PathInfo, ProcessStage Stage, string Message, ResultCode WarningCode)

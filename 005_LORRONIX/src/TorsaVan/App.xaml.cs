@@ -95,6 +95,11 @@ namespace TorsaVan
 
             // Stop further processing within the scope of this delegate. This tells the DispatcherUnhandledException routine ignore the exception.  
             e.Handled = true;
+
+            // A failure before the main window is shown (e.g. no image engine) leaves nothing to
+            // go on with; ending frees the single-instance mutex for the next start.
+            if (MainWindow == null || !MainWindow.IsVisible)
+                Shutdown();
         }
 
         // Catch exceptions coming in from all threads

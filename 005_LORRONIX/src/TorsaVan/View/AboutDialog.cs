@@ -6,11 +6,13 @@ namespace TorsaVan.View
     /// <summary>
     /// The program's About box is the framework's; its demo and trial days are not shown.
     /// </summary>
-    internal class AboutDialog : EMAboutDialog
+    internal class AboutDialog
     {
-        public AboutDialog()
-            : base((Window)null, 0, 0)
+        public Window Owner { get; set; }
+
+        public bool? ShowDialog()
         {
+            return new EMAboutDialog(Owner, 0, 0).ShowDialog();
         }
     }
 }
