@@ -44,7 +44,9 @@ namespace Ralbevel.ApplicationAssembly
         public EMAboutDialog(Window owner, int demodays, int trialdays)
         {
             InitializeComponent();
-            ucHeader.gridHeader.MouseLeftButtonDown += gridHeader_MouseLeftButtonDown; ucHeader.btnMinimize.Click += btnMinimize_Click; ucHeader.btnClose.Click += btnClose_Click;
+            ucHeader.gridHeader.MouseLeftButtonDown += gridHeader_MouseLeftButtonDown;
+            ucHeader.btnMinimize.Click += btnMinimize_Click;
+            ucHeader.btnClose.Click += btnClose_Click;
 
             ThemeExtensions.MergeThemeFromApplication(this.Resources);
 

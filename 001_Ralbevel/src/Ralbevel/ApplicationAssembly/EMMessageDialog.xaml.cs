@@ -39,7 +39,9 @@ namespace Ralbevel.ApplicationAssembly
 		public EMMessageDialog(Window owner, string message, EMMessageDialogButtons buttonflags, EMMessageBoxImage messageBoxImage)
 		{ 
 			InitializeComponent();
-			ucHeader.gridHeader.MouseLeftButtonDown += gridHeader_MouseLeftButtonDown; ucHeader.btnMinimize.Click += btnMinimize_Click; ucHeader.btnClose.Click += btnClose_Click;
+			ucHeader.gridHeader.MouseLeftButtonDown += gridHeader_MouseLeftButtonDown;
+			ucHeader.btnMinimize.Click += btnMinimize_Click;
+			ucHeader.btnClose.Click += btnClose_Click;
 			this.Resources.MergeThemeFromApplication();
 			Owner = owner;
 			// Fallback title for the kinds the switch doesn't retitle; for None it stays set but

@@ -16,7 +16,9 @@ namespace Ralbevel.ApplicationAssembly
         public EMProfilesDialog(Window owner, int demodays, int trialdays)
         {
             this.InitializeComponent();
-            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
+            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown;
+            this.ucHeader.btnMinimize.Click += this.btnMinimize_Click;
+            this.ucHeader.btnClose.Click += this.btnClose_Click;
 
             Ralbevel.ThemeUtils.ThemeExtensions.MergeThemeFromApplication(this.Resources);
 

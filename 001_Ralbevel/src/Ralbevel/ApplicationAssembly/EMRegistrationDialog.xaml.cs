@@ -50,7 +50,9 @@ namespace Ralbevel.ApplicationAssembly
 		public EMRegistrationDialog(Window owner, int demodays, int trialdays, string serial = null, bool closeAble = true, bool showInitialLicenseOverview = false, string sAdditionalMessage = "")
 		{
 			this.InitializeComponent();
-			this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
+			this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown;
+			this.ucHeader.btnMinimize.Click += this.btnMinimize_Click;
+			this.ucHeader.btnClose.Click += this.btnClose_Click;
 			this.ucAddons.btnCloseLicense.Click += this.btnCloseAddons_Click;
 			this.Resources.MergeThemeFromApplication();
 			this.showInitialLicenseOverview = showInitialLicenseOverview;

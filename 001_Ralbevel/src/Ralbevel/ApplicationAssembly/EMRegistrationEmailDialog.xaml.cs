@@ -46,7 +46,9 @@ namespace Ralbevel.ApplicationAssembly
         public EMRegistrationEmailDialog(Window owner, string message, bool bForceMessage = false)
         {
             this.InitializeComponent();
-            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
+            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown;
+            this.ucHeader.btnMinimize.Click += this.btnMinimize_Click;
+            this.ucHeader.btnClose.Click += this.btnClose_Click;
             this.Resources.MergeThemeFromApplication();
             base.Owner = owner;
             this.MessageBoxImage.Visibility = Visibility.Visible;

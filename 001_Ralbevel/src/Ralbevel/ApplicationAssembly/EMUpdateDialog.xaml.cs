@@ -67,7 +67,9 @@ namespace Ralbevel.ApplicationAssembly
         public EMUpdateDialog(Window owner, int demodays, int trialdays, string sVersion = null, string sUrl = null, string sChangeLogUrl = null)
         {
             this.InitializeComponent();
-            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
+            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown;
+            this.ucHeader.btnMinimize.Click += this.btnMinimize_Click;
+            this.ucHeader.btnClose.Click += this.btnClose_Click;
             // merge themes
             ThemeExtensions.MergeThemeFromApplication(this.Resources);
             this.Owner = owner;

@@ -39,7 +39,9 @@ namespace Ralbevel.ApplicationAssembly
         public EMUpgradeDialog(Window owner)
         {
             this.InitializeComponent();
-            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown; this.ucHeader.btnMinimize.Click += this.btnMinimize_Click; this.ucHeader.btnClose.Click += this.btnClose_Click;
+            this.ucHeader.gridHeader.MouseLeftButtonDown += this.gridHeader_MouseLeftButtonDown;
+            this.ucHeader.btnMinimize.Click += this.btnMinimize_Click;
+            this.ucHeader.btnClose.Click += this.btnClose_Click;
             // merge themes
             ThemeExtensions.MergeThemeFromApplication(this.Resources);
             this.Owner = owner;

@@ -242,7 +242,8 @@ namespace SyreFen.ViewModels
                         lvm.BuyLink = buyLink;
                         if (regSys4.IsNamedLicenseAvailable(licenseName))
                             lvm.Bought = true;
-                        lvm.ImageUri = imageUri;
+                        if (!string.IsNullOrWhiteSpace(imageUri))
+                            lvm.Visibility = regSys4.EvaluateCondition(imageUri);
                         this.Teasers.Add(lvm);
                     }
                 }

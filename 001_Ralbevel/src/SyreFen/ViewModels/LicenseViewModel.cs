@@ -1,6 +1,6 @@
 /*
- * One add-on licence or teaser of the licence overview: its name, price, links and image, whether
- * it is bought and whether it is shown. Info and Buy open their links in the browser.
+ * One add-on licence or teaser of the licence overview: its name, price and links, whether it is
+ * bought and whether it is shown. Info and Buy open their links in the browser.
  */
 using System;
 using System.Diagnostics;
@@ -27,8 +27,6 @@ namespace SyreFen.ViewModels
         public string BuyLink { get; set; }
 
         public string Price { get; set; }
-
-        public string ImageUri { get; set; }
 
         public bool Bought { get; set; }
 
