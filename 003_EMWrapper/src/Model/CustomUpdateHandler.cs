@@ -62,7 +62,7 @@ namespace EMWrapper.Model
                 string downloadNewVersionText;
 
                 string title = Application.Current.TryFindResource("Wrapper.DefaultDownloadUpdateManuallyHandler.Title") as string;
-                title = programName + " - " + title;
+                title = string.IsNullOrWhiteSpace(title) ? null : programName + " - " + title;
                 if (string.IsNullOrWhiteSpace(version)) {
                     downloadNewVersionText = Application.Current.TryFindResource("Wrapper.DefaultDownloadUpdateManuallyHandler.Text") as string;
                 }

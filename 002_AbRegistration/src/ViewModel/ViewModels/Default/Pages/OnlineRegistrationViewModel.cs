@@ -241,6 +241,8 @@ namespace AbRegistration.ViewModel.ViewModels.Default.Pages
             {
                 tempUser.Email = this.Email;
             }
+            tempUser.FirstName = this.FirstName;
+            tempUser.LastName = this.LastName;
             return tempUser;
         }
 
