@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Ralbevel.ApplicationUtils;
@@ -36,6 +37,7 @@ namespace PhotoBoost.Tests
         [InlineData("app.exe -t=\"x \"\"q\"\" y\"", "t", "x \"q\" y")]
         [InlineData("app.exe -a=b=c", "a", "b=c")]
         [InlineData("app.exe -help", "help", null)]
+        [InlineData("\"C:\\My App\\app.exe\" -log=x", "log", "x")]
         public void Parser_reads_switches_and_their_values(string commandLine, string key, string value)
         {
             var parser = new ParametersParser(commandLine);
@@ -88,6 +90,12 @@ namespace PhotoBoost.Tests
             Assert.Equal("42", ProductDomain.Run(ProductProbe.Run, "Registry"));
         }
 
+        [Fact]
+        public void Tracing_opens_a_log_file_given_without_a_folder()
+        {
+            Assert.Equal("True", ProductDomain.Run(ProductProbe.Run, "Tracing"));
+        }
+
         public static class ProductProbe
         {
             public static void Run()
@@ -102,6 +110,15 @@ namespace PhotoBoost.Tests
                             break;
                         case "RegSys4":
                             result = "licence state " + RegSys4.Instance.AppState;
+                            break;
+                        case "Tracing":
+                            string log = Guid.NewGuid().ToString("N") + ".log";
+                            result = AppHelper.Instance.SetTracing(SourceLevels.All, log).ToString();
+                            if (File.Exists(log))
+                            {
+                                AppHelper.Instance.Tracer.Close();
+                                File.Delete(log);
+                            }
                             break;
                         default:
                             AppHelper.Instance.SetRegistryString("Settings", "LogFileSizeInBytes", "1 MB");

@@ -55,7 +55,7 @@ namespace WELDALIO
     {
       if (Previous == null)
       {
-        return false;
+        return Value == '"';
       }
       if (Value == '"')
       {

@@ -346,7 +346,7 @@ namespace Ralbevel.ApplicationUtils
                     if (sLogFile.Contains(@"%"))
                         sLogFile = Environment.ExpandEnvironmentVariables(sLogFile);
 
-                    if (!Directory.Exists(Path.GetDirectoryName(sLogFile)))
+                    if (!string.IsNullOrEmpty(Path.GetDirectoryName(sLogFile)) && !Directory.Exists(Path.GetDirectoryName(sLogFile)))
                     {
                         Directory.CreateDirectory(Path.GetDirectoryName(sLogFile));
                     }
