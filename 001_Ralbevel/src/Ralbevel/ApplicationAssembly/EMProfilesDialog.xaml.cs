@@ -21,6 +21,7 @@ namespace Ralbevel.ApplicationAssembly
             this.ucHeader.btnClose.Click += this.btnClose_Click;
 
             Ralbevel.ThemeUtils.ThemeExtensions.MergeThemeFromApplication(this.Resources);
+            this.Owner = owner;
 
             this.ucHeader.txtHeaderInformation.Text = Ralbevel.Localization.TranslationManager.Instance.GetString("IDS_DLG_T0_INFO");
         }

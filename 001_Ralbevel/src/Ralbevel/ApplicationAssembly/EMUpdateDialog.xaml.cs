@@ -237,9 +237,9 @@ namespace Ralbevel.ApplicationAssembly
                     if (updateInfo != null)
                     {
                         this.sVersion = updateInfo.Element("Version") != null ? updateInfo.Element("Version").Value : "";
-                        this.sUrl = (updateInfo.Element("Url").Value != null) ? updateInfo.Element("Url").Value : "";
-                        this.sChangeLogUrl = (updateInfo.Element("ChangeLogUrl").Value != null) ? updateInfo.Element("ChangeLogUrl").Value : "";
-                        this.sUpgradeCode = (updateInfo.Element("UpgradeCode").Value != null) ? updateInfo.Element("UpgradeCode").Value : "";
+                        this.sUrl = (updateInfo.Element("Url") != null) ? updateInfo.Element("Url").Value : "";
+                        this.sChangeLogUrl = (updateInfo.Element("ChangeLogUrl") != null) ? updateInfo.Element("ChangeLogUrl").Value : "";
+                        this.sUpgradeCode = (updateInfo.Element("UpgradeCode") != null) ? updateInfo.Element("UpgradeCode").Value : "";
                     }
                 }
                 catch
@@ -347,7 +347,7 @@ namespace Ralbevel.ApplicationAssembly
 
             for (int i = 0; i < sVersion.Length; ++i)
             {
-                if (sVersion[i] != ',' && sVersion[i] != '.')
+                if (char.IsDigit(sVersion[i]))
                 {
                     count = (++count);
 

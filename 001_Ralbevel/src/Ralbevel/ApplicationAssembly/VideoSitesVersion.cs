@@ -159,6 +159,10 @@ namespace Ralbevel.ApplicationAssembly
             {
                 sFileContent = null;
             }
+            finally
+            {
+                client.Dispose();
+            }
             return sFileContent;
         }
 
@@ -173,8 +177,7 @@ namespace Ralbevel.ApplicationAssembly
             string sNumber = null;
             for (int i = 0; i < sVersion.Length; i++)
             {
-                if (sVersion[i] != ','
-                    && sVersion[i] != '.')
+                if (char.IsDigit(sVersion[i]))
                 {
                     if (iCounter == 1)
                     {

@@ -248,23 +248,25 @@ namespace Ralbevel.ApplicationUtils
         {
             get
             {
-                RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-                if (key == null) return false;
-                if (key.GetValue(this.ProductTitle) == null)
-                    return false;
-                return true;
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+                {
+                    if (key == null) return false;
+                    if (key.GetValue(this.ProductTitle) == null)
+                        return false;
+                    return true;
+                }
             }
             set
             {
                 // Setting true writes the entry assembly's path. Setting false deletes the value,
                 // and with throwOnMissingValue false this does nothing if the value is absent. If
                 // the Run key cannot be opened, the assignment is ignored.
-                RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-                if (key != null)
-                    if (value == true)
-                        key.SetValue(this.ProductTitle, Assembly.GetEntryAssembly().Location);
-                    else
-                        key.DeleteValue(this.ProductTitle, false);
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+                    if (key != null)
+                        if (value == true)
+                            key.SetValue(this.ProductTitle, Assembly.GetEntryAssembly().Location);
+                        else
+                            key.DeleteValue(this.ProductTitle, false);
             }
         }
         #endregion
@@ -360,6 +362,7 @@ namespace Ralbevel.ApplicationUtils
                     // Trace.Listeners, so the Trace.WriteLine calls elsewhere in this class are
                     // not written to it.
                     var TextWriterListener = new Ralbevel.TraceListener.TextWriterTraceListenerWithTime(new Ralbevel.TraceListener.FileStreamWithBackup(sLogFile, nFileSizeInBytes, 10, FileMode.Append) { CanSplitData = false });
+                    TextWriterListener.TraceOutputOptions = traceOptions;
                     // Trace.AutoFlush is process-wide; with it on, TraceSource flushes its
                     // listeners after each event, so entries reach the file at once.
                     Trace.AutoFlush = true;
@@ -462,11 +465,17 @@ namespace Ralbevel.ApplicationUtils
         public string GetCommonVideoFolder(string subfolder = null, bool create = false)
         {
             // Reads the "My Video" value from the HKCU Explorer Shell Folders key, creating that
-            // key if it is missing. When the value is absent, it returns the Personal folder plus
-            // "My Videos".
+            // key if it is missing. When the value is absent, it uses the Personal folder plus
+            // "My Videos". The subfolder is appended and, on request, created.
             var defaultValue = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"My Videos");
-            RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
-            return key.GetValue(@"My Video", defaultValue) as string;
+            string path;
+            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
+                path = key.GetValue(@"My Video", defaultValue) as string;
+            if (!subfolder.IsNullOrWhiteSpace())
+                path = Path.Combine(path, subfolder);
+            if (create && !Directory.Exists(path))
+                Directory.CreateDirectory(path);
+            return path;
         }
 
 
@@ -936,7 +945,7 @@ namespace Ralbevel.ApplicationUtils
 
             catch (Exception exx)
             {
-                AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Error, (int)ErrorCodesSourceManager.General, exx.Message);
+                AppHelper.Instance.Tracer?.TraceEvent(TraceEventType.Error, (int)ErrorCodesSourceManager.General, exx.Message);
             }
             finally
             {

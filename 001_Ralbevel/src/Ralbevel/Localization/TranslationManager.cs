@@ -126,6 +126,9 @@ namespace Ralbevel.Localization
                 {
                     lock (m_lock)
                     {
+                        // Another thread may have built it while this one waited for the lock.
+                        if (_translationManager != null && _translationManager.TranslationProvider != null)
+                            return _translationManager;
                         _translationManager = new TranslationManager();
 
                         //if _translationProvider is null Setup TRanslationProvider

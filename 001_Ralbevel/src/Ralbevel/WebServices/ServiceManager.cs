@@ -60,10 +60,11 @@ namespace Ralbevel.WebServices
                 return;
             }
 
-            // An error is only traced, and the handler still goes on to read the result.
+            // An error is only traced; the result of a failed request is not read.
             if (e.Error != null)
             {
                 Trace.WriteLine(e.Error.Message);
+                return;
             }
 
             if (e.Result is string url && !string.IsNullOrEmpty(url))

@@ -1821,11 +1821,11 @@ namespace Ralbevel.Registration.RegSys4
                     foreach (XmlNode node in nodes)
                     {
                         sbBuff.Append("<drv>");
-                        string di = node["di"].InnerText;
+                        string di = node["di"].InnerXml;
                         sbBuff.AppendFormat(@"<di>{0}</di>", di);
-                        string drvmfg = node["drvmfg"].InnerText;
+                        string drvmfg = node["drvmfg"].InnerXml;
                         sbBuff.AppendFormat(@"<drvmfg>{0}</drvmfg>", drvmfg);
-                        string drvprv = node["drvprv"].InnerText;
+                        string drvprv = node["drvprv"].InnerXml;
                         sbBuff.AppendFormat(@"<drvprv>{0}</drvprv>", drvprv);
                         var hwnds = node.SelectNodes("hid");
                         foreach (XmlNode key in hwnds)
@@ -1864,6 +1864,7 @@ namespace Ralbevel.Registration.RegSys4
             try
             {
                 _RegSys.SetDriverInstallResult(ref sDriverID, nInstallResult, (bRebootRequired) ? 1 : 0);
+                bResult = true;
             }
             catch (COMException ex)
             {
@@ -1888,6 +1889,7 @@ namespace Ralbevel.Registration.RegSys4
             try
             {
                 _RegSys.UploadDriversData(0);
+                bResult = true;
             }
             catch (COMException ex)
             {
