@@ -68,6 +68,14 @@ namespace PhotoBoost.Tests
         }
 
         [Fact]
+        public void EngineIsToldTheHandlersCallbackInterval()
+        {
+            var handler = new SyncHandler();
+            handler.GetTraits(out _, out uint interval);
+            Assert.Equal(handler.CallbackInterval, interval);
+        }
+
+        [Fact]
         public void StorageSizeIsReadAndTruncated()
         {
             string path = Path.GetTempFileName();

@@ -199,13 +199,13 @@ namespace LORRONIX.ImageProcessor2
 
                 // do this file
                 var source_storage = storage_manager.OpenFileForReading(the_file.SourcePath.LocalPath);
-                // Cancellation is checked after the storage is opened so that the finally block
-                // below still closes it.
-                if (user_canceled) throw new TaskCanceledException();
 
                 bool should_close = false;
                 try
                 {
+                    // Cancellation is checked after the storage is opened and inside the try, so
+                    // that the finally block below still closes it.
+                    if (user_canceled) throw new TaskCanceledException();
                     current_stage = ProcessStage.Loading;
                     var file_size = GetStorageSize(source_storage);
                     var priority_is_raw_loader = true;
@@ -270,6 +270,9 @@ namespace LORRONIX.ImageProcessor2
                 catch (Exception exc)
                 {
                     if (should_close) File.Delete(the_file.DestinationPath.LocalPath);
+                    // A native operation aborted by a callback that returned false is a
+                    // cancellation of the batch, not an item error.
+                    if ((exc as COMException)?.ErrorCode == -1610612224) throw new TaskCanceledException();
                     // Returning false from HandleItemError stops the remaining files, but the
                     // batch still ends through BatchSucceeded because break leaves the loop
                     // without throwing.

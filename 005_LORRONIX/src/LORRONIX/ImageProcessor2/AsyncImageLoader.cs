@@ -329,6 +329,8 @@ namespace LORRONIX.ImageProcessor2
 					// and still raises LoadingCanceled.
 					if (user_canceled)
 					{
+						if (autoclose)
+							data_storage.Close();
 						dispatcher.AsyncInvoke(() => { on_completion(); });
 						return;
 					}
@@ -343,9 +345,9 @@ namespace LORRONIX.ImageProcessor2
 					}
 					catch (COMException exc)
 					{
-						// The storage is closed before any rethrow, because the outer handlers
-						// would close it a second time otherwise.
-						if (autoclose)
+						// The storage is closed here only for the canceled return below; a rethrow
+						// reaches the outer handlers, which close it.
+						if (autoclose && exc.ErrorCode == error_aborted && user_canceled)
 							data_storage.Close();
 
 						// An aborted read is a normal cancelation only if the user asked for it;
@@ -366,6 +368,8 @@ namespace LORRONIX.ImageProcessor2
 
 					if (user_canceled)
 					{
+						if (autoclose)
+							data_storage.Close();
 						dispatcher.AsyncInvoke(() => { on_completion(); });
 						return;
 					}
@@ -395,10 +399,12 @@ namespace LORRONIX.ImageProcessor2
 					if (autoclose)
 						data_storage.Close();
 
-					// An image-too-large failure is dropped without calling HandleError or
-					// on_completion, so neither completion event fires for it.
-					if (com_exc.ErrorCode != error_image_too_large)
+					// An image-too-large failure is reported like any other error, unless the load
+					// was canceled, which ends it as a cancelation.
+					if (com_exc.ErrorCode != error_image_too_large || !user_canceled)
 						dispatcher.AsyncInvoke(() => HandleError(com_exc));
+					else
+						dispatcher.AsyncInvoke(() => { on_completion(); });
 				}
 				catch (Exception ex)
 				{

@@ -215,7 +215,7 @@ namespace LORRONIX.ImageProcessor2
       WriteableBitmap wpf_bitmap = Bitmap;
       // The lock stays held until the queued continuation has copied the back buffer, so the
       // bitmap cannot change or move in the meantime. If TryLock fails, nothing is queued.
-      if (!wpf_bitmap.TryLock(new Duration(new TimeSpan(0, 0, 0, 400))))
+      if (!wpf_bitmap.TryLock(new Duration(new TimeSpan(0, 0, 0, 0, 400))))
         throw new TimeoutException("WriteableBitmap.TryLock has timed out - verify that the Bitmap is not being used!");
       try
       {
@@ -240,6 +240,7 @@ namespace LORRONIX.ImageProcessor2
                 check_if_canceled();
                 frames_sent.Enqueue(new frame_or_bitmap(ImageFrame, Metadata, AlphaBackground));
               }
+              catch (TaskCanceledException) { throw; }  //check_if_canceled has already closed and reported it.
               catch (Exception exc)
               {
                 if (autoclose) data_storage.Close();  //Removes any marks written to the file so far.
@@ -362,9 +363,10 @@ namespace LORRONIX.ImageProcessor2
             }
             catch (COMException com_exc)
             {
-              if (autoclose) data_storage.Close();  //Removes any marks written to the file so far.
-              // On the cancelation code the file has already been closed, and flow goes on to
-              // check_if_canceled, which raises the canceled event.
+              if (autoclose && !user_canceled) data_storage.Close();  //Removes any marks written to the file so far.
+              // A canceled save leaves the file to check_if_canceled or the handler below, which
+              // close it; on the cancelation code flow goes on to check_if_canceled, which raises
+              // the canceled event.
               if (com_exc.ErrorCode != unchecked((int)0xa0000200)) throw;
             }
           }

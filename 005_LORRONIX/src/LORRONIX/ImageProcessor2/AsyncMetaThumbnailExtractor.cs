@@ -357,9 +357,10 @@ namespace LORRONIX.ImageProcessor2
 		  UInt32 MaxWidthHeight,
 		  bool HasBackgroundPriority = true)
 		{
-			// Clearing the flag also clears a cancel for a run that is still queued, since all
-			// runs share this field.
-			user_canceled = false;
+			// A run still in flight keeps a cancel signaled for it, so the flag is cleared here only
+			// when no run is in flight; a queued run clears it when it starts, below.
+			bool queued = extract_task != null && !extract_task.IsCompleted;
+			if (!queued) user_canceled = false;
 
 			// The subscribed events decide the work: with no handler for a part, every item starts
 			// with that part marked as done.
@@ -434,6 +435,10 @@ namespace LORRONIX.ImageProcessor2
 				  extract_task.ContinueWith(
 					(Task previous) =>
 				  {
+					  // Cleared on the GUI thread, after the end event the previous run posted has
+					  // read the flag; this also clears a cancel signaled while this run was queued,
+					  // since all runs share this field.
+					  if (queued) dispatcher.Invoke(() => { user_canceled = false; });
 					  extract_action();
 				  });
 			}

@@ -188,7 +188,7 @@ namespace LORRONIX.ImageProcessor2
         /// <summary>
         /// Thread management - advanced feature.
         /// </summary>
-        [Guid("1F4BC774-5E97-4C22-8728-A8EDAA175D16"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+        [ComImport, Guid("1F4BC774-5E97-4C22-8728-A8EDAA175D16"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
         [TypeLibType(TypeLibTypeFlags.FNonExtensible)]
         public interface IBackgroundThreadManager
         {

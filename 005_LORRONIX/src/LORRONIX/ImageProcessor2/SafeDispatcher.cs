@@ -130,7 +130,7 @@ namespace LORRONIX.ImageProcessor2
         /// Synchronous class with "Invoke" is similar but the calling thread is blocked until the
         /// execution is terminated.
         /// A TargetInvocationException raised by the delegate is passed to the
-        /// ErrorHandler.
+        /// ErrorHandler; without one it is left unhandled as it is.
         /// </summary>
         /// <param name="Method">What to execute</param>
         public void AsyncInvoke(System.Action Method, ErrorHandler handler = null)
@@ -142,7 +142,7 @@ namespace LORRONIX.ImageProcessor2
                 {
                     Method.Invoke();
                 }
-                catch (TargetInvocationException tie)
+                catch (TargetInvocationException tie) when (handler != null)
                 {
                     handler(tie);
                 }

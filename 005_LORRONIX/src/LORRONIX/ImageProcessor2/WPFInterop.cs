@@ -287,7 +287,7 @@ namespace LORRONIX.ImageProcessor2
 
 			//reduce geometry if necessary
 			IImageFrame frame;
-			ulong byte_size = (ulong)stride * (ulong)width * height / 8;
+			ulong byte_size = (ulong)stride * height;
 			if(byte_size <= MaxByteSize)
 				frame = ImageFrame;
 			else
@@ -308,7 +308,8 @@ namespace LORRONIX.ImageProcessor2
 			{
 				//make sure we are not accidentally modifying the original copy
 				//just in case it is a preview and the original will be needed
-				frame = frame.Clone(null);
+				//a thumbnail made above is owned here, so it is converted in place
+				if(frame == ImageFrame) frame = frame.Clone(null);
 				pixel_format = ToWPFCompatibleHDX4Format(pixel_format);
 				((IFrameInternals)frame).ConvertFormatTo(pixel_format, null);
 				target_format = ToWPFFormat(pixel_format);
@@ -541,7 +542,12 @@ namespace LORRONIX.ImageProcessor2
 				Destination.AddDirtyRect(new SW.Int32Rect(0, 0, (int)width, (int)height));
 				Destination.Unlock();
 			}
-			else Destination = create_locked(new frame_data(Source, (int)width, (int)height, SourceResolution.DpiX, SourceResolution.DpiY, ToWPFFormat(pixel_format).Value)).UnlockForGui();
+			else
+			{
+				LockedWBitmap dest_bitmap = create_locked(new frame_data(Source, (int)width, (int)height, SourceResolution.DpiX, SourceResolution.DpiY, ToWPFFormat(pixel_format).Value));
+				Source.CopyToBuffer(dest_bitmap.BufferPtr, (UIntPtr)((ulong)dest_bitmap.Stride * height), (uint)dest_bitmap.Stride, null);
+				Destination = dest_bitmap.UnlockForGui();
+			}
 		}
 	}
 }

@@ -11,13 +11,13 @@ namespace LORRONIX.ImageProcessor2.Interop
 		public abstract bool HandleProgress(float PercentCompleted);
 		public abstract bool HandleWarning(string WarningString, ResultCode ErrorCode, IParamsContainer AdditionalInfo);
 		/// <summary>
-		/// The interval reported here is always 200 ms, whatever interval was passed to the
-		/// constructor. The CallbackInterval property still returns the constructor value.
+		/// The interval reported here is the one passed to the constructor, as the CallbackInterval
+		/// property returns.
 		/// </summary>
 		public void GetTraits(out uint MaxThreadCount, out uint CallbackInterval)
 		{
 			MaxThreadCount = m_max_thread_count;
-			CallbackInterval = 200;
+			CallbackInterval = m_callback_interval;
 		}
 
 		public CommonCallbackHandler(uint MaxInternalThreadCount, uint msCallbackInterval = 200)
