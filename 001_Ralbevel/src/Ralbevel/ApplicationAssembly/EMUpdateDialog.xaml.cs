@@ -270,8 +270,8 @@ namespace Ralbevel.ApplicationAssembly
             {
                 isLatestVersion = this.VersionCheck(version, sVersion);
             }
-            // check for url update
-            if (!string.IsNullOrEmpty(this.sUrl) && (this.sUrl.StartsWith("http") || this.sUrl.StartsWith("ftp")) && isLatestVersion)
+            // check for url update; the installer is downloaded and run only over https
+            if (!string.IsNullOrEmpty(this.sUrl) && this.sUrl.StartsWith("https://") && isLatestVersion)
             {
                 this.txtUpdateStatus.Text = TranslationManager.Instance.GetString("IDS_DLG_T0_UPDATE_AVAILABLE");
                 this.btnUpdateNow.Visibility = Visibility.Visible;
@@ -347,7 +347,10 @@ namespace Ralbevel.ApplicationAssembly
 
             for (int i = 0; i < sVersion.Length; ++i)
             {
-                if (char.IsDigit(sVersion[i]))
+                // a letter or dash (e.g. 2.1-beta) ends the numeric version
+                if (!char.IsDigit(sVersion[i]) && sVersion[i] != ',' && sVersion[i] != '.')
+                    break;
+                if (sVersion[i] != ',' && sVersion[i] != '.')
                 {
                     count = (++count);
 
@@ -381,7 +384,7 @@ namespace Ralbevel.ApplicationAssembly
             }
         }
 
-        private void RunUpdate()
+        private bool RunUpdate()
         {
             Process pUpdater = new Process();
             pUpdater.StartInfo.FileName = this.tempUpdatePath;
@@ -389,9 +392,13 @@ namespace Ralbevel.ApplicationAssembly
             {
                 pUpdater.Start();
             }
-            catch
+            catch (Exception ex)
             {
+                // shown as a failed download: error message, and the dialog stays open
+                this.UpdateFileCompletedCallback(this, new AsyncCompletedEventArgs(ex, false, null));
+                return false;
             }
+            return true;
         }
 
         private void btnUpdateNow_Click(object sender, RoutedEventArgs e)
@@ -554,7 +561,10 @@ namespace Ralbevel.ApplicationAssembly
                 }
                 return;
             }
-            this.RunUpdate();
+            if (!this.RunUpdate())
+            {
+                return;
+            }
             if (this.helper != null)
             {
                 System.Windows.Forms.Application.Exit();

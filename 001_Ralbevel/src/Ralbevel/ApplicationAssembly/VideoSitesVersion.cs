@@ -177,7 +177,11 @@ namespace Ralbevel.ApplicationAssembly
             string sNumber = null;
             for (int i = 0; i < sVersion.Length; i++)
             {
-                if (char.IsDigit(sVersion[i]))
+                // a letter or dash (e.g. 2.1-beta) ends the numeric version
+                if (!char.IsDigit(sVersion[i]) && sVersion[i] != ',' && sVersion[i] != '.')
+                    break;
+                if (sVersion[i] != ','
+                    && sVersion[i] != '.')
                 {
                     if (iCounter == 1)
                     {
