@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
+using IP2ViewModel;
 using LORRONIX.ImageProcessor2;
 using LORRONIX.ImageProcessor2.Interop;
 using Xunit;
@@ -93,6 +95,31 @@ namespace PhotoBoost.Tests
                 Assert.Equal(0UL, WPFInterop.GetStorageSize(target));
             }
             finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void BlankDateIsLeftOutOfTheMetadata()
+        {
+            var visitor = new IP2MetaDataVisitor();
+            visitor.VisitDateTime("System.Photo.DateTaken", 0, 0, 0, 0, 0, 0);
+            visitor.VisitDate("System.Photo.Date", 2020, 0, 0);
+            visitor.VisitString("System.Photo.CameraModel", "X100");
+            Assert.Equal(new[] { "System.Photo.CameraModel" }, visitor.metaData.Keys);
+        }
+
+        [Fact]
+        public void GreyFrameBecomesABitmap()
+        {
+            IHDX4ImageProcessor2 engine = new Engine();
+            byte[] grey = { 200, 50, 0, 0 };
+            var handle = GCHandle.Alloc(grey, GCHandleType.Pinned);
+            try
+            {
+                IImageFrame frame = engine.CreateImageFrameFromBuffer((UIntPtr)4, handle.AddrOfPinnedObject(), 4, 2, 1, PixelFormat.BW8);
+                using (Bitmap bitmap = HDX4Utils.CreateDBitmap(frame))
+                    Assert.Equal(Color.FromArgb(200, 200, 200), bitmap.GetPixel(0, 0));
+            }
+            finally { handle.Free(); }
         }
     }
 }

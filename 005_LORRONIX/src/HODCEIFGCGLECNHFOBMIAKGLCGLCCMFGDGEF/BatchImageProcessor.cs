@@ -119,7 +119,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             loadFrames = true;
             deferLoading = false;
-            return batchType == IP2ViewModel.IP2BatchType.LOADING || batchType == IP2ViewModel.IP2BatchType.SAVING;
+            return batchType == IP2ViewModel.IP2BatchType.LOADING || batchType == IP2ViewModel.IP2BatchType.SAVING || batchType == IP2ViewModel.IP2BatchType.TRANSORMING;
         }
 
         protected override bool ApproveLoadingFrame(Uri source, 

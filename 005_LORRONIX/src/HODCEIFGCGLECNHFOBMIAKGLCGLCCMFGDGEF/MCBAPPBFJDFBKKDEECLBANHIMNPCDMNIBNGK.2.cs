@@ -32,7 +32,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
 			{
-				this.KCLFOEEFKMOCADIAAMBBHGKADODHLGGKBDNJ = "xml version=\"1.0\"" + value + " ";
+				this.KCLFOEEFKMOCADIAAMBBHGKADODHLGGKBDNJ = value;
 				this.NotifyPropertyChanged("CurrentXmlProfile");
 			}
 		}

@@ -69,7 +69,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		{
 			if (images != null && images.Count > 0)
 			{
-				new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, images, false);
+				HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, images, false));
 			}
 		}
 

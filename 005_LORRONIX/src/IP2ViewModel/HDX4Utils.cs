@@ -15,13 +15,14 @@ namespace IP2ViewModel
     {
         /// <summary>
         /// Maps a frame format onto one of the two formats a Bitmap can take directly: opaque
-        /// formats become BGR24, alpha formats become BGRA32. Anything else, such as BW8, is
+        /// formats become BGR24, alpha formats become BGRA32. Anything else, such as BW1, is
         /// returned unchanged, and GetDBitmapFormat will then throw for it.
         /// </summary>
         public static PixelFormat GetNearestFormat(PixelFormat format)
         {
             switch (format)
             {
+                case PixelFormat.BW8:
                 case PixelFormat.BW16:
                 case PixelFormat.BGR48:
                 case PixelFormat.RGB24:
@@ -62,9 +63,9 @@ namespace IP2ViewModel
             switch (bmp_format)
             {
                 case System.Drawing.Imaging.PixelFormat.Format48bppRgb:
-                    return PixelFormat.RGB48;
+                    return PixelFormat.BGR48;
                 case System.Drawing.Imaging.PixelFormat.Format64bppArgb:
-                    return PixelFormat.RGBA64;
+                    return PixelFormat.BGRA64;
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
                     return PixelFormat.BGR24;
                 case System.Drawing.Imaging.PixelFormat.Format32bppArgb:

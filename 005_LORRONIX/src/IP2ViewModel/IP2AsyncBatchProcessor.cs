@@ -169,7 +169,7 @@ namespace IP2ViewModel
         }
 
         /// <summary>
-        /// Metadata is always requested; only thumbnail and save batches load files at all.
+        /// Metadata is always requested; thumbnail, save and transform batches load files.
         /// </summary>
         override protected bool ApproveLoading(Uri SourcePath, ImageFileFormat SourceFileFormat, UInt64 FileSize, out bool LoadMetadata, ref bool PrioterizeRawLoader)
         {
@@ -178,6 +178,7 @@ namespace IP2ViewModel
             if (
                     batchType == IP2BatchType.GENERATING_THUMBNAIL 
                     || batchType == IP2BatchType.SAVING
+                    || batchType == IP2BatchType.TRANSORMING
                 )
             {
                 return true;

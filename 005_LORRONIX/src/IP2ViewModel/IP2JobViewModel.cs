@@ -1727,9 +1727,10 @@ namespace IP2ViewModel
         {
             string commands = this.GetCurrentJob();
 
-            // A new handler is added on every refresh and removed only when a transformation
-            // succeeds. The handler then starts the original-image preview with the dimension-only
+            // The handler is attached once: a refresh first detaches the one an earlier refresh
+            // left. The handler then starts the original-image preview with the dimension-only
             // command.
+            imagesViewModel.OnTransformationSucceeded -= new IP2ImagesViewModel.LoadingEventHandler(ImagesViewModel_OnTransformationSucceeded);
             imagesViewModel.OnTransformationSucceeded += new IP2ImagesViewModel.LoadingEventHandler(ImagesViewModel_OnTransformationSucceeded);
 
             imagesViewModel.StartTransformation(imagesViewModel.CurrentImage, commands);
@@ -1744,8 +1745,7 @@ namespace IP2ViewModel
             // edited preview.
             string originalCommands = this.GetCurrentJob(true);
 
-            // Removal by an equal delegate detaches one of the subscriptions added in
-            // RefreshCurrent.
+            // Removal by an equal delegate detaches the subscription added in RefreshCurrent.
             imagesViewModel.OnTransformationSucceeded -= new IP2ImagesViewModel.LoadingEventHandler(ImagesViewModel_OnTransformationSucceeded);
             imagesViewModel.StartTransformationOriginal(imagesViewModel.CurrentImage, originalCommands);
         }

@@ -62,8 +62,9 @@ namespace IP2ViewModel
 
         public void VisitDate(string Key, int Year, uint Month, uint Day)
         {
-            // The DateTime constructor throws for out-of-range parts, for example a month of 0.
-            // The uint-to-int casts do not clamp values.
+            // A blank date (a zero year, month or day) is left out: the DateTime constructor throws
+            // for it. The uint-to-int casts do not clamp values.
+            if (Year == 0 || Month == 0 || Day == 0) return;
             metaData.Add(Key, new DateTime(Year, (int)Month, (int)Day));
         }
 
@@ -76,6 +77,7 @@ namespace IP2ViewModel
 
         public void VisitDateTime(string Key, int Year, uint Month, uint Day, uint Hour, uint Minute, uint Second)
         {
+            if (Year == 0 || Month == 0 || Day == 0) return;
             metaData.Add(Key, new DateTime(Year, (int)Month, (int)Day, (int)Hour, (int)Minute, (int)Second));
         }
 

@@ -77,6 +77,7 @@ namespace PhotoBoost
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void VisitDate(string key, int year, uint month, uint day)
         {
+            if (year == 0 || month == 0 || day == 0) return;
             this.Metadata.Add(key, new DateTime(year, (int)month, (int)day));
         }
 
@@ -89,6 +90,7 @@ namespace PhotoBoost
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void VisitDateTime(string key, int year, uint month, uint day, uint hour, uint minute, uint second)
         {
+            if (year == 0 || month == 0 || day == 0) return;
             this.Metadata.Add(key, new DateTime(year, (int)month, (int)day, (int)hour, (int)minute, (int)second));
         }
 

@@ -17,7 +17,7 @@ namespace PhotoBoost.Imaging
 		public void GetTraits(out uint primary, out uint secondary)
 		{
 			primary = primaryTrait;
-			secondary = 200u;
+			secondary = secondaryTrait;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

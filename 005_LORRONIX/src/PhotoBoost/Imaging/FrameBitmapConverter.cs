@@ -14,6 +14,7 @@ namespace PhotoBoost.Imaging
         {
             switch (e)
             {
+                case PixelFormat.BW8:
                 case PixelFormat.BW16:
                 case PixelFormat.RGB24:
                 case PixelFormat.BGR48:
@@ -50,13 +51,13 @@ namespace PhotoBoost.Imaging
             switch (e)
             {
                 case System.Drawing.Imaging.PixelFormat.Format48bppRgb:
-                    return PixelFormat.RGB48;
+                    return PixelFormat.BGR48;
                 case System.Drawing.Imaging.PixelFormat.Format32bppArgb:
                     return PixelFormat.BGRA32;
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
                     return PixelFormat.BGR24;
                 case System.Drawing.Imaging.PixelFormat.Format64bppArgb:
-                    return PixelFormat.RGBA64;
+                    return PixelFormat.BGRA64;
                 default:
                     return PixelFormat.Unknown;
             }
@@ -83,7 +84,7 @@ namespace PhotoBoost.Imaging
             frame = (IImageFrame)e;
             if (lockFmt != fmt)
             {
-                /* We can't major-convert bit depth so we discard the extra bits. 8 is still unsupported. */
+                /* We can't major-convert bit depth so we discard the extra bits. */
                 frame = ((IImageFrame)e).Clone(null);
                 ((IFrameInternals)frame).ConvertFormatTo(lockFmt, null);
             }
@@ -205,8 +206,8 @@ namespace PhotoBoost.Imaging
 
                     IJobComposer chain = processor.CreateJobComposer();
 
-                    IAttributeComposer transformH = chain.AddTransform("flip", null);
-                    transformH.SetAttribute("FlipMode", FormatName(jobFmt));
+                    IAttributeComposer transformH = chain.AddTransform("convert", null);
+                    transformH.SetAttribute("To", FormatName(jobFmt).ToLowerInvariant());
 
                     transformH.Commit();
 

@@ -45,7 +45,7 @@ namespace Ralbevel.Util
         /// <param name="ppv">Address that receives the interface pointer.</param>
         /// <returns>If successful, returns S_OK;</returns>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        int BindToObject(nint pidl, nint pbc, Guid riid, out nint ppv);
+        int BindToObject(nint pidl, nint pbc, ref Guid riid, out nint ppv);
 
         /// <summary>
         /// Requests a pointer to an object's storage interface. 
@@ -56,7 +56,7 @@ namespace Ralbevel.Util
         /// <param name="ppv">When the method returns, contains a pointer to the requested storage interface.</param>
         /// <returns>If successful, returns S_OK;</returns>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        int BindToStorage(nint pidl, nint pbc, Guid riid, out nint ppv);
+        int BindToStorage(nint pidl, nint pbc, ref Guid riid, out nint ppv);
 
         /// <summary>
         /// Determines the relative order of two file objects or folders, given their item identifier lists. Return zero if identical, negative if pidl1 less then pidl2, positive if pidl1 greater then pidl2.
@@ -75,7 +75,7 @@ namespace Ralbevel.Util
         /// <param name="ppv">When the method returns, contains the address of a pointer to the view object specified in <see cref="riid"/>.</param>
         /// <returns>if successful, returns S_OK;</returns>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        int CreateViewObject(nint hwndOwner, Guid riid, out nint ppv);
+        int CreateViewObject(nint hwndOwner, ref Guid riid, out nint ppv);
 
         /// <summary>
         /// Retrieves the attributes of one or more file objects or subfolders.
@@ -98,7 +98,7 @@ namespace Ralbevel.Util
         /// <param name="ppv">When the method returns, contains the interface pointer requested in <paramref name="riid"/>.</param>
         /// <returns>If successful, returns S_OK;</returns>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        int GetUIObjectOf(nint hwndOwner, uint cidl, nint[] apidl, Guid riid, ref uint rgfReserved, out nint ppv);
+        int GetUIObjectOf(nint hwndOwner, uint cidl, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] nint[] apidl, ref Guid riid, ref uint rgfReserved, out nint ppv);
         /// <summary>
         /// Retrieves the display name for the specified file object or subfolder.
         /// </summary>

@@ -142,10 +142,10 @@ public partial class ConvertPhotoView : UserControl
                 Double minZoom = Math.Min(zoomX, zoomY);
 
                 // Keeps the zoom as a fraction of the old maximum: with max 4.5 and value 1.5,
-                // facVal is 3, so a new fit of 0.2 gives 0.6; at facVal 1 (already at maximum) the
-                // value stays at the new maximum.
+                // facVal is 3, so a new fit of 0.2 (maximum 3.6) gives 1.2; at facVal 1 (already at
+                // maximum) the value stays at the new maximum.
                 Double facVal = sliderScroll.Maximum / sliderScroll.Value;
-                Double newValue = facVal == 1.0 ? minZoom * 18 : minZoom * facVal;
+                Double newValue = facVal == 1.0 ? minZoom * 18 : minZoom * 18 / facVal;
 
                 sliderScroll.Minimum = minZoom; // Image fits from 0% to 100% in ScrollViewer
                 sliderScroll.Maximum = minZoom * 18; // 18x, best size on 4K display4K
