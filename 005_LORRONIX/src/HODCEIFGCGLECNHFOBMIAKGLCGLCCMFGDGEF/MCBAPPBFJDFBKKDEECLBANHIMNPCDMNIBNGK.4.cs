@@ -284,7 +284,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		{
 			if (MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN != null)
 			{
-				return MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN(this, message, buttons, icon, defaultResult, options);
+				return MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN?.Invoke(this, message, buttons, icon, defaultResult, options) ?? MessageBoxResult.None;
 			}
 			return MessageBoxResult.None;
 		}

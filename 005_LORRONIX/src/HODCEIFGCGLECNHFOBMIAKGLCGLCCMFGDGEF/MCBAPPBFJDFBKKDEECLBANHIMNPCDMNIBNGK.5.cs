@@ -67,7 +67,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				// Sends this instance as sender and the InputDir property value as read at the
 				// moment of the call.
-				this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD(this, this.InputDir);
+				this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD?.Invoke(this, this.InputDir);
 			}
 		}
 
@@ -110,7 +110,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			if (this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE != null)
 			{
 				// Listeners receive the SaveDir property value current at the time of the call.
-				this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE(this, this.SaveDir);
+				this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE?.Invoke(this, this.SaveDir);
 			}
 		}
 
@@ -157,7 +157,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			// Forwards the job and value unchanged to every subscriber.
 			if (this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB != null)
 			{
-				this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB(this, job, value);
+				this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB?.Invoke(this, job, value);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				// Passes the batch type, the full job list, a single job and a Uri to each handler
 				// in subscription order.
-				this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG(this, batchType, jobs, job, uri);
+				this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG?.Invoke(this, batchType, jobs, job, uri);
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			// every handler runs in subscription order on the same ref variables, so a later
 			// handler sees what an earlier one assigned. The bool returned is the one from the
 			// last handler invoked; earlier results are discarded.
-			return this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL != null && this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL(this, jobs, job, ref frameJob, ref uri, ref format);
+			return this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL?.Invoke(this, jobs, job, ref frameJob, ref uri, ref format) == true;
 		}
 
 		/// <summary>

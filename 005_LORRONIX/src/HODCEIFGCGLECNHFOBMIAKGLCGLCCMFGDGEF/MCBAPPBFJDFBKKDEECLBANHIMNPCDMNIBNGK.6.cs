@@ -21,7 +21,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN
            image, ref Uri outputUri, ref LORRONIX.ImageProcessor2.Interop.ImageFileFormat format)
-        { return KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ != null && KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ(this, images, image, ref outputUri, ref format); }
+        { return KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ?.Invoke(this, images, image, ref outputUri, ref format) == true; }
 
         /// <summary>
         /// Progress is passed through unchanged, with no range check here.

@@ -1425,8 +1425,8 @@ namespace IP2ViewModel
         /// </returns>
         public string GetCurrentJobForOriginalImage()
         {
-            // Emits only the rotate and crop steps, in that order, which is the reverse of the
-            // order used in GetCurrentJob. Both steps are written even when the rotation is 0.
+            // Emits only the crop and rotate steps, crop first as in GetCurrentJob (the crop is
+            // put in front of the rotation). Both steps are written even when the rotation is 0.
             string commands = "";
     
             if (this.RotateIsEnabled)
@@ -1435,8 +1435,8 @@ namespace IP2ViewModel
             }
             if (this.CutIsEnabled)
             {
-                commands += "<crop><impact-rect x=\"" + CutX + "\" y=\"" + CutY + "\"" +
-                  " width=\"" + CutWidth + "\" height=\"" + CutHeight + "\"/></crop>";
+                commands = "<crop><impact-rect x=\"" + CutX + "\" y=\"" + CutY + "\"" +
+                  " width=\"" + CutWidth + "\" height=\"" + CutHeight + "\"/></crop>" + commands;
             }
 
             return commands;        

@@ -290,7 +290,7 @@ namespace TorsaVan
                     else
                     {
                         EnableMenuItem(hMenu, SC_RESTORE, MF_ENABLED);
-                        var cmd = TrackPopupMenuEx(hMenu, TPM_RETURNCMD, (int)p.X, (int)p.Y, hwnd, IntPtr.Zero);
+                        var cmd = TrackPopupMenuEx(hMenu, TPM_RETURNCMD, (int)PointToScreen(p).X, (int)PointToScreen(p).Y, hwnd, IntPtr.Zero);
 
                         if (cmd > 0)
                         {
@@ -333,7 +333,7 @@ namespace TorsaVan
                 {
                     // Window is not in normal state, so enable the Restore menu item
                     EnableMenuItem(hMenu, SC_RESTORE, MF_ENABLED);
-                    var cmd = TrackPopupMenuEx(hMenu, TPM_RETURNCMD, (int)p.X, (int)p.Y, hwnd, IntPtr.Zero);
+                    var cmd = TrackPopupMenuEx(hMenu, TPM_RETURNCMD, (int)PointToScreen(p).X, (int)PointToScreen(p).Y, hwnd, IntPtr.Zero);
 
                     if (cmd > 0)
                     {
