@@ -1,7 +1,7 @@
 // STAND-IN: the obfuscator's runtime start-up call and the per-instance hooks of the obfuscated
 // classes in SyreFen (the other halves of their partial classes). The obfuscator's runtime is not
 // part of the source; these are no-ops and do no product work. Compiled into SyreFen (linked by
-// 001_Ralbevel/src/SyreFen.csproj), since partial halves must live in the assembly of their class.
+// Ralbevel/src/SyreFen.csproj), since partial halves must live in the assembly of their class.
 namespace GIKFNJHBAJEAMHFHOLFIENCBONEGMKKDOHGO
 {
     internal static class DCJGEECJNPHHHAMBFLFCJNJPDHPNEJNNKOCA
