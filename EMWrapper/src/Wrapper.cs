@@ -285,20 +285,20 @@ namespace EMWrapper
             var abGuiColorsRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/AbGui;component/Resources/Styles/Colors.xaml", UriKind.RelativeOrAbsolute) };
             application.Resources.MergedDictionaries.Add(abGuiColorsRes);
             // Has to follow the AbGui colors so that EMWrapper values take precedence.
-            var abGuiColorBrushesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/Colors.xaml", UriKind.RelativeOrAbsolute) };
-            application.Resources.MergedDictionaries.Add(abGuiColorBrushesRes);
+            var wrapperColorsRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/Colors.xaml", UriKind.RelativeOrAbsolute) };
+            application.Resources.MergedDictionaries.Add(wrapperColorsRes);
 
             // Brushes
             var abGuiBrushesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/AbGui;component/Resources/Styles/Brushes.xaml", UriKind.RelativeOrAbsolute) };
             application.Resources.MergedDictionaries.Add(abGuiBrushesRes);
-            var abGuiBrushesRes2 = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/Brushes.xaml", UriKind.RelativeOrAbsolute) };
-            application.Resources.MergedDictionaries.Add(abGuiBrushesRes2);
+            var wrapperBrushesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/Brushes.xaml", UriKind.RelativeOrAbsolute) };
+            application.Resources.MergedDictionaries.Add(wrapperBrushesRes);
 
             // Text
             var abGuiTextRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/AbGui;component/Resources/Styles/Text.xaml", UriKind.RelativeOrAbsolute) };
             application.Resources.MergedDictionaries.Add(abGuiTextRes);
-            var abGuiTextRes2 = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/Text.xaml", UriKind.RelativeOrAbsolute) };
-            application.Resources.MergedDictionaries.Add(abGuiTextRes2);
+            var wrapperTextRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/Text.xaml", UriKind.RelativeOrAbsolute) };
+            application.Resources.MergedDictionaries.Add(wrapperTextRes);
 
             // Styles
             var defaultWrapperStyles = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/DefaultStyles.xaml", UriKind.RelativeOrAbsolute) };
@@ -312,13 +312,13 @@ namespace EMWrapper
 
             // The AbDefault trial brushes and styles come first so the EMWrapper versions can
             // override them.
-            var abGuiTrialScreenBrushesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/AbDefault;component/Resources/Styles/TrialScreenBrushes.xaml", UriKind.RelativeOrAbsolute) };
-            application.Resources.MergedDictionaries.Add(abGuiTrialScreenBrushesRes);
+            var defaultTrialScreenBrushesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/AbDefault;component/Resources/Styles/TrialScreenBrushes.xaml", UriKind.RelativeOrAbsolute) };
+            application.Resources.MergedDictionaries.Add(defaultTrialScreenBrushesRes);
             var trialScreenBrushesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/TrialScreenBrushes.xaml", UriKind.RelativeOrAbsolute) };
             application.Resources.MergedDictionaries.Add(trialScreenBrushesRes);
 
-            var abGuiTrialStyleRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/AbDefault;component/Resources/Styles/TrialScreenStyles.xaml", UriKind.RelativeOrAbsolute) };
-            application.Resources.MergedDictionaries.Add(abGuiTrialStyleRes);
+            var defaultTrialScreenStylesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/AbDefault;component/Resources/Styles/TrialScreenStyles.xaml", UriKind.RelativeOrAbsolute) };
+            application.Resources.MergedDictionaries.Add(defaultTrialScreenStylesRes);
             var trialScreenStylesRes = new ResourceDictionary { Source = new Uri("pack://application:,,,/EMWrapper;component/Resources/Styles/TrialScreenStyles.xaml", UriKind.RelativeOrAbsolute) };
             application.Resources.MergedDictionaries.Add(trialScreenStylesRes);
         }
