@@ -77,7 +77,7 @@ TorsaVan.ViewModel
         {
             return (string)MDKNOLMJIHAOOGKIBPAGIKFJHEMIPPOMFLDL.OBFMIKMJHHLBMPKGNFOFNCICLKNEKPMBHPBE.DNAHBJHLODABAAGAOBNAGFHGEJPDNLFCAIFG(id);
         }
-        void OnSettingsPropertyChanged(object e, System.ComponentModel.PropertyChangedEventArgs i)
+        void OnSettingsPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             ImagesViewModel.CompressionRatio = (float)Settings.Default.Quality / 100f;
             ImagesViewModel.SaveFileFilterIndex = Settings.Default.Format + 1;
@@ -101,28 +101,28 @@ TorsaVan.ViewModel
                 ImagesViewModel.SaveDir = Settings.Default.LastOutputDirectory;
             }
         }
-        void OnLanguageChanged(object e, System.EventArgs i)
+        void OnLanguageChanged(object sender, EventArgs e)
         {
             ImagesViewModel.SaveFileFilter = TranslationManager.Instance.Translate(GetString(3782)).ToString();
             ImagesViewModel.OpenFileFilter = TranslationManager.Instance.Translate(GetString(3980)).ToString();
         }
-        void OnImageSaved(object e, ImageViewModel i, string o)
+        void OnImageSaved(object sender, ImageViewModel image, string path)
         {
-            ImagesViewModel.SaveDir = Path.GetDirectoryName(o);
+            ImagesViewModel.SaveDir = Path.GetDirectoryName(path);
             Settings.Default.LastOutputDirectory = ImagesViewModel.SaveDir;
             Settings.Default.Save();
         }
-        void OnLoadProgress(object e, ImageViewModel i, float o)
+        void OnLoadProgress(object sender, ImageViewModel image, float progress)
         {
-            CurrentValue = o;
+            CurrentValue = progress;
         }
-        void OnImageSavedAs(object e, ImageViewModel i, string o)
+        void OnImageSavedAs(object sender, ImageViewModel image, string path)
         {
-            ImagesViewModel.SaveDir = Path.GetDirectoryName(o);
+            ImagesViewModel.SaveDir = Path.GetDirectoryName(path);
             Settings.Default.LastOutputDirectory = ImagesViewModel.SaveDir;
             Settings.Default.Save();
         }
-        void OnImageAdded(object e, ImageViewModel i, string o)
+        void OnImageAdded(object sender, ImageViewModel image, string path)
         {
             JobViewModel.RotateValue = 0;
 
@@ -131,7 +131,7 @@ TorsaVan.ViewModel
                 int index = 0;
                 while (index < ImagesViewModel.Images.Count)
                 {
-                    if (ImagesViewModel.Images[index] == i)
+                    if (ImagesViewModel.Images[index] == image)
                         index++;
                     else
                         ImagesViewModel.Images.RemoveAt(index);
@@ -142,34 +142,34 @@ TorsaVan.ViewModel
             mainWindow.ConvertPhotoView.ResetZoomScale(true);
             OnPropertyChanged("PreviewImage");
             OnPropertyChanged("OriginalImage");
-            mainWindow.Title = (i.FileName + GetString(15374) + TranslationManager.Instance.Translate(GetString(15384)));
+            mainWindow.Title = (image.FileName + GetString(15374) + TranslationManager.Instance.Translate(GetString(15384)));
         }
-        void OnImageLoaded(object e, ImageViewModel i, string o)
+        void OnImageLoaded(object sender, ImageViewModel image, string path)
         {
             IsInOriginalProgress = false;
             CurrentValue = 0;
-            ImagesViewModel.CurrentImage = i;
+            ImagesViewModel.CurrentImage = image;
             OnPropertyChanged("OriginalImage");
             JobViewModel.Reset();
             OnPropertyChanged("LastChangedDate");
 
-            string directory = Path.GetDirectoryName(i.File.LocalPath);
+            string directory = Path.GetDirectoryName(image.File.LocalPath);
             Settings.Default.LastInputDirectory = directory;
             Settings.Default.Save();
         }
-        void OnProcessingProgress(object e, ImageViewModel i, float o)
+        void OnProcessingProgress(object sender, ImageViewModel image, float progress)
         {
             IsInOriginalProgress = true;
             IsInPreviewProgress = true;
-            CurrentValue = o;
+            CurrentValue = progress;
             CurrentValueTransformation = 0;
         }
-        void OnLoadCanceled(object e, ImageViewModel i, string o)
+        void OnLoadCanceled(object sender, ImageViewModel image, string path)
         {
             IsInOriginalProgress = false;
             CurrentValue = 0;
         }
-        void OnProcessingCompleted(object e, ImageViewModel i, string o)
+        void OnProcessingCompleted(object sender, ImageViewModel image, string path)
         {
             IsInPreviewProgress = false;
             IsInOriginalProgress = false;
@@ -182,12 +182,12 @@ TorsaVan.ViewModel
                    && JobViewModel.GetCurrentJob(false).Contains(GetString(15442)))
             {
                 rotateRequested = false;
-                ImagesViewModel.StartTransformationOriginal(i, JobViewModel.GetCurrentJobForOriginalImage());
+                ImagesViewModel.StartTransformationOriginal(image, JobViewModel.GetCurrentJobForOriginalImage());
             }
 
             ((MainWindow)Application.Current.MainWindow).ConvertPhotoView.ResetZoomScale(true);
         }
-        void OnTransformationProgress(object e, ImageViewModel i, float o)
+        void OnTransformationProgress(object sender, ImageViewModel image, float progress)
         {
             IsInPreviewProgress = true;
             if (JobViewModel.GetCurrentJob(false) != null
@@ -196,30 +196,30 @@ TorsaVan.ViewModel
             {
                 IsInOriginalProgress = true;
             }
-            CurrentValueTransformation = o;
+            CurrentValueTransformation = progress;
         }
-        void OnProcessingCanceled(object e, ImageViewModel i, string o)
+        void OnProcessingCanceled(object sender, ImageViewModel image, string path)
         {
             CurrentValueTransformation = 0;
             IsInPreviewProgress = false;
             IsInOriginalProgress = false;
         }
-        void OnProcessingError(object e, ProcessingErrorEventArgs i, LORRONIX.ImageProcessor2.SafeDispatcher o)
+        void OnProcessingError(object sender, ProcessingErrorEventArgs e, LORRONIX.ImageProcessor2.SafeDispatcher dispatcher)
         {
             string message = null;
             IsInPreviewProgress = false;
             IsInOriginalProgress = false;
-            if (i.Error == IP2ViewModel.IP2Error.INITIALIZE_HDX4IMAGEPROCESSOR2)
+            if (e.Error == IP2ViewModel.IP2Error.INITIALIZE_HDX4IMAGEPROCESSOR2)
             {
                 throw new Ralbevel.Exceptions.MissingComponentException("Error code: 1000001", Ralbevel.Exceptions.ActionType.DLL);
             }
 
             message = TranslationManager.Instance.Translate(GetString(15458)).ToString();
-            Trace.WriteLine(i.Error.ToString() + " - " + (i.Exception != null ? i.Exception.Message : "") + ";" + i.HResult.ToString());
+            Trace.WriteLine(e.Error.ToString() + " - " + (e.Exception != null ? e.Exception.Message : "") + ";" + e.HResult.ToString());
 
-            if (o != null)
+            if (dispatcher != null)
             {
-                o.Invoke(new Action(() => ShowErrorMessage(message)));
+                dispatcher.Invoke(new Action(() => ShowErrorMessage(message)));
                 return;
             }
 
@@ -373,13 +373,13 @@ TorsaVan.ViewModel
                 if (ImagesViewModel != null && ImagesViewModel.CurrentImage != null)
                 {
                     ImageIsLoaded = true;
-                    return (WriteableBitmap)ImagesViewModel.CurrentImage.PreviewBitmap;
+                    return ImagesViewModel.CurrentImage.PreviewBitmap;
                 }
                 try
                 {
-                    BitmapImage x = new BitmapImage(new Uri(GetString(14466)));
+                    BitmapImage placeholder = new BitmapImage(new Uri(GetString(14466)));
                     ImageIsLoaded = false;
-                    return new WriteableBitmap(x);
+                    return new WriteableBitmap(placeholder);
                 }
                 catch
                 {
@@ -402,13 +402,13 @@ TorsaVan.ViewModel
                 if (ImagesViewModel != null && ImagesViewModel.CurrentImage != null)
                 {
                     ImageIsLoaded = true;
-                    return (WriteableBitmap)ImagesViewModel.CurrentImage.Bitmap;
+                    return ImagesViewModel.CurrentImage.Bitmap;
                 }
                 try
                 {
-                    BitmapImage x = new BitmapImage(new Uri(GetString(14598)));
+                    BitmapImage placeholder = new BitmapImage(new Uri(GetString(14598)));
                     ImageIsLoaded = false;
-                    return new WriteableBitmap(x);
+                    return new WriteableBitmap(placeholder);
                 }
                 catch
                 {
@@ -463,7 +463,7 @@ TorsaVan.ViewModel
             get
             {
                 if (ImagesViewModel.CurrentImage != null)
-                    if (File.Exists(((Uri)ImagesViewModel.CurrentImage.File).LocalPath))
+                    if (File.Exists(ImagesViewModel.CurrentImage.File.LocalPath))
                         return File.GetLastWriteTime(ImagesViewModel.CurrentImage.File.LocalPath).ToString(GetString(932));
                 return null;
             }
@@ -603,7 +603,7 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteExit(object e)
+        void ExecuteExit(object parameter)
         {
             Application.Current.MainWindow.Close();
         }
@@ -622,12 +622,12 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteShowAdvancedSettings(object e)
+        void ExecuteShowAdvancedSettings(object parameter)
         {
             IsAdvancedSettingsVisible = true;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool CanExecuteShowAdvancedSettings(object e)
+        bool CanExecuteShowAdvancedSettings(object parameter)
         {
             return IsAdvancedSettingsVisible == false;
         }
@@ -646,7 +646,7 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteResetSettings(object e)
+        void ExecuteResetSettings(object parameter)
         {
             Settings.Default.Reset();
             JobViewModel.AutoColorIsEnabled = Settings.Default.AutoColor;
@@ -655,7 +655,7 @@ TorsaVan.ViewModel
             JobViewModel.OptimizeValue = Settings.Default.OptimizeValue;
             foreach (SettingsProperty property in Settings.Default.Properties)
             {
-                OnPropertyChanged("Settings" + property.Name.ToString());
+                OnPropertyChanged("Settings" + property.Name);
             }
             OnPropertyChanged(GetString(14980));
         }
@@ -674,7 +674,7 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteShowMain(object e)
+        void ExecuteShowMain(object parameter)
         {
             IsAdvancedSettingsVisible = false;
         }
@@ -693,16 +693,16 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteSaveFile(object e)
+        void ExecuteSaveFile(object parameter)
         {
-            ImagesViewModel.SaveFileCommand.Execute(e);
+            ImagesViewModel.SaveFileCommand.Execute(parameter);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool CanExecuteSaveFile(object e)
+        bool CanExecuteSaveFile(object parameter)
         {
             return ((ImagesViewModel.CurrentImage != null)
 
-                   && ImagesViewModel.SaveFileCommand.CanExecute(e));
+                   && ImagesViewModel.SaveFileCommand.CanExecute(parameter));
         }
         ICommand photoInformationsCommand;
         public virtual System.Windows.Input.ICommand PhotoInformationsCommand
@@ -719,7 +719,7 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecutePhotoInformations(object e)
+        void ExecutePhotoInformations(object parameter)
         {
             TorsaVan.View.PhotoInformations dialog = new TorsaVan.View.PhotoInformations();
             dialog.Owner = Application.Current.MainWindow;
@@ -727,7 +727,7 @@ TorsaVan.ViewModel
             dialog.ShowDialog();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool CanExecutePhotoInformations(object e)
+        bool CanExecutePhotoInformations(object parameter)
         {
             return ImagesViewModel.CurrentImage != null;
         }
@@ -746,7 +746,7 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteOpenFilePath(object e)
+        void ExecuteOpenFilePath(object parameter)
         {
             string arguments = GetString(15172) + ImagesViewModel.CurrentImage.File.LocalPath;
             Process.Start("explorer.exe", arguments);
@@ -772,14 +772,14 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool CanExecuteAbout(object e)
+        bool CanExecuteAbout(object parameter)
         {
             OnPropertyChanged(GetString(15214));
 
             return true;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteAbout(object e)
+        void ExecuteAbout(object parameter)
         {
             TorsaVan.View.AboutDialog dialog = new TorsaVan.View.AboutDialog();
             dialog.Owner = Application.Current.MainWindow;
@@ -838,14 +838,14 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool CanExecuteUpdate(object e)
+        bool CanExecuteUpdate(object parameter)
         {
             OnPropertyChanged(GetString(15324));
 
             return true;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteUpdate(object e)
+        void ExecuteUpdate(object parameter)
         {
             ((MainWindow)Application.Current.MainWindow).wrapper.CheckForUpdate();
         }
@@ -864,17 +864,17 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteRotateLeft(object e)
+        void ExecuteRotateLeft(object parameter)
         {
             rotateRequested = true;
-            JobViewModel.RotateLeftCommand.Execute(e);
+            JobViewModel.RotateLeftCommand.Execute(parameter);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool CanExecuteRotateLeft(object e)
+        bool CanExecuteRotateLeft(object parameter)
         {
             return ((ImagesViewModel.CurrentImage != null)
 
-                   && JobViewModel.RotateLeftCommand.CanExecute(e));
+                   && JobViewModel.RotateLeftCommand.CanExecute(parameter));
         }
         ICommand rotateRightCommand;
         public System.Windows.Input.ICommand RotateRightCommand
@@ -891,17 +891,17 @@ TorsaVan.ViewModel
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void ExecuteRotateRight(object e)
+        void ExecuteRotateRight(object parameter)
         {
             rotateRequested = true;
-            JobViewModel.RotateRightCommand.Execute(e);
+            JobViewModel.RotateRightCommand.Execute(parameter);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool CanExecuteRotateRight(object e)
+        bool CanExecuteRotateRight(object parameter)
         {
             return ((ImagesViewModel.CurrentImage != null)
 
-                   && JobViewModel.RotateRightCommand.CanExecute(e));
+                   && JobViewModel.RotateRightCommand.CanExecute(parameter));
         }
         public void CheckRegistrationAndUpdates()
         {
