@@ -1634,7 +1634,7 @@ namespace IP2ViewModel
                 && this.ResizeTechnicalIsEnabled)
             {
                 // Resizing needs both the enabled flag and the technical flag to be set.
-                string resizeMethod = IP2INTERPOLATIONSEXTENSIONS.GetInterpolationCommand(ResizeInterpolation);
+                string resizeMethod = IP2InterpolationsExtensions.GetInterpolationCommand(ResizeInterpolation);
 
                 if (this.ResizeParams == IP2RESIZEPARAMS.PIXEL)
                 {

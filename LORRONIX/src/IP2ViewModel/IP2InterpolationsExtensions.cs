@@ -3,7 +3,7 @@ namespace IP2ViewModel
     /// <summary>
     /// Maps each resize interpolation method to the command word the image engine expects.
     /// </summary>
-    static class IP2INTERPOLATIONSEXTENSIONS
+    static class IP2InterpolationsExtensions
     {
         /// <summary>
         /// Returns null for any value without a case, so newly added enum members must be listed
