@@ -170,7 +170,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeNWSE;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 4/*WMSZ_TOPLEFT*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 4/*WMSZ_TOPLEFT*/, IntPtr.Zero);
                         }
                     }
                     else if (pos.X <= 5 && pos.X >= 0 && pos.Y <= border.ActualHeight && pos.Y >= border.ActualHeight - 5)
@@ -178,7 +178,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeNESW;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 7/*WMSZ_BOTTOMLEFT*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 7/*WMSZ_BOTTOMLEFT*/, IntPtr.Zero);
                         }
                     }
                     else if (pos.X <= border.ActualWidth && pos.X >= border.ActualWidth - 5 && pos.Y >= 0 && pos.Y <= 5)
@@ -186,7 +186,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeNESW;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 5/*WMSZ_TOPRIGHT*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 5/*WMSZ_TOPRIGHT*/, IntPtr.Zero);
                         }
                     }
                     else if (pos.X <= border.ActualWidth && pos.X >= border.ActualWidth - 5 && pos.Y <= border.ActualHeight && pos.Y >= border.ActualHeight - 5)
@@ -194,7 +194,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeNWSE;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 8/*WMSZ_BOTTOMRIGHT*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 8/*WMSZ_BOTTOMRIGHT*/, IntPtr.Zero);
                         }
                     }
                     else if (pos.X >= 0 && pos.X <= 5)
@@ -202,7 +202,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeWE;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 1/*WMSZ_LEFT*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 1/*WMSZ_LEFT*/, IntPtr.Zero);
                         }
                     }
                     else if (pos.X <= border.ActualWidth && pos.X >= border.ActualWidth - 5)
@@ -210,7 +210,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeWE;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 2/*WMSZ_RIGHT*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 2/*WMSZ_RIGHT*/, IntPtr.Zero);
                         }
                     }
                     else if (pos.Y >= 0 && pos.Y <= 5)
@@ -218,7 +218,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeNS;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 3/*WMSZ_TOP*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 3/*WMSZ_TOP*/, IntPtr.Zero);
                         }
                     }
                     else if (pos.Y <= border.ActualHeight && pos.Y >= border.ActualHeight - 5)
@@ -226,7 +226,7 @@ namespace TorsaVan
                         Mouse.OverrideCursor = Cursors.SizeNS;
                         if (e.LeftButton == MouseButtonState.Pressed)
                         {
-                            SendMessage(this.hwndSource.Handle, 0x112, (IntPtr)SC_SIZE + 6/*WMSZ_BOTTOM*/, IntPtr.Zero);
+                            SendMessage(this.hwndSource.Handle, WM_SYSCOMMAND, (IntPtr)SC_SIZE + 6/*WMSZ_BOTTOM*/, IntPtr.Zero);
                         }
                     }
                     else
