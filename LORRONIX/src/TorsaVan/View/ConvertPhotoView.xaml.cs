@@ -339,25 +339,25 @@ public partial class ConvertPhotoView : UserControl
 
     private void scrollSplitOriginal_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
-        Point test1 = e.GetPosition(scrollSplitOriginal);
-        Point test2 = e.GetPosition(scrollSplitPreview);
+        Point positionInOriginal = e.GetPosition(scrollSplitOriginal);
+        Point positionInPreview = e.GetPosition(scrollSplitPreview);
 
         // GetPosition is relative to each ScrollViewer, so the click lands in a viewport only when
         // it is inside its width and height; points on the scrollbars fall outside and do not
         // start a drag.
-        if (test1.X <= scrollSplitOriginal.ViewportWidth && test1.Y < scrollSplitOriginal.ViewportHeight)
+        if (positionInOriginal.X <= scrollSplitOriginal.ViewportWidth && positionInOriginal.Y < scrollSplitOriginal.ViewportHeight)
         {
             scrollSplitOriginal.Cursor = Cursors.SizeAll;
-            lastDragPoint = test1;
+            lastDragPoint = positionInOriginal;
 
             // Capture keeps MouseMove and button-up arriving while the pointer leaves the viewer
             // during a drag.
             Mouse.Capture(scrollSplitOriginal);
         }
-        else if (test2.X <= scrollSplitPreview.ViewportWidth && test2.Y < scrollSplitPreview.ViewportHeight)
+        else if (positionInPreview.X <= scrollSplitPreview.ViewportWidth && positionInPreview.Y < scrollSplitPreview.ViewportHeight)
         {
             scrollSplitPreview.Cursor = Cursors.SizeAll;
-            lastDragPoint = test1;
+            lastDragPoint = positionInOriginal;
 
             Mouse.Capture(scrollSplitPreview);
         }
