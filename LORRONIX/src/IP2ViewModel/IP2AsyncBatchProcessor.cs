@@ -27,12 +27,12 @@ namespace IP2ViewModel
 
             // Item i corresponds to images[i], and the view model itself rides along as Context so
             // approval callbacks can recover it without a path lookup.
-            BatchItem[] list = new BatchItem[images.Count];
-            for (int i = 0; i < list.Length; i++)
+            BatchItem[] batchItems = new BatchItem[images.Count];
+            for (int i = 0; i < batchItems.Length; i++)
             {
-                list[i].FilePath = (Uri)images[i].File;
-                list[i].RelativeFolderPath = images[i].RelativeFolderPath;
-                list[i].Context = images[i];
+                batchItems[i].FilePath = images[i].File;
+                batchItems[i].RelativeFolderPath = images[i].RelativeFolderPath;
+                batchItems[i].Context = images[i];
             }
 
             // Handlers are attached before StartProcessing so events raised as soon as processing
@@ -48,7 +48,7 @@ namespace IP2ViewModel
             mainVM.IsMultiProcessing = true;
             this.StartProcessing(
                 mainVM.current_operation,
-                list,
+                batchItems,
                 job,
                 destinationPath,
                 targetFileFormat,

@@ -21,7 +21,7 @@ namespace IP2ViewModel
         private string path;
 
         public IP2AsyncImageLoader(IP2ImagesViewModel mainVM, IP2ImageViewModel vm)
-            : base(new SafeDispatcher(mainVM.mainWindow.Dispatcher), (IHDX4ImageProcessor2)mainVM.hdx4ImageProcessor, vm.File, true, 0, 2, 200)
+            : base(new SafeDispatcher(mainVM.mainWindow.Dispatcher), mainVM.hdx4ImageProcessor, vm.File, true, 0, 2, 200)
         {
             this.mainVM = mainVM;
             this.vm = vm;

@@ -20,7 +20,7 @@ namespace IP2ViewModel
             IP2ImagesViewModel mainVM, 
             IP2ImageViewModel vm, IImageFrame frame, IFrameJob job, bool original = false) : 
             base(new SafeDispatcher(mainVM.mainWindow.Dispatcher), 
-                (IHDX4ImageProcessor2)mainVM.hdx4ImageProcessor, job, frame, 
+                mainVM.hdx4ImageProcessor, job, frame, 
                 vm.MetaData, 0, 16, 200)
         {
             this.mainVM = mainVM;

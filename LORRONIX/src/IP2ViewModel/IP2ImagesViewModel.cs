@@ -155,9 +155,9 @@ namespace IP2ViewModel
             }
         }
 
-        private void ExecuteLoadFile(object e)
+        private void ExecuteLoadFile(object parameter)
         {
-            string path = e != null ? e.ToString() : null;
+            string path = parameter != null ? parameter.ToString() : null;
             if (path == null)
             {
                 OpenFileDialog openFileDialog = new OpenFileDialog();
@@ -181,7 +181,7 @@ namespace IP2ViewModel
             current_operation = new IP2AsyncImageLoader(this, image);
         }
 
-        private bool CanExecuteLoadFile(object e)
+        private bool CanExecuteLoadFile(object parameter)
         {
             return current_operation == null;
         }
@@ -200,7 +200,7 @@ namespace IP2ViewModel
             }
         }
 
-        private void ExecuteSaveFile(object e)
+        private void ExecuteSaveFile(object parameter)
         {
             if (string.IsNullOrEmpty(SaveDir))
                 SaveDir = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
@@ -213,7 +213,7 @@ namespace IP2ViewModel
             current_operation = new IP2AsyncBatchProcessor(this, IP2BatchType.SAVING, images, frameJob, new Uri(SaveDir), TargetFileFormat);
         }
 
-        private bool CanExecuteSaveFile(object e)
+        private bool CanExecuteSaveFile(object parameter)
         {
             return current_operation == null && CurrentImage != null;
         }

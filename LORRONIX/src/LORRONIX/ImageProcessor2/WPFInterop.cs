@@ -167,13 +167,13 @@ namespace LORRONIX.ImageProcessor2
 		/// </summary>
 		public static void EncodeCompressionQuality(IParamsContainer EncodingParams, float CompressionRatio)
 		{
-			string str;
+			string quality;
 			if(CompressionRatio < 0.999f)
-				str = "0." + ((int)(CompressionRatio * 10.0f) % 10) + ((int)(CompressionRatio * 100.0f) % 10)
+				quality = "0." + ((int)(CompressionRatio * 10.0f) % 10) + ((int)(CompressionRatio * 100.0f) % 10)
 					+ ((int)(CompressionRatio * 1000.0f) % 10);
-			else str = "1";
+			else quality = "1";
 
-			EncodingParams.SetValue("Encode.Quality", str);
+			EncodingParams.SetValue("Encode.Quality", quality);
 		}
 
 		/// <summary>
