@@ -96,18 +96,18 @@ namespace IP2ViewModel
             // The Bitmap is created with its default format. LockBits below requests
             // BitmapPixelFormat, and System.Drawing converts on unlock.
             Bitmap TheBitmap = new Bitmap((int)OrigWidth, (int)OrigHeight);
-            System.Drawing.Imaging.BitmapData BitmapData1 = TheBitmap.LockBits(new Rectangle(0, 0, (int)OrigWidth, (int)OrigHeight), ImageLockMode.WriteOnly, BitmapPixelFormat); ;
+            System.Drawing.Imaging.BitmapData LockedData = TheBitmap.LockBits(new Rectangle(0, 0, (int)OrigWidth, (int)OrigHeight), ImageLockMode.WriteOnly, BitmapPixelFormat);
             try
             {
                 // The buffer size is stride times height, for example 1000 x 4 bytes x 800 rows =
                 // 3,200,000 bytes for a 1000 x 800 BGRA32 image. The stride is passed separately
                 // because rows can be padded.
-                PreparedFrame.CopyToBuffer(BitmapData1.Scan0, (UIntPtr)(ulong)(BitmapData1.Stride * BitmapData1.Height), (uint)BitmapData1.Stride, null);
+                PreparedFrame.CopyToBuffer(LockedData.Scan0, (UIntPtr)(ulong)(LockedData.Stride * LockedData.Height), (uint)LockedData.Stride, null);
             }
             finally
             {
                 // Unlocking in finally keeps the Bitmap usable even if the copy throws.
-                TheBitmap.UnlockBits(BitmapData1);
+                TheBitmap.UnlockBits(LockedData);
             }
             // Only the clone made above is released. The caller keeps ownership of TheFrame.
             if (PreparedFrame != TheFrame && Marshal.IsComObject(PreparedFrame))
