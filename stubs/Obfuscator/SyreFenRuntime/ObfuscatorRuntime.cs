@@ -42,11 +42,11 @@ namespace WELDALIO
     }
 }
 
-namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
+namespace Ralbevel.WebServices
 {
     partial class ArgumentWindow
     {
-        static void AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(object instance)
+        static void InitializeInstance(object instance)
         {
         }
     }

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 
-namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
+namespace Ralbevel.WebServices
 {
   internal partial class ArgumentWindow : System.Windows.Window
   {
@@ -9,11 +9,11 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
     public ArgumentWindow(string text)
     {
       RunStartup();
-      AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object) this);
-      Match match = (Match) MatchPattern((object) text, GetString(18364));
-      if (!IsSuccess((object) match))
+      InitializeInstance(this);
+      Match match = (Match) MatchPattern(text, GetString(18364));
+      if (!IsSuccess(match))
         return;
-      ParseNumber(GetValue(GetGroup(GetGroups((object) match), 1)));
+      ParseNumber(GetValue(GetGroup(GetGroups(match), 1)));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -23,19 +23,19 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
     internal static object GetString(int id) => MDKNOLMJIHAOOGKIBPAGIKFJHEMIPPOMFLDL.OBFMIKMJHHLBMPKGNFOFNCICLKNEKPMBHPBE.DNAHBJHLODABAAGAOBNAGFHGEJPDNLFCAIFG(id);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object MatchPattern(object input, object pattern) => (object) Regex.Match((string) input, (string) pattern);
+    internal static object MatchPattern(object input, object pattern) => Regex.Match((string) input, (string) pattern);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal static bool IsSuccess(object group) => ((Group) group).Success;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object GetGroups(object match) => (object) ((Match) match).Groups;
+    internal static object GetGroups(object match) => ((Match) match).Groups;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object GetGroup(object groups, int index) => (object) ((GroupCollection) groups)[index];
+    internal static object GetGroup(object groups, int index) => ((GroupCollection) groups)[index];
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static object GetValue(object capture) => (object) ((Capture) capture).Value;
+    internal static object GetValue(object capture) => ((Capture) capture).Value;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal static int ParseNumber(object value) => int.Parse((string) value);
