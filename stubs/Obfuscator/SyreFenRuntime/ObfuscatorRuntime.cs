@@ -34,9 +34,9 @@ namespace UpdateLibrary.Web
 
 namespace WELDALIO
 {
-    partial class GILEIBJALMEMLGLDHDNNHAIMPEELNOBOMINC
+    partial class Tokenizer
     {
-        static void AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(object instance)
+        static void InitializeInstance(object instance)
         {
         }
     }

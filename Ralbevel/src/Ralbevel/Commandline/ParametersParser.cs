@@ -15,7 +15,7 @@ namespace Ralbevel.Commandline
 
         public ParametersParser(string commandLine)
         {
-            parameters = new GILEIBJALMEMLGLDHDNNHAIMPEELNOBOMINC(commandLine ?? Environment.CommandLine).JLMBIKDFIKFBLCAGPAMALBKDKNOBGDIIOGFD().ToList();
+            parameters = new Tokenizer(commandLine ?? Environment.CommandLine).GetParameters().ToList();
         }
 
         public bool HasKey(string key)

@@ -3,56 +3,55 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Ralbevel.Commandline;
-using KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ = WELDALIO.Token;
 
 namespace WELDALIO
 {
-	internal partial class GILEIBJALMEMLGLDHDNNHAIMPEELNOBOMINC
+	internal partial class Tokenizer
 	{
 		private readonly char separator;
 		private readonly string text;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public GILEIBJALMEMLGLDHDNNHAIMPEELNOBOMINC(string commandLine, char separatorChar = '=')
+		public Tokenizer(string commandLine, char separatorChar = '=')
 		{
 			EnsureRuntime();
-			AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
+			InitializeInstance(this);
 			separator = separatorChar;
 			text = commandLine.Trim();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private IEnumerable<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ> GetTokens()
+		private IEnumerable<Token> GetTokens()
 		{
 			CharEnumerator characters = text.GetEnumerator();
 			if (!characters.MoveNext())
 			{
 				yield break;
 			}
-			KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ previous = null;
+			Token previous = null;
 			char current = characters.Current;
 			while (characters.MoveNext())
 			{
-				KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ next = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(characters.Current, separator, null);
-				KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ token = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(current, separator, null);
+				Token next = new Token(characters.Current, separator, null);
+				Token token = new Token(current, separator, null);
 				token.Previous = previous;
 				token.Next = next;
 				yield return token;
 				previous = token;
 				current = next.Value;
 			}
-			KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ last = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(current, separator, null);
+			Token last = new Token(current, separator, null);
 			last.Previous = previous;
 			last.Next = null;
 			yield return last;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public IEnumerable<Parameter> JLMBIKDFIKFBLCAGPAMALBKDKNOBGDIIOGFD()
+		public IEnumerable<Parameter> GetParameters()
 		{
-			List<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ> tokens = new List<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ>();
+			List<Token> tokens = new List<Token>();
 			int index = 0;
-			foreach (KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ token in GetTokens())
+			foreach (Token token in GetTokens())
 			{
 				if (token.IsLiteral)
 				{
@@ -61,7 +60,7 @@ namespace WELDALIO
 				if (token.IsFirstArgumentSeparator && tokens.Any())
 				{
 					yield return new Parameter(tokens, index);
-					tokens = new List<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ>();
+					tokens = new List<Token>();
 					index = checked(index + 1);
 				}
 			}
