@@ -25,7 +25,7 @@ namespace UpdateLibrary.Notifiers
       InitializeRuntime();
       this.worker = new BackgroundWorker();
       this.pendingNotifiers = new Queue();
-      InitializeInstance((object) this);
+      InitializeInstance(this);
       this.worker.DoWork += new DoWorkEventHandler(this.OnDoWork);
       this.worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.OnRunWorkerCompleted);
     }
@@ -70,18 +70,18 @@ namespace UpdateLibrary.Notifiers
     public void RequestNotifier(RegSys.NotifierType notifierType)
     {
       if (!this.worker.IsBusy)
-        this.worker.RunWorkerAsync((object) notifierType);
-      else if (!this.pendingNotifiers.Contains((object) notifierType))
-        this.pendingNotifiers.Enqueue((object) notifierType);
+        this.worker.RunWorkerAsync(notifierType);
+      else if (!this.pendingNotifiers.Contains(notifierType))
+        this.pendingNotifiers.Enqueue(notifierType);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RequestNotifier(RegSys4.NotifierType notifierType)
     {
       if (!this.worker.IsBusy)
-        this.worker.RunWorkerAsync((object) notifierType);
-      else if (!this.pendingNotifiers.Contains((object) notifierType))
-        this.pendingNotifiers.Enqueue((object) notifierType);
+        this.worker.RunWorkerAsync(notifierType);
+      else if (!this.pendingNotifiers.Contains(notifierType))
+        this.pendingNotifiers.Enqueue(notifierType);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -108,7 +108,7 @@ namespace UpdateLibrary.Notifiers
         catch (RegSys4Exception ex)
         {
           Trace.WriteLine(ex.Message);
-          e.Result = (object) "";
+          e.Result = "";
         }
       }
       else
@@ -132,7 +132,7 @@ namespace UpdateLibrary.Notifiers
         catch (Exception ex)
         {
           Trace.WriteLine(ex.Message);
-          e.Result = (object) "";
+          e.Result = "";
         }
       }
     }
@@ -158,14 +158,14 @@ namespace UpdateLibrary.Notifiers
       }
       if (this.pendingNotifiers.Count <= 0)
         return;
-      this.worker.RunWorkerAsync((object) (RegSys.NotifierType) this.pendingNotifiers.Dequeue());
+      this.worker.RunWorkerAsync((RegSys.NotifierType) this.pendingNotifiers.Dequeue());
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     static NotifierChecker()
     {
       NotifierChecker.InitializeRuntime();
-      NotifierChecker.Instance = (object) new NotifierChecker();
+      NotifierChecker.Instance = new NotifierChecker();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

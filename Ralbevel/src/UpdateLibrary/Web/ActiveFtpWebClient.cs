@@ -14,11 +14,11 @@ namespace UpdateLibrary.Web
       {
         FtpWebRequest ftpWebRequest = (FtpWebRequest) base.GetWebRequest(address);
         ftpWebRequest.UsePassive = false;
-        return (WebRequest) ftpWebRequest;
+        return ftpWebRequest;
       }
       catch
       {
-        return (WebRequest) (HttpWebRequest) base.GetWebRequest(address);
+        return (HttpWebRequest) base.GetWebRequest(address);
       }
     }
 
@@ -26,7 +26,7 @@ namespace UpdateLibrary.Web
     public ActiveFtpWebClient()
     {
       InitializeRuntime();
-      InitializeInstance((object) this);
+      InitializeInstance(this);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
