@@ -136,7 +136,7 @@ namespace Ralbevel.ApplicationAssembly
             // News
             try
             {
-                if (isConnected && (Visibility)SyreFenViewModel.Instance.MessagesVisibility == Visibility.Visible)
+                if (isConnected && SyreFenViewModel.Instance.MessagesVisibility == Visibility.Visible)
                 {
                     LoadNews();
                 }
@@ -302,9 +302,7 @@ namespace Ralbevel.ApplicationAssembly
         {
             bool value = false;
 
-            string version1 = currentversion;
-            string version2 = serverversion;
-            if (version1 == null || version2 == null)
+            if (currentversion == null || serverversion == null)
             {
                 return false;
             }
@@ -314,14 +312,14 @@ namespace Ralbevel.ApplicationAssembly
             int iCurrentServerYearVersion = 0;
             int iCurrentServerDateVersion = 0;
 
-            this.ConvertVersionToInt(version1, out iCurrentServerMajorVersion, out iCurrentServerMinorVersion, out iCurrentServerYearVersion, out iCurrentServerDateVersion);
+            this.ConvertVersionToInt(currentversion, out iCurrentServerMajorVersion, out iCurrentServerMinorVersion, out iCurrentServerYearVersion, out iCurrentServerDateVersion);
 
             int iLatestServerMajorVersion = 0;
             int iLatestServerMinorVersion = 0;
             int iLatestServerYearVersion = 0;
             int iLatestServerDateVersion = 0;
 
-            this.ConvertVersionToInt(version2, out iLatestServerMajorVersion, out iLatestServerMinorVersion, out iLatestServerYearVersion, out iLatestServerDateVersion);
+            this.ConvertVersionToInt(serverversion, out iLatestServerMajorVersion, out iLatestServerMinorVersion, out iLatestServerYearVersion, out iLatestServerDateVersion);
 
             if(iCurrentServerMajorVersion < iLatestServerMajorVersion ||
                 ( (iCurrentServerMajorVersion == iLatestServerMajorVersion) && (iCurrentServerMinorVersion < iLatestServerMinorVersion)) ||
@@ -352,7 +350,7 @@ namespace Ralbevel.ApplicationAssembly
                     break;
                 if (sVersion[i] != ',' && sVersion[i] != '.')
                 {
-                    count = (++count);
+                    ++count;
 
                     if (VersionPart == 1)
                     {
@@ -377,7 +375,7 @@ namespace Ralbevel.ApplicationAssembly
                 }
                 else
                 {
-                    VersionPart = (++VersionPart);
+                    ++VersionPart;
                     count = 0;
                     sVersionPart = null;
                 }
