@@ -1,47 +1,47 @@
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
     using System.Collections.Generic;
     using System;
     class BatchImageProcessor : LORRONIX.ImageProcessor2.AsyncBatchProcessor
     {
-        private IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> items;
+        private IList<ImageFileItem> items;
         private object owner;
         private IP2ViewModel.IP2BatchType batchType;
         private void OnBatchFinished()
         {
-            if ((object)((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
+            if ((object)((ImagesViewModel)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
                 this)
             {
-                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
-                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).IsMultiProcessing = false;
+                ((ImagesViewModel)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                ((ImagesViewModel)owner).IsMultiProcessing = false;
             }
-            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).PCMOFJIHKHPCNIFCNOGCBMLGGILMGKCDCJKC(batchType, items);
+            ((ImagesViewModel)owner).PCMOFJIHKHPCNIFCNOGCBMLGGILMGKCDCJKC(batchType, items);
         }
         private void OnBatchStopped()
         {
-            if ((object)((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
+            if ((object)((ImagesViewModel)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
                 this)
             {
-                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
-                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).IsMultiProcessing = false;
+                ((ImagesViewModel)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                ((ImagesViewModel)owner).IsMultiProcessing = false;
             }
-            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).HEDKFALHJCJLEAGLNPFPKLBHPHGPLPEBCMFP(batchType, items);
+            ((ImagesViewModel)owner).HEDKFALHJCJLEAGLNPFPKLBHPHGPLPEBCMFP(batchType, items);
         }
         private void OnItemProgress(int index, Uri source, 
         LORRONIX.ImageProcessor2.AsyncBatchProcessor.ProcessStage stage, float progress)
         {
-            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).CKNKMFJLCICNNGCCHCNFFAELPKKOPNMOBFNK(batchType, items, index == items.Count ? 
+            ((ImagesViewModel)owner).CKNKMFJLCICNNGCCHCNFFAELPKKOPNMOBFNK(batchType, items, index == items.Count ? 
                 items[index - 1] : 
                 items[index], 
                 progress);
         }
         private void OnBatchProgress(float progress)
         {
-            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).KNOKKOEJDPHKPBNFIOGCHDDLJLDFOBMOBJJG(batchType, items, progress);
+            ((ImagesViewModel)owner).KNOKKOEJDPHKPBNFIOGCHDDLJLDFOBMOBJJG(batchType, items, progress);
         }
         private void OnItemSaved(int index, Uri source, Uri destination)
         {
-            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).GMEHGIDAOHFLDABDIDMEBAKCNIPFCALKLLPH(batchType, items, index == items.Count ? 
+            ((ImagesViewModel)owner).GMEHGIDAOHFLDABDIDMEBAKCNIPFCALKLLPH(batchType, items, index == items.Count ? 
                 items[index - 1] : 
                 items[index], 
                 destination);
@@ -53,10 +53,10 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         ref LORRONIX.ImageProcessor2.Interop.ImageFileFormat destinationFormat, 
         object state)
         {
-            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN item = (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)state;
+            ImageFileItem item = (ImageFileItem)state;
             if (item != null)
             {
-                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).KOHHKAIPMPAGNGDFLOHFEEHLDNCPPGFMNPNC(items, item, ref job, ref destination, ref destinationFormat);
+                ((ImagesViewModel)owner).KOHHKAIPMPAGNGDFLOHFEEHLDNCPPGFMNPNC(items, item, ref job, ref destination, ref destinationFormat);
                 return true;
             }
             return false;
@@ -79,8 +79,8 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
         protected override bool HandleItemError(Uri source, Uri destination, LORRONIX.ImageProcessor2.AsyncBatchProcessor.ProcessStage stage, Exception exception)
         {
-            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN item = null;
-            DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error;
+            ImageFileItem item = null;
+            ErrorInformation error;
             for (int index = 0; index < items.Count; index++)
             {
                 if (items[index].File.LocalPath == source.LocalPath)
@@ -88,23 +88,23 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                     item = items[index];
                 }
             }
-            error = new DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK();
+            error = new ErrorInformation();
             error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.BATCH;
             error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
             error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = exception;
             error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = item;
-            return ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, item, error, dispatcher);
+            return ((ImagesViewModel)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, item, error, dispatcher);
         }
 
         protected override void HandleBatchError(Exception exception)
         {
-            DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error;
-            error = new DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK();
+            ErrorInformation error;
+            error = new ErrorInformation();
             error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.BATCH;
             error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
             error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = exception;
             error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = null;
-            ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, null, error, dispatcher);
+            ((ImagesViewModel)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, null, error, dispatcher);
         }
 
         protected override bool HandleWarning(int index, Uri source, 
@@ -127,7 +127,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         uint height, LORRONIX.ImageProcessor2.Interop.PixelFormat pixelFormat, 
         LORRONIX.ImageProcessor2.Interop.IImageMetadata metadata)
         {
-            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN item = null;
+            ImageFileItem item = null;
             for (int index = 0; index < items.Count; index++)
             {
                 if (items[index].File.LocalPath == source.LocalPath)
@@ -157,8 +157,8 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             if (batchType == IP2ViewModel.IP2BatchType.SAVING)
             {
-                ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)owner).MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(items, 
-                    (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)state, ref destination, ref format);
+                ((ImagesViewModel)owner).MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(items, 
+                    (ImageFileItem)state, ref destination, ref format);
                 return true;
             }
             return false;

@@ -7,10 +7,10 @@ using Ralbevel.ApplicationUtils;
 using Ralbevel.Localization;
 using LORRONIX.ImageProcessor2.Interop;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
     
-	class ImageFileItem : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+	class ImageFileItem : BaseViewModel
     {    	
         private bool isChecked;
         private object file;
@@ -217,35 +217,35 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
                 if (metaData != null)
                 {
-                    var metadata = new PEFDLHPNBNMLBBKOPIKKCJICGDBDIPMAOEDG();
+                    var metadata = new MetadataCollector();
                     value.GetAllData(metadata);
 
                     var fileInfo = new FileInfo(File.LocalPath);
                     MetaSize = fileInfo.Length;
 
-                    if (metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH.ContainsKey(PropertyName.Captured.ToString()))
+                    if (metadata.Metadata.ContainsKey(PropertyName.Captured.ToString()))
                     {
-                        MetaCaptured = metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH[PropertyName.Captured.ToString()];
+                        MetaCaptured = metadata.Metadata[PropertyName.Captured.ToString()];
                     }
-                    if (metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH.ContainsKey(PropertyName.Camera.ToString()))
+                    if (metadata.Metadata.ContainsKey(PropertyName.Camera.ToString()))
                     {
-                        MetaCamera = metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH[PropertyName.Camera.ToString()];
+                        MetaCamera = metadata.Metadata[PropertyName.Camera.ToString()];
                     }
-                    if (metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH.ContainsKey(PropertyName.Latitude.ToString()))
+                    if (metadata.Metadata.ContainsKey(PropertyName.Latitude.ToString()))
                     {
-                        MetaGeoLatitude = metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH[PropertyName.Latitude.ToString()];
+                        MetaGeoLatitude = metadata.Metadata[PropertyName.Latitude.ToString()];
                     }
-                    if (metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH.ContainsKey(PropertyName.Longitude.ToString()))
+                    if (metadata.Metadata.ContainsKey(PropertyName.Longitude.ToString()))
                     {
-                        MetaGeoLongitude = metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH[PropertyName.Longitude.ToString()];
+                        MetaGeoLongitude = metadata.Metadata[PropertyName.Longitude.ToString()];
                     }
-                    if (metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH.ContainsKey(PropertyName.Width.ToString()))
+                    if (metadata.Metadata.ContainsKey(PropertyName.Width.ToString()))
                     {
-                        MetaWidth = metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH[PropertyName.Width.ToString()];
+                        MetaWidth = metadata.Metadata[PropertyName.Width.ToString()];
                     }
-                    if (metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH.ContainsKey(PropertyName.Height.ToString()))
+                    if (metadata.Metadata.ContainsKey(PropertyName.Height.ToString()))
                     {
-                        MetaHeight = metadata.KHJOLAMPCCNAMFEFAGDOFMLCEIEGLIHIFNFH[PropertyName.Height.ToString()];
+                        MetaHeight = metadata.Metadata[PropertyName.Height.ToString()];
                     }
                 }
 

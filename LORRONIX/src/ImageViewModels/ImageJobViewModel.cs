@@ -7,9 +7,9 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Input;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-	internal class FGOEKJEMHEMJJDHMPKHJPKODBADBBFHOOAIN : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+	internal class ImageJobViewModel : BaseViewModel
 	{
 		public bool NegativeIsEnabled
 		{
@@ -733,7 +733,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> AnalogEffects
+		public ObservableCollection<EffectViewModel> AnalogEffects
 		{
 			get
 			{
@@ -746,11 +746,11 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA SelectedAnalogEffect
+		public EffectViewModel SelectedAnalogEffect
 		{
 			get
 			{
-				return (LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA)selectedAnalogEffect;
+				return (EffectViewModel)selectedAnalogEffect;
 			}
 			set
 			{
@@ -772,7 +772,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> BlackWhiteEffects
+		public ObservableCollection<EffectViewModel> BlackWhiteEffects
 		{
 			get
 			{
@@ -785,11 +785,11 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA SelectedBlackWhiteEffect
+		public EffectViewModel SelectedBlackWhiteEffect
 		{
 			get
 			{
-				return (LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA)selectedBlackWhiteEffect;
+				return (EffectViewModel)selectedBlackWhiteEffect;
 			}
 			set
 			{
@@ -811,7 +811,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> DistortionEffects
+		public ObservableCollection<EffectViewModel> DistortionEffects
 		{
 			get
 			{
@@ -824,11 +824,11 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA SelectedDistortionEffect
+		public EffectViewModel SelectedDistortionEffect
 		{
 			get
 			{
-				return (LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA)selectedDistortionEffect;
+				return (EffectViewModel)selectedDistortionEffect;
 			}
 			set
 			{
@@ -863,7 +863,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> Borders
+		public ObservableCollection<EffectViewModel> Borders
 		{
 			get
 			{
@@ -876,11 +876,11 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 		}
 
-		public LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA SelectedBorder
+		public EffectViewModel SelectedBorder
 		{
 			get
 			{
-				return (LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA)selectedBorder;
+				return (EffectViewModel)selectedBorder;
 			}
 			set
 			{
@@ -895,7 +895,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				if (this.effectsViewChangedCommand == null)
 				{
-					this.effectsViewChangedCommand = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.OnEffectsViewChanged), new Predicate<object>(this.CanEffectsViewChange));
+					this.effectsViewChangedCommand = new RelayCommand(new Action<object>(this.OnEffectsViewChanged), new Predicate<object>(this.CanEffectsViewChange));
 				}
 				return (ICommand)this.effectsViewChangedCommand;
 			}
@@ -916,7 +916,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				if (this.effectsSelectionChangedCommand == null)
 				{
-					this.effectsSelectionChangedCommand = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.OnEffectsSelectionChanged), new Predicate<object>(this.CanEffectsSelectionChange));
+					this.effectsSelectionChangedCommand = new RelayCommand(new Action<object>(this.OnEffectsSelectionChanged), new Predicate<object>(this.CanEffectsSelectionChange));
 				}
 				return (ICommand)this.effectsSelectionChangedCommand;
 			}
@@ -937,7 +937,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				if (this.tiltShiftSelectionChangedCommand == null)
 				{
-					this.tiltShiftSelectionChangedCommand = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.OnTiltShiftSelectionChanged), new Predicate<object>(this.CanTiltShiftSelectionChange));
+					this.tiltShiftSelectionChangedCommand = new RelayCommand(new Action<object>(this.OnTiltShiftSelectionChanged), new Predicate<object>(this.CanTiltShiftSelectionChange));
 				}
 				return (ICommand)this.tiltShiftSelectionChangedCommand;
 			}
@@ -958,7 +958,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				if (this.rotateLeftCommand == null)
 				{
-					this.rotateLeftCommand = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.RotateLeft), new Predicate<object>(this.CanRotateLeft));
+					this.rotateLeftCommand = new RelayCommand(new Action<object>(this.RotateLeft), new Predicate<object>(this.CanRotateLeft));
 				}
 				return (ICommand)this.rotateLeftCommand;
 			}
@@ -986,7 +986,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				if (this.rotateRightCommand == null)
 				{
-					this.rotateRightCommand = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.RotateRight), new Predicate<object>(this.CanRotateRight));
+					this.rotateRightCommand = new RelayCommand(new Action<object>(this.RotateRight), new Predicate<object>(this.CanRotateRight));
 				}
 				return (ICommand)this.rotateRightCommand;
 			}
@@ -1206,25 +1206,25 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		private void OnOptionsPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)this.mainViewModel).CurrentXmlProfile = this.OptionsToString(false);
+			((ImagesViewModel)this.mainViewModel).CurrentXmlProfile = this.OptionsToString(false);
 			this.ApplyOptions();
 		}
 
 		public void ApplyOptions()
 		{
 			string options = this.OptionsToString(false);
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK main = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)this.mainViewModel;
-			main.KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN(new MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD(this.OnImageUpdated));
-			main.AMJFEDDFJDAANIDHEKOICEIFMNHPKHCAGLMP(new MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD(this.OnImageUpdated));
-			main.PFIMDCHPHAIFNEPCACPHJNGLPJPLCDFFGHHK((MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)main.CurrentImage, options);
+			ImagesViewModel main = (ImagesViewModel)this.mainViewModel;
+			main.KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
+			main.AMJFEDDFJDAANIDHEKOICEIFMNHPKHCAGLMP(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
+			main.PFIMDCHPHAIFNEPCACPHJNGLPJPLCDFFGHHK((ImageFileItem)main.CurrentImage, options);
 		}
 
-		private void OnImageUpdated(object sender, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, string message)
+		private void OnImageUpdated(object sender, ImageFileItem image, string message)
 		{
 			string options = this.OptionsToString(true);
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK main = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)this.mainViewModel;
-			main.KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN(new MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD(this.OnImageUpdated));
-			main.INKIHDAFJNNFLLIPDMJHMCLKPNNGEOMFNMJC((MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)main.CurrentImage, options);
+			ImagesViewModel main = (ImagesViewModel)this.mainViewModel;
+			main.KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
+			main.INKIHDAFJNNFLLIPDMJHMCLKPNNGEOMFNMJC((ImageFileItem)main.CurrentImage, options);
 		}
 
 		internal static void RuntimeInitialize()
@@ -1234,7 +1234,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		internal static void SetJobViewModel(object target, object viewModel)
 		{
-			((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)target).JobViewModel = (FGOEKJEMHEMJJDHMPKHJPKODBADBBFHOOAIN)viewModel;
+			((ImagesViewModel)target).JobViewModel = (ImageJobViewModel)viewModel;
 		}
 
 		internal static bool AlwaysTrue()
@@ -1249,7 +1249,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		internal static void SetCurrentXmlProfile(object target, object profile)
 		{
-			((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)target).CurrentXmlProfile = (string)profile;
+			((ImagesViewModel)target).CurrentXmlProfile = (string)profile;
 		}
 
 		internal static string GetString(int id)
@@ -1259,7 +1259,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		internal static void RaisePropertyChanged(object target, object propertyName)
 		{
-			((DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA)target).OnPropertyChanged((string)propertyName);
+			((BaseViewModel)target).OnPropertyChanged((string)propertyName);
 		}
 
 		internal static object ConcatObjects(object values)
@@ -1324,12 +1324,12 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		internal static object InterpolationName(IP2ViewModel.IP2INTERPOLATIONS interpolation)
 		{
-			return LEAOACLEPLNJLDFGCDECHHHNNLDPDBLLGIJG.HDMLNBCEOMCOFFPMENDHNPNBJKHGPODPAAEF(interpolation);
+			return IP2ViewModel.IP2INTERPOLATIONSEXTENSIONS.GetInterpolationCommand(interpolation);
 		}
 
 		internal static object GetEffectCommand(object effect)
 		{
-			return ((LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA)effect).EffectCommand;
+			return ((EffectViewModel)effect).EffectCommand;
 		}
 
 		internal static object GetTracer(object helper)
@@ -1344,27 +1344,27 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		internal static void AddImageHandler(object target, object handler)
 		{
-			((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)target).AMJFEDDFJDAANIDHEKOICEIFMNHPKHCAGLMP((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)handler);
+			((ImagesViewModel)target).AMJFEDDFJDAANIDHEKOICEIFMNHPKHCAGLMP((ImagesViewModel.LoadingEventHandler)handler);
 		}
 
 		internal static object GetCurrentImage(object target)
 		{
-			return ((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)target).CurrentImage;
+			return ((ImagesViewModel)target).CurrentImage;
 		}
 
 		internal static void StartImageProcessing(object target, object image, object options)
 		{
-			((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)target).PFIMDCHPHAIFNEPCACPHJNGLPJPLCDFFGHHK((MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)image, (string)options);
+			((ImagesViewModel)target).PFIMDCHPHAIFNEPCACPHJNGLPJPLCDFFGHHK((ImageFileItem)image, (string)options);
 		}
 
 		internal static void RemoveImageHandler(object target, object handler)
 		{
-			((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)target).KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)handler);
+			((ImagesViewModel)target).KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN((ImagesViewModel.LoadingEventHandler)handler);
 		}
 
 		internal static void ApplyImageOptions(object target, object image, object options)
 		{
-			((MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK)target).INKIHDAFJNNFLLIPDMJHMCLKPNNGEOMFNMJC((MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)image, (string)options);
+			((ImagesViewModel)target).INKIHDAFJNNFLLIPDMJHMCLKPNNGEOMFNMJC((ImageFileItem)image, (string)options);
 		}
 
 		private object mainViewModel;
@@ -1479,19 +1479,19 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		private bool isAnalogEffectEnabled;
 
-		private ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> analogEffects;
+		private ObservableCollection<EffectViewModel> analogEffects;
 
 		private object selectedAnalogEffect;
 
 		private bool isBlackWhiteEffectEnabled;
 
-		private ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> blackWhiteEffects;
+		private ObservableCollection<EffectViewModel> blackWhiteEffects;
 
 		private object selectedBlackWhiteEffect;
 
 		private bool isDistortionEffectEnabled;
 
-		private ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> distortionEffects;
+		private ObservableCollection<EffectViewModel> distortionEffects;
 
 		private object selectedDistortionEffect;
 
@@ -1499,7 +1499,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 
 		private bool bordersIsEnabled;
 
-		private ObservableCollection<LFLABPPONMCPNCELFMPIIBCBNBMPKBOMOIOA> borders;
+		private ObservableCollection<EffectViewModel> borders;
 
 		private object selectedBorder;
 

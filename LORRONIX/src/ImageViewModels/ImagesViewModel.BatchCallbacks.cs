@@ -10,16 +10,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Security.Cryptography;
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-    internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+    internal partial class ImagesViewModel : BaseViewModel
     {
         /// <summary>
         /// Returns false when no handler is attached; outputUri and format then keep the caller's
         /// values.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public bool MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN
+        public bool MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(IList<ImageFileItem> images, ImageFileItem
            image, ref Uri outputUri, ref LORRONIX.ImageProcessor2.Interop.ImageFileFormat format)
         { return KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ?.Invoke(this, images, image, ref outputUri, ref format) == true; }
 
@@ -27,15 +27,15 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         /// Progress is passed through unchanged, with no range check here.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void CKNKMFJLCICNNGCCHCNFFAELPKKOPNMOBFNK(IP2ViewModel.IP2BatchType batchType, IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, float progress)
+        public void CKNKMFJLCICNNGCCHCNFFAELPKKOPNMOBFNK(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, ImageFileItem image, float progress)
         { if (EBJMIDBBLKAPIAEAOJKJMKECACFNJJNMHPPI != null)EBJMIDBBLKAPIAEAOJKJMKECACFNJJNMHPPI(this, batchType, images, image, progress); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void KNOKKOEJDPHKPBNFIOGCHDDLJLDFOBMOBJJG(IP2ViewModel.IP2BatchType batchType, IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images, float progress)
+        public void KNOKKOEJDPHKPBNFIOGCHDDLJLDFOBMOBJJG(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, float progress)
         { if (ALENEBDEIJEADNIKDHHBAFKKPGOMNGAGDAAL != null)ALENEBDEIJEADNIKDHHBAFKKPGOMNGAGDAAL(this, batchType, images, progress); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void HEDKFALHJCJLEAGLNPFPKLBHPHGPLPEBCMFP(IP2ViewModel.IP2BatchType batchType, IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> imagesViewModel)
+        public void HEDKFALHJCJLEAGLNPFPKLBHPHGPLPEBCMFP(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> imagesViewModel)
         {
             b outerScope = new b();
             outerScope.imagesViewModel = imagesViewModel;
@@ -65,14 +65,14 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void PCMOFJIHKHPCNIFCNOGCBMLGGILMGKCDCJKC(IP2ViewModel.IP2BatchType batchType, IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images)
+        public void PCMOFJIHKHPCNIFCNOGCBMLGGILMGKCDCJKC(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images)
         { if (HPBPMDCKJFMBFAEDEGPIDNNJOHGCHAPPELPM != null)HPBPMDCKJFMBFAEDEGPIDNNJOHGCHAPPELPM(this, batchType, images); }
 
         /// <summary>
         /// Returns true when no handler is attached, so processing goes on by default.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public bool OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(IP2ViewModel.IP2BatchType batchType, IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK options, LORRONIX.ImageProcessor2.SafeDispatcher dispatcher = null)
+        public bool OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, ImageFileItem image, ErrorInformation options, LORRONIX.ImageProcessor2.SafeDispatcher dispatcher = null)
         { return OGJNANLCNHPCIKKLJAHLPLLIHIPOAEKBGMDO == null || OGJNANLCNHPCIKKLJAHLPLLIHIPOAEKBGMDO(this, batchType, images, image, options, dispatcher); }
     }
 }

@@ -14,36 +14,36 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-	internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+	internal partial class ImagesViewModel : BaseViewModel
 	{
-		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM InputDirChanged
+		public event ImagesViewModel.DirectoryChangedEventHandler InputDirChanged
 		{
 			add
 			{
 				// Takes a snapshot of the current handler list; the loop below builds the new list
 				// from this snapshot and retries if another thread changes the field in between.
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					// Delegates are immutable, so Combine returns a new list and leaves the
 					// snapshot untouched; adding null returns the snapshot unchanged.
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Combine(eventHandler2, value);
+					ImagesViewModel.DirectoryChangedEventHandler value2 = (ImagesViewModel.DirectoryChangedEventHandler)global::System.Delegate.Combine(eventHandler2, value);
 					// The field is written only if it still equals the snapshot, and
 					// CompareExchange returns what it actually found. For example, two threads add
 					// A and B at once to an empty field: both snapshot null, one stores A, and the
 					// other gets A back, sees it differs from null, and retries, storing A+B.
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				// Same retry loop as add, so a removal racing with an add or another removal is
 				// not lost.
 				do
@@ -52,8 +52,8 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 					// Remove drops the last occurrence of the handler; a handler that was never
 					// added leaves the list unchanged. Removing the only handler yields null,
 					// which the raise method treats as having no subscribers.
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
+					ImagesViewModel.DirectoryChangedEventHandler value2 = (ImagesViewModel.DirectoryChangedEventHandler)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -75,29 +75,29 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		/// Backed by its own field with the same add and remove loop as InputDirChanged, so the two
 		/// events never share subscribers.
 		/// </summary>
-		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM SaveDirChanged
+		public event ImagesViewModel.DirectoryChangedEventHandler SaveDirChanged
 		{
 			add
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
+					ImagesViewModel.DirectoryChangedEventHandler value2 = (ImagesViewModel.DirectoryChangedEventHandler)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM eventHandler2;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
+					ImagesViewModel.DirectoryChangedEventHandler value2 = (ImagesViewModel.DirectoryChangedEventHandler)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -117,36 +117,36 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		/// <summary>
 		/// Handlers receive the sender, the job concerned and a string value for that job.
 		/// </summary>
-		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD FoundAspectRatio
+		public event ImagesViewModel.LoadingEventHandler FoundAspectRatio
 		{
 			add
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+				ImagesViewModel.LoadingEventHandler eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
+				ImagesViewModel.LoadingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
+					ImagesViewModel.LoadingEventHandler value2 = (ImagesViewModel.LoadingEventHandler)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.LoadingEventHandler>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+				ImagesViewModel.LoadingEventHandler eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
+				ImagesViewModel.LoadingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
+					ImagesViewModel.LoadingEventHandler value2 = (ImagesViewModel.LoadingEventHandler)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.LoadingEventHandler>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void OnFoundAspectRatio(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN job, string value)
+		public void OnFoundAspectRatio(ImageFileItem job, string value)
 		{
 			// Clears the view model's ViewProcessed flag before any listener runs, so handlers
 			// already observe it as false; the flag is cleared even when nobody is subscribed.
@@ -164,36 +164,36 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		/// <summary>
 		/// Raised once before a batch begins, with the whole job list, rather than once per job.
 		/// </summary>
-		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA WillStartRun
+		public event ImagesViewModel.BatchItemEventHandler WillStartRun
 		{
 			add
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler2;
+				ImagesViewModel.BatchItemEventHandler eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
+				ImagesViewModel.BatchItemEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
+					ImagesViewModel.BatchItemEventHandler value2 = (ImagesViewModel.BatchItemEventHandler)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchItemEventHandler>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA eventHandler2;
+				ImagesViewModel.BatchItemEventHandler eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
+				ImagesViewModel.BatchItemEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.EKNMFMEFJBPOJOPCGAKCGKLMNEDEHJKMKBKA>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
+					ImagesViewModel.BatchItemEventHandler value2 = (ImagesViewModel.BatchItemEventHandler)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchItemEventHandler>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void OnWillStartRun(IP2ViewModel.IP2BatchType batchType, IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> jobs, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN job, Uri uri)
+		public void OnWillStartRun(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> jobs, ImageFileItem job, Uri uri)
 		{
 			// Without subscribers the run notification is skipped entirely.
 			if (this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG != null)
@@ -208,36 +208,36 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		/// A handler delegate that returns a bool and takes the frame job, Uri and format by
 		/// reference, so listeners can supply these values for the job about to start.
 		/// </summary>
-		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD WillStartJob
+		public event ImagesViewModel.BatchApproveEventHandler WillStartJob
 		{
 			add
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler2;
+				ImagesViewModel.BatchApproveEventHandler eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
+				ImagesViewModel.BatchApproveEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
+					ImagesViewModel.BatchApproveEventHandler value2 = (ImagesViewModel.BatchApproveEventHandler)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchApproveEventHandler>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD eventHandler2;
+				ImagesViewModel.BatchApproveEventHandler eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
+				ImagesViewModel.BatchApproveEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.BJGDHIMFAMNIOEAGPKBMGCCDMPFMFPPBEGAD>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
+					ImagesViewModel.BatchApproveEventHandler value2 = (ImagesViewModel.BatchApproveEventHandler)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchApproveEventHandler>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool OnWillStartJob(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> jobs, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN job, ref IFrameJob frameJob, ref Uri uri, ref ImageFileFormat format)
+		public bool OnWillStartJob(IList<ImageFileItem> jobs, ImageFileItem job, ref IFrameJob frameJob, ref Uri uri, ref ImageFileFormat format)
 		{
 			// With no subscribers this returns false without touching the ref arguments. Otherwise
 			// every handler runs in subscription order on the same ref variables, so a later
@@ -250,18 +250,18 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		/// Progress event using the same compare-and-swap add and remove pattern as the others,
 		/// over its own backing field.
 		/// </summary>
-		public event MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL ReportChangedProgress
+		public event ImagesViewModel.ApproveSavingEventHandler ReportChangedProgress
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			add
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler2;
+				ImagesViewModel.ApproveSavingEventHandler eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
+				ImagesViewModel.ApproveSavingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
+					ImagesViewModel.ApproveSavingEventHandler value2 = (ImagesViewModel.ApproveSavingEventHandler)global::System.Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.ApproveSavingEventHandler>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -270,13 +270,13 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL eventHandler2;
+				ImagesViewModel.ApproveSavingEventHandler eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
+				ImagesViewModel.ApproveSavingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
-					MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL value2 = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.NPLPHPLFMEDAFIOFPAFECPOOEJKCBNJLDOBL>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
+					ImagesViewModel.ApproveSavingEventHandler value2 = (ImagesViewModel.ApproveSavingEventHandler)global::System.Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.ApproveSavingEventHandler>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}

@@ -3,45 +3,45 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-    internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+    internal partial class ImagesViewModel : BaseViewModel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void HDMNFGFKIAIEJJLKCHOBKNIOHLLNKAFDKEKD(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void HDMNFGFKIAIEJJLKCHOBKNIOHLLNKAFDKEKD(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD combined = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Combine(original, value);
+                LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void JAGPJCJGPKCKGJPAJDFHFMHOJCNBHCAKADJF(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void JAGPJCJGPKCKGJPAJDFHFMHOJCNBHCAKADJF(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD remaining = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Remove(original, value);
+                LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void NNHGCKIJBLAAMCICIADHKHKAEKCPOLCOJOHG(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, string text)
+        public void NNHGCKIJBLAAMCICIADHKHKAEKCPOLCOJOHG(ImageFileItem image, string text)
         {
-            MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.d closure = new MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.d();
+            ImagesViewModel.d closure = new ImagesViewModel.d();
             closure.imageViewModel = image;
             if (!Images.Contains(closure.imageViewModel)
-                && Images.Where(new Func<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN, bool>(closure.ci)).Count() == 0)
+                && Images.Where(new Func<ImageFileItem, bool>(closure.ci)).Count() == 0)
             {
                 Images.Add(closure.imageViewModel);
                 OnPropertyChanged("");
@@ -50,137 +50,137 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void GJGBJJAFJKPMJJKLAJKODBMHHCDJAPODGAGD(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void GJGBJJAFJKPMJJKLAJKODBMHHCDJAPODGAGD(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD combined = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Combine(original, value);
+                LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void KJHBAPPEDMKLGACCMKCKJIDEEAHGMLIKNCOF(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void KJHBAPPEDMKLGACCMKCKJIDEEAHGMLIKNCOF(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD remaining = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Remove(original, value);
+                LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void GKIKFKGBFNAMFJPIAEMDIHDOCCABMGJHLKFK(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, string text)
+        public void GKIKFKGBFNAMFJPIAEMDIHDOCCABMGJHLKFK(ImageFileItem image, string text)
         {
             EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI(this, image, text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void PAPLCAGNLLKNIEDABOJHLJOOCHLMEMEJDJJM(MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM value)
+        public void PAPLCAGNLLKNIEDABOJHLJOOCHLMEMEJDJJM(ImagesViewModel.ProgressEventHandler value)
         {
-            MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM current = ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH;
-            MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM original;
+            ImagesViewModel.ProgressEventHandler current = ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH;
+            ImagesViewModel.ProgressEventHandler original;
             do
             {
                 original = current;
-                MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM combined = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM)Delegate.Combine(original, value);
+                ImagesViewModel.ProgressEventHandler combined = (ImagesViewModel.ProgressEventHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void ENHADFJJMDBPGFHNDOLDAEOCICIKMOLOAHPG(MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM value)
+        public void ENHADFJJMDBPGFHNDOLDAEOCICIKMOLOAHPG(ImagesViewModel.ProgressEventHandler value)
         {
-            MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM current = ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH;
-            MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM original;
+            ImagesViewModel.ProgressEventHandler current = ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH;
+            ImagesViewModel.ProgressEventHandler original;
             do
             {
                 original = current;
-                MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM remaining = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM)Delegate.Remove(original, value);
+                ImagesViewModel.ProgressEventHandler remaining = (ImagesViewModel.ProgressEventHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void CEHPNKEINHCJBPPIJBMBBNPHLADGDGDFPCOB(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, float amount)
+        public void CEHPNKEINHCJBPPIJBMBBNPHLADGDGDFPCOB(ImageFileItem image, float amount)
         {
             ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH(this, image, amount);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void EIIPFOJBMHAMAOBLJJJGIAKFBJBCPMMLHLMK(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void EIIPFOJBMHAMAOBLJJJGIAKFBJBCPMMLHLMK(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD combined = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Combine(original, value);
+                LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void EPBHKHKJPDPIGEBPMPAKKJKFEJOLKLJHCJBB(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void EPBHKHKJPDPIGEBPMPAKKJKFEJOLKLJHCJBB(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD remaining = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Remove(original, value);
+                LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void BBEANECHOMMEDMGJMJFCCCPGMJMBGIJNKGMB(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, string text)
+        public void BBEANECHOMMEDMGJMJFCCCPGMJMBGIJNKGMB(ImageFileItem image, string text)
         {
             LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP(this, image, text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void MCHKNHEHGHONMJHGGJBCBKLJOCDLBJFILHDI(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void MCHKNHEHGHONMJHGGJBCBKLJOCDLBJFILHDI(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD combined = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Combine(original, value);
+                LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
                 current = Interlocked.CompareExchange(ref CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void FJBOEKDHMPDHPFACPEPBJMMCDGLLPKPOCPOM(DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value)
+        public void FJBOEKDHMPDHPFACPEPBJMMCDGLLPKPOCPOM(LoadingEventHandler value)
         {
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD current = CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA;
-            DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD original;
+            LoadingEventHandler current = CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA;
+            LoadingEventHandler original;
             do
             {
                 original = current;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD remaining = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Remove(original, value);
+                LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
                 current = Interlocked.CompareExchange(ref CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void IJFFKNLBEOEBAAKPNGJLNKFCDNJFMFMBIHGJ(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, string text)
+        public void IJFFKNLBEOEBAAKPNGJLNKFCDNJFMFMBIHGJ(ImageFileItem image, string text)
         {
             CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA(this, image, text);
         }

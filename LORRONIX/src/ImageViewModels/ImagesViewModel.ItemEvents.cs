@@ -12,30 +12,30 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-    internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+    internal partial class ImagesViewModel : BaseViewModel
     {
         /// <summary>
         /// Handlers receive the sender, the item and a float for that single item's progress; the
         /// value is passed straight through and not stored anywhere.
         /// </summary>
-        public event KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM ItemProgressChanged
+        public event ProgressEventHandler ItemProgressChanged
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
                 // Takes a snapshot of the current handler list; delegates are immutable, so this
                 // snapshot cannot change while the new list is being built from it.
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler = BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA;
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler2;
+                ProgressEventHandler eventHandler = BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA;
+                ProgressEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     // Combine returns a new delegate and leaves the snapshot untouched. Adding a
                     // null value gives back the same list, and adding a handler that is already
                     // present makes it run twice per notification.
-                    KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM value2 = (KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM)Delegate.Combine(eventHandler2, value);
+                    ProgressEventHandler value2 = (ProgressEventHandler)Delegate.Combine(eventHandler2, value);
                     // CompareExchange writes value2 only if the field still holds the snapshot,
                     // and it returns whatever the field actually held. For example, if this thread
                     // read list A while another thread installed list B, the call returns B, B
@@ -48,15 +48,15 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler = BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA;
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler2;
+                ProgressEventHandler eventHandler = BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA;
+                ProgressEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     // Remove takes out only the last occurrence of value. If value is absent, the
                     // list comes back unchanged, and removing the only handler leaves null, which
                     // the raise method then treats as having no listeners.
-                    KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM value2 = (KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM)Delegate.Remove(eventHandler2, value);
+                    ProgressEventHandler value2 = (ProgressEventHandler)Delegate.Remove(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -64,7 +64,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnItemProgressChanged(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN e, float progress)
+        public void OnItemProgressChanged(ImageFileItem e, float progress)
         {
             // The null-conditional reads the field once, so a concurrent removal of the last
             // handler cannot cause a NullReferenceException between the check and the call. If a
@@ -77,17 +77,17 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         /// Shares its delegate type with ItemFailed but keeps its own field, so completion handlers
         /// and failure handlers are never mixed.
         /// </summary>
-        public event DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD ItemCompleted
+        public event LoadingEventHandler ItemCompleted
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+                LoadingEventHandler eventHandler = PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC;
+                LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Combine(eventHandler2, value);
+                    LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Combine(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -95,12 +95,12 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+                LoadingEventHandler eventHandler = PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC;
+                LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Remove(eventHandler2, value);
+                    LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Remove(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -108,7 +108,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnItemCompleted(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN e, string text)
+        public void OnItemCompleted(ImageFileItem e, string text)
         {
             // The text is handed to every handler unchanged. With no subscribers, the call does
             // nothing.
@@ -119,17 +119,17 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         /// Fires with the same arguments as ItemCompleted (sender, item, text) but reaches only the
         /// handlers added here.
         /// </summary>
-        public event DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD ItemFailed
+        public event LoadingEventHandler ItemFailed
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+                LoadingEventHandler eventHandler = DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP;
+                LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Combine(eventHandler2, value);
+                    LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Combine(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -137,12 +137,12 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler = DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP;
-                DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD eventHandler2;
+                LoadingEventHandler eventHandler = DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP;
+                LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD value2 = (DPONNKIAEPGIAFOPKDELGPLJANBMEAOPBDPD)Delegate.Remove(eventHandler2, value);
+                    LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Remove(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -150,7 +150,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnItemFailed(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN e, string text)
+        public void OnItemFailed(ImageFileItem e, string text)
         {
             // Like the other raise methods, this runs the handlers on whichever thread reports the
             // failure, so handlers that touch UI controls must marshal the call themselves.
@@ -161,17 +161,17 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         /// Uses the same delegate type as ItemProgressChanged, but the float here is the whole
         /// job's progress rather than a single item's.
         /// </summary>
-        public event KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM ProgressChanged
+        public event ProgressEventHandler ProgressChanged
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler = DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL;
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler2;
+                ProgressEventHandler eventHandler = DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL;
+                ProgressEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM value2 = (KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM)Delegate.Combine(eventHandler2, value);
+                    ProgressEventHandler value2 = (ProgressEventHandler)Delegate.Combine(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -179,12 +179,12 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler = DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL;
-                KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM eventHandler2;
+                ProgressEventHandler eventHandler = DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL;
+                ProgressEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM value2 = (KMFCGHDCALIGLENHJHLJACLKIFLODAFLJLJM)Delegate.Remove(eventHandler2, value);
+                    ProgressEventHandler value2 = (ProgressEventHandler)Delegate.Remove(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -192,7 +192,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnProgressChanged(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN e, float progress)
+        public void OnProgressChanged(ImageFileItem e, float progress)
         {
             // Progress is assigned before the handlers run, so a handler that reads Progress sees
             // the value it was just passed. The value is stored even when no handler is attached.
@@ -203,17 +203,17 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         /// <summary>
         /// Handlers receive the sender and the list of items that just arrived.
         /// </summary>
-        public event DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC ItemsReceived
+        public event ImagesEventHandler ItemsReceived
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC eventHandler = FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH;
-                DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC eventHandler2;
+                ImagesEventHandler eventHandler = FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH;
+                ImagesEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC value2 = (DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC)Delegate.Combine(eventHandler2, value);
+                    ImagesEventHandler value2 = (ImagesEventHandler)Delegate.Combine(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -221,12 +221,12 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC eventHandler = FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH;
-                DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC eventHandler2;
+                ImagesEventHandler eventHandler = FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH;
+                ImagesEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC value2 = (DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC)Delegate.Remove(eventHandler2, value);
+                    ImagesEventHandler value2 = (ImagesEventHandler)Delegate.Remove(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
@@ -234,7 +234,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnItemsReceived(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> items)
+        public void OnItemsReceived(IList<ImageFileItem> items)
         {
             // Every handler gets the same list instance, so a change one handler makes to the list
             // is visible to the handlers that run after it and to the caller.
@@ -245,29 +245,29 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         /// Job-completion handlers live in their own field and are updated with the same lock-free
         /// retry as the other events.
         /// </summary>
-        public event NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM Completed
+        public event ImagesProcessedEventHandler Completed
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM eventHandler = GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
-                NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM eventHandler2;
+                ImagesProcessedEventHandler eventHandler = GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+                ImagesProcessedEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM value2 = (NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM)Delegate.Combine(eventHandler2, value);
+                    ImagesProcessedEventHandler value2 = (ImagesProcessedEventHandler)Delegate.Combine(eventHandler2, value);
                     eventHandler = Interlocked.CompareExchange(ref GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             remove
             {
-                NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM eventHandler = GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
-                NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM eventHandler2;
+                ImagesProcessedEventHandler eventHandler = GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+                ImagesProcessedEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
-                    NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM value2 = (NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM)Delegate.Remove(eventHandler2, value);
+                    ImagesProcessedEventHandler value2 = (ImagesProcessedEventHandler)Delegate.Remove(eventHandler2, value);
                     // If another thread changed the field after the snapshot was taken, the
                     // returned value differs, and the loop retries the removal against the newer
                     // list.

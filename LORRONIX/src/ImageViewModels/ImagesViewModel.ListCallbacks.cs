@@ -6,141 +6,141 @@ using System.Threading;
 using System.Windows.Input;
 using LORRONIX.ImageProcessor2.Interop;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-  internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+  internal partial class ImagesViewModel : BaseViewModel
   {
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddImagesProcessedHandler(NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM e)
+    public void AddImagesProcessedHandler(ImagesProcessedEventHandler e)
     {
-      NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM current = this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
-      NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM comparand;
+      ImagesProcessedEventHandler current = this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+      ImagesProcessedEventHandler comparand;
       do
       {
         comparand = current;
-        NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM combined = (NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM>(ref this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC, combined, comparand);
+        ImagesProcessedEventHandler combined = (ImagesProcessedEventHandler) kk((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ImagesProcessedEventHandler>(ref this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnImagesProcessed(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> e)
+    public void OnImagesProcessed(IList<ImageFileItem> e)
     {
-      NGOBMMGNDNOIBGCNACJCJDKNEGNJIJMANEPM imagesProcessed = this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+      ImagesProcessedEventHandler imagesProcessed = this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
       if (imagesProcessed == null)
         return;
       imagesProcessed((object) this, e);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProcessingFinishedHandler(DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC e)
+    public void RemoveProcessingFinishedHandler(ImagesEventHandler e)
     {
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC current = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC comparand;
+      ImagesEventHandler current = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
+      ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC remaining = (DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC>(ref this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB, remaining, comparand);
+        ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProcessingFinishedHandler(DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC e)
+    public void AddProcessingFinishedHandler(ImagesEventHandler e)
     {
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC current = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC comparand;
+      ImagesEventHandler current = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
+      ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC combined = (DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC>(ref this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB, combined, comparand);
+        ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProcessingFinished(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> e)
+    public void OnProcessingFinished(IList<ImageFileItem> e)
     {
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC processingFinished = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
+      ImagesEventHandler processingFinished = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
       if (processingFinished == null)
         return;
       processingFinished((object) this, e);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProcessingAsyncFinishedHandler(DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC e)
+    public void RemoveProcessingAsyncFinishedHandler(ImagesEventHandler e)
     {
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC current = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC comparand;
+      ImagesEventHandler current = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
+      ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC remaining = (DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC>(ref this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB, remaining, comparand);
+        ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProcessingAsyncFinishedHandler(DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC e)
+    public void AddProcessingAsyncFinishedHandler(ImagesEventHandler e)
     {
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC current = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC comparand;
+      ImagesEventHandler current = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
+      ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC combined = (DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC>(ref this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB, combined, comparand);
+        ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProcessingAsyncFinished(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> e)
+    public void OnProcessingAsyncFinished(IList<ImageFileItem> e)
     {
-      DFHKLBBPOENOBCBKLECPHLLALPACKJKJNEDC eventHandler = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
+      ImagesEventHandler eventHandler = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
       if (eventHandler == null)
         return;
       eventHandler((object) this, e);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProgressChangedHandler(IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH e)
+    public void RemoveProgressChangedHandler(ExtractionProgressEventHandler e)
     {
-      IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH current = this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG;
-      IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH comparand;
+      ExtractionProgressEventHandler current = this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG;
+      ExtractionProgressEventHandler comparand;
       do
       {
         comparand = current;
-        IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH remaining = (IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH>(ref this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG, remaining, comparand);
+        ExtractionProgressEventHandler remaining = (ExtractionProgressEventHandler) kj((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProgressChangedHandler(IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH e)
+    public void AddProgressChangedHandler(ExtractionProgressEventHandler e)
     {
-      IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH current = this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG;
-      IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH comparand;
+      ExtractionProgressEventHandler current = this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG;
+      ExtractionProgressEventHandler comparand;
       do
       {
         comparand = current;
-        IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH combined = (IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<IOLNEJIMCAPPEKCNIKLKGCCDAFILABPEBMBH>(ref this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG, combined, comparand);
+        ExtractionProgressEventHandler combined = (ExtractionProgressEventHandler) kk((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProgressChanged(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN e, float i)
+    public void OnProgressChanged(ImageFileItem e, float i)
     {
       f closure = new f();
       closure.imageViewModel = e;
-      if (!this.Images.Contains(closure.imageViewModel) && Enumerable.Count<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>(Enumerable.Where<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>((IEnumerable<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>) this.Images, new Func<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN, bool>(closure.cj))) == 0)
+      if (!this.Images.Contains(closure.imageViewModel) && Enumerable.Count<ImageFileItem>(Enumerable.Where<ImageFileItem>((IEnumerable<ImageFileItem>) this.Images, new Func<ImageFileItem, bool>(closure.cj))) == 0)
       {
         this.Images.Add(closure.imageViewModel);
         AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object) this, AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(2792));
@@ -151,40 +151,40 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProcessingErrorHandler(PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH e)
+    public void RemoveProcessingErrorHandler(ErrorEventHandler e)
     {
-      PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH current = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
-      PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH comparand;
+      ErrorEventHandler current = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
+      ErrorEventHandler comparand;
       do
       {
         comparand = current;
-        PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH remaining = (PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH>(ref this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI, remaining, comparand);
+        ErrorEventHandler remaining = (ErrorEventHandler) kj((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProcessingErrorHandler(PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH e)
+    public void AddProcessingErrorHandler(ErrorEventHandler e)
     {
-      PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH current = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
-      PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH comparand;
+      ErrorEventHandler current = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
+      ErrorEventHandler comparand;
       do
       {
         comparand = current;
-        PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH combined = (PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH>(ref this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI, combined, comparand);
+        ErrorEventHandler combined = (ErrorEventHandler) kk((object) comparand, (object) e);
+        current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProcessingError(DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK e, LORRONIX.ImageProcessor2.SafeDispatcher i = null)
+    public void OnProcessingError(ErrorInformation e, LORRONIX.ImageProcessor2.SafeDispatcher i = null)
     {
       ResultCode code = e.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL;
       if (code == default(ResultCode) || code == ResultCode.WarningIpp || code == ResultCode.WarningLibRaw || code == ResultCode.WarningMetadata)
         return;
-      PMEDEHADHNNJMLGCFKEAKBEGAGPIMLACALCH processingError = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
+      ErrorEventHandler processingError = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
       if (processingError == null)
         return;
       processingError(this, e, i);

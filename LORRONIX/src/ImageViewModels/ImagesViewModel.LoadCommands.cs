@@ -8,17 +8,17 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-    internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+    internal partial class ImagesViewModel : BaseViewModel
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ExecuteSave(
             object e)
         {
             IFrameJob frameJob;
-            IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> list;
-            IEnumerator<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> enumerator;
+            IList<ImageFileItem> list;
+            IEnumerator<ImageFileItem> enumerator;
 
             if (!ij((object)SaveDir))
             {
@@ -36,13 +36,13 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             }
 
             frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-            list = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+            list = new List<ImageFileItem>();
             enumerator = Images.GetEnumerator();
             try
             {
                 while (iw((object)enumerator))
                 {
-                    MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN cb = enumerator.Current;
+                    ImageFileItem cb = enumerator.Current;
                     cb.PKEHIGFHPDIDIOPPDBEMGMCLFFEAGOCNKOEF = true;
                     list.Add(cb);
                 }
@@ -54,7 +54,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                     ix((object)enumerator);
                 }
             }
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new LDCIJAJGKFJICCOELGIDCHBICPFFAILIAONI(this, IP2BatchType.SAVING, list, frameJob, new Uri(SaveDir), TargetFileFormat));
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2BatchType.SAVING, list, frameJob, new Uri(SaveDir), TargetFileFormat));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -73,7 +73,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             if (AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN == null)
             {
-                AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN = new RelayCommand(
                     ExecuteLoadFolder,
                     CanExecuteLoadFolder);
             }
@@ -86,7 +86,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             Ralbevel.Util.EMFolderBrowserDialog eMFolderBrowserDialog;
             Uri result;
-            IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> list;
+            IList<ImageFileItem> list;
             IEnumerator<string> enumerator;
 
             if (!ij((object)InputDir))
@@ -111,7 +111,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             result = new Uri((string)ja((object)eMFolderBrowserDialog));
             InputDir = (string)io((object)result);
 
-            list = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+            list = new List<ImageFileItem>();
             enumerator = ((IEnumerable<string>)AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)InputDir, AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3974), SearchOption.AllDirectories))
                 .Where(new Func<string, bool>(ICCIGMEKEDDHGNFMNJCFKKBNCGMPLHBPKIAL))
                 .AsEnumerable()
@@ -121,7 +121,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                 while (iw((object)enumerator))
                 {
                     string filePath = enumerator.Current;
-                    MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN mainClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+                    ImageFileItem mainClass = new ImageFileItem();
                     Uri uri = new Uri(filePath);
                     string relativePath = (string)ke(AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(iq((object)filePath), 0, jb((object)InputDir)), (object)new char[] { '\\' });
                     kf((object)mainClass, (object)uri);
@@ -140,7 +140,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                 }
             }
             ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, list, true));
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, list, true));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -159,7 +159,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             if (MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM == null)
             {
-                MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM = new RelayCommand(
                     ExecuteLoadFiles,
                     CanExecuteLoadFiles);
             }
@@ -171,7 +171,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             OpenFileDialog openFileDialog;
             bool? flag;
-            IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> list;
+            IList<ImageFileItem> list;
             string[] array;
 
             openFileDialog = new OpenFileDialog();
@@ -206,12 +206,12 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                 return;
             }
 
-            list = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+            list = new List<ImageFileItem>();
             array = (string[])je((object)openFileDialog);
             for (int i = 0; i < array.Length; i++)
             {
                 string filePath = array[i];
-                MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN mainClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+                ImageFileItem mainClass = new ImageFileItem();
                 Uri uri = new Uri(filePath);
                 kf((object)mainClass, (object)uri);
                 kg((object)mainClass, jc((object)filePath));
@@ -224,7 +224,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                 InputDir = (string)iq(io(im((object)list.First())));
             }
             ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, list, true));
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, list, true));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -244,7 +244,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             {
                 if (JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK == null)
                 {
-                    JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                    JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK = new RelayCommand(
                         ExecuteLoadFile,
                         CanExecuteLoadFile);
                 }
@@ -258,18 +258,18 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             OpenFileDialog openFileDialog;
             bool? flag;
-            MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN mainClass;
+            ImageFileItem mainClass;
             Uri uri;
 
             if (e != null)
             {
-                MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN droppedClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+                ImageFileItem droppedClass = new ImageFileItem();
                 Uri droppedUri = new Uri(e.ToString());
                 kf((object)droppedClass, (object)droppedUri);
                 kg((object)droppedClass, jc((object)e.ToString()));
                 kh((object)droppedClass, jd((object)e.ToString()));
                 AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)droppedClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(droppedUri));
-                HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BMHLJHEJBEIABDJIKAHOPJKBLKNPFEOMHFEM(this, droppedClass));
+                HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageLoader(this, droppedClass));
                 return;
             }
 
@@ -316,13 +316,13 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                 OpenFileFilterIndex = jg((object)openFileDialog);
             }
 
-            mainClass = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+            mainClass = new ImageFileItem();
             uri = new Uri((string)iu((object)openFileDialog));
             kf((object)mainClass, (object)uri);
             kg((object)mainClass, jc(iu((object)openFileDialog)));
             kh((object)mainClass, jd(iu((object)openFileDialog)));
             AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(uri));
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BMHLJHEJBEIABDJIKAHOPJKBLKNPFEOMHFEM(this, mainClass));
+            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageLoader(this, mainClass));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -341,7 +341,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             if (OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN == null)
             {
-                OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(
+                OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN = new RelayCommand(
                     ALIEGLPFIPGDHDJIOFMIBNNPACBCBOFLMJMC,
                     LJMGOEMBDJAJOEMIGHJHBBCLLJDLJMJIILEB);
             }

@@ -14,9 +14,9 @@ using Ralbevel.Product.Base;
 using Ralbevel.Product.PhotoBoost.Base;
 using LORRONIX.ImageProcessor2.Interop;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-	internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+	internal partial class ImagesViewModel : BaseViewModel
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ExecuteStop(object parameter)
@@ -56,7 +56,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 			catch (Exception ex)
 			{
-				DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error = default(DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK);
+				ErrorInformation error = default(ErrorInformation);
 				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.INITIALIZE_HDX4IMAGEPROCESSOR2;
 				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
 				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
@@ -65,11 +65,11 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void AddImages(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images)
+		public void AddImages(IList<ImageFileItem> images)
 		{
 			if (images != null && images.Count > 0)
 			{
-				HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, images, false));
+				HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, images, false));
 			}
 		}
 
@@ -80,10 +80,10 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				return;
 			}
-			IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+			IList<ImageFileItem> images = new List<ImageFileItem>();
 			foreach (Tuple<string, string> file in files)
 			{
-				MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+				ImageFileItem image = new ImageFileItem();
 				Uri uri = new Uri(file.Item1);
 				image.File = uri;
 				image.FileName = Path.GetFileName(file.Item1);
@@ -95,14 +95,14 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				}
 				images.Add(image);
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PEBLBCHCLFHBBGHGOFLMFNBOLAJINAJFDILD(this, images, true));
+			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, images, true));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void LoadImage(string path)
 		{
-			IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
-			MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image = new MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN();
+			IList<ImageFileItem> images = new List<ImageFileItem>();
+			ImageFileItem image = new ImageFileItem();
 			Uri uri = new Uri(path);
 			image.File = uri;
 			image.FileName = Path.GetFileName(path);
@@ -110,7 +110,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			image.FileFormat = GetImageFileFormat(uri);
 			images.Add(image);
 			IFrameJob frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new LDCIJAJGKFJICCOELGIDCHBICPFFAILIAONI(this, IP2ViewModel.IP2BatchType.LOADING, images, frameJob, new Uri(SaveDir), TargetFileFormat));
+			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.LOADING, images, frameJob, new Uri(SaveDir), TargetFileFormat));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -120,9 +120,9 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void QueueImageTask(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image)
+		public void QueueImageTask(ImageFileItem image)
 		{
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BMHLJHEJBEIABDJIKAHOPJKBLKNPFEOMHFEM(this, image));
+			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageLoader(this, image));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -135,7 +135,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 			catch (Exception ex)
 			{
-				DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error = default(DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK);
+				ErrorInformation error = default(ErrorInformation);
 				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.SAVING_IMAGE;
 				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
 				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
@@ -143,20 +143,20 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, null);
 				return;
 			}
-			IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+			IList<ImageFileItem> images = new List<ImageFileItem>();
 			images.Add(CurrentImage);
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new HKAKEFNMKIAFEFFGDECJLMBMKHBMAMIKADNK(this, CurrentImage, path));
+			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageSaver(this, CurrentImage, path));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void SaveImages(IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images, string folder)
+		public void SaveImages(IList<ImageFileItem> images, string folder)
 		{
 			if (folder == null)
 			{
 				folder = SaveDir;
 			}
 			IFrameJob frameJob;
-			IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> batch;
+			IList<ImageFileItem> batch;
 			if (!Directory.Exists(folder))
 			{
 				string message = string.Format(TranslationManager.Instance.GetString(MDKNOLMJIHAOOGKIBPAGIKFJHEMIPPOMFLDL.OBFMIKMJHHLBMPKGNFOFNCICLKNEKPMBHPBE.DNAHBJHLODABAAGAOBNAGFHGEJPDNLFCAIFG(3722)), folder);
@@ -175,16 +175,16 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				}
 			}
 			frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-			batch = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
-			foreach (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image in images)
+			batch = new List<ImageFileItem>();
+			foreach (ImageFileItem image in images)
 			{
 				batch.Add(image);
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new LDCIJAJGKFJICCOELGIDCHBICPFFAILIAONI(this, IP2ViewModel.IP2BatchType.SAVING, batch, frameJob, new Uri(folder), TargetFileFormat));
+			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, batch, frameJob, new Uri(folder), TargetFileFormat));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void PreviewProfile(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, string profileName)
+		public void PreviewProfile(ImageFileItem image, string profileName)
 		{
 			if (CurrentImage == null)
 			{
@@ -206,7 +206,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 			catch (Exception ex)
 			{
-				DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error = default(DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK);
+				ErrorInformation error = default(ErrorInformation);
 				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.EXECUTING;
 				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
 				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
@@ -214,11 +214,11 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, null);
 				return;
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PPPAENECGKPCEGDPFFEMNOAGKGHMFKIFNJON(this, image, frame, frameJob, false));
+			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new JobExecutor(this, image, frame, frameJob, false));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ApplyProfile(MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image, string profileName)
+		public void ApplyProfile(ImageFileItem image, string profileName)
 		{
 			if (CurrentImage == null)
 			{
@@ -240,7 +240,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			}
 			catch (Exception ex)
 			{
-				DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error = default(DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK);
+				ErrorInformation error = default(ErrorInformation);
 				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.EXECUTING;
 				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
 				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
@@ -248,32 +248,32 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, null);
 				return;
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new PPPAENECGKPCEGDPFFEMNOAGKGHMFKIFNJON(this, image, frame, frameJob, true));
+			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new JobExecutor(this, image, frame, frameJob, true));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void AddMessageBoxHandler(MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE handler)
+		public void AddMessageBoxHandler(ImagesViewModel.MessageBoxEventHandler handler)
 		{
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE current = MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN;
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE previous;
+			ImagesViewModel.MessageBoxEventHandler current = MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN;
+			ImagesViewModel.MessageBoxEventHandler previous;
 			do
 			{
 				previous = current;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE combined = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE)Delegate.Combine(previous, handler);
+				ImagesViewModel.MessageBoxEventHandler combined = (ImagesViewModel.MessageBoxEventHandler)Delegate.Combine(previous, handler);
 				current = Interlocked.CompareExchange(ref MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN, combined, previous);
 			}
 			while ((object)current != (object)previous);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void RemoveMessageBoxHandler(MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE handler)
+		public void RemoveMessageBoxHandler(ImagesViewModel.MessageBoxEventHandler handler)
 		{
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE current = MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN;
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE previous;
+			ImagesViewModel.MessageBoxEventHandler current = MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN;
+			ImagesViewModel.MessageBoxEventHandler previous;
 			do
 			{
 				previous = current;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE remaining = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.KIEBFHHJOEALKGEPGLHCLPKMLOAKMLLNHPGE)Delegate.Remove(previous, handler);
+				ImagesViewModel.MessageBoxEventHandler remaining = (ImagesViewModel.MessageBoxEventHandler)Delegate.Remove(previous, handler);
 				current = Interlocked.CompareExchange(ref MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN, remaining, previous);
 			}
 			while ((object)current != (object)previous);
@@ -290,14 +290,14 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void AddNotificationHandler(MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM handler)
+		public void AddNotificationHandler(ImagesViewModel.DirectoryChangedEventHandler handler)
 		{
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM current = DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
-			MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM previous;
+			ImagesViewModel.DirectoryChangedEventHandler current = DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+			ImagesViewModel.DirectoryChangedEventHandler previous;
 			do
 			{
 				previous = current;
-				MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM combined = (MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK.DBDIBFKFLGKHCJOMDFHEKMPGCCFFLLOHCOAM)Delegate.Combine(previous, handler);
+				ImagesViewModel.DirectoryChangedEventHandler combined = (ImagesViewModel.DirectoryChangedEventHandler)Delegate.Combine(previous, handler);
 				current = Interlocked.CompareExchange(ref DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, combined, previous);
 			}
 			while ((object)current != (object)previous);

@@ -5,11 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using DECFBMAECMMLLBGPDAGNFDABIJFHJOKEMMPG;
-using EHCFHHDLKMHOMDMHGAAIDCIKIGBACJIFKIIK;
 using Ralbevel.ApplicationUtils;
-using EPENMEJBDNAKFGKBBOIGDFINIKHFDOJALMLP;
-using HCGOPFEEJMCCIIPNBNEIBBBIJGDDNFFGNHDA;
 using LORRONIX.ImageProcessor2.Interop;
 using IP2;
 using IP2.Helper;
@@ -18,9 +14,9 @@ using IP2ViewModel.EventArgs;
 using IP2ViewModel.IP2Command;
 using Microsoft.Win32;
 
-namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
+namespace ImageViewModels
 {
-    internal partial class MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK : DAJDMGELEPLJOCCJPGNNGDGHAACLINOBDIKA
+    internal partial class ImagesViewModel : BaseViewModel
 	{
 		public string CurrentXmlProfile
 		{
@@ -88,12 +84,12 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				return null;
 			}
 		}
-		public MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN CurrentImage
+		public ImageFileItem CurrentImage
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
 			{
-				return (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM;
+				return (ImageFileItem)this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
@@ -111,7 +107,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL();
 				if (this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM != null)
 				{
-					MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image = (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN)this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM;
+					ImageFileItem image = (ImageFileItem)this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM;
 					this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB?.Invoke(this, image, image.JPBJEHCMNFLJALIDOFHHPBJDLNHFCEECMOEK);
 				}
 			}
@@ -137,7 +133,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				if (this.PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG == null)
 				{
-					this.PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.ExecuteSaveFile), new Predicate<object>(this.CanExecuteSaveFile));
+					this.PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG = new RelayCommand(new Action<object>(this.ExecuteSaveFile), new Predicate<object>(this.CanExecuteSaveFile));
 				}
 				return (ICommand)this.PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG;
 			}
@@ -145,7 +141,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ExecuteSaveFile(object e)
         {
-            IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images;
+            IList<ImageFileItem> images;
             IFrameJob frameJob;
             if (!Directory.Exists(this.SaveDir))
             {
@@ -162,9 +158,9 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
                 Directory.CreateDirectory(this.SaveDir);
             }
             frameJob = ((HDX4ImageProcessor)this.EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(this.CurrentXmlProfile, null);
-            images = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
+            images = new List<ImageFileItem>();
             images.Add(this.CurrentImage);
-            this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new LDCIJAJGKFJICCOELGIDCHBICPFFAILIAONI(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
+            this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
         }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool CanExecuteSaveFile(object e)
@@ -177,7 +173,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
         {
             if (this.LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK == null)
             {
-                this.LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.ExecuteSaveFileAs), new Predicate<object>(this.CanExecuteSaveFileAs));
+                this.LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK = new RelayCommand(new Action<object>(this.ExecuteSaveFileAs), new Predicate<object>(this.CanExecuteSaveFileAs));
             }
             return (ICommand)this.LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK;
         }
@@ -230,7 +226,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
             }
             string fileName = saveFileDialog.FileName;
             new Uri(fileName);
-            this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new HKAKEFNMKIAFEFFGDECJLMBMKHBMAMIKADNK(this, this.CurrentImage, fileName));
+            this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageSaver(this, this.CurrentImage, fileName));
         }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool CanExecuteSaveFileAs(object e)
@@ -243,14 +239,14 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		{
 			if (this.DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI == null)
 			{
-				this.DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.ExecuteSaveImages), new Predicate<object>(this.CanExecuteSaveImages));
+				this.DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI = new RelayCommand(new Action<object>(this.ExecuteSaveImages), new Predicate<object>(this.CanExecuteSaveImages));
 			}
 			return (ICommand)this.DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void ExecuteSaveImages(object e)
 		{
-			IList<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN> images;
+			IList<ImageFileItem> images;
 			IFrameJob frameJob;
 			if (!Directory.Exists(this.SaveDir))
 			{
@@ -267,15 +263,15 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 				Directory.CreateDirectory(this.SaveDir);
 			}
 			frameJob = ((HDX4ImageProcessor)this.EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(this.CurrentXmlProfile, null);
-			images = new List<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>();
-			foreach (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image in this.Images)
+			images = new List<ImageFileItem>();
+			foreach (ImageFileItem image in this.Images)
 			{
 				if (image.GGCFOEBLMBPGIDFFLLHDCDCGJHGOODIAFPMI())
 				{
 					images.Add(image);
 				}
 			}
-			this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new LDCIJAJGKFJICCOELGIDCHBICPFFAILIAONI(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
+			this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool CanExecuteSaveImages(object e)
@@ -288,7 +284,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 			{
 				return false;
 			}
-			return Enumerable.Count(Enumerable.Where((IEnumerable<MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN>)this.Images, delegate (MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN image)
+			return Enumerable.Count(Enumerable.Where((IEnumerable<ImageFileItem>)this.Images, delegate (ImageFileItem image)
 			{
 				bool result;
 				try
@@ -309,7 +305,7 @@ namespace HODCEIFGCGLECNHFOBMIAKGLCGLCCMFGDGEF
 		{
 			if (this.JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ == null)
 			{
-				this.JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ = new FEIFJMNMDBEHEAHOIIOKLDEGCEPJDBBFDJOM(new Action<object>(this.PEDCNIDMKMBMCHFOCINIEFEKBHJJJDPMDLGN), new Predicate<object>(this.NCOBOFGCIJCAFFMBFNGDIFOMCBJHKDENPAGH));
+				this.JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ = new RelayCommand(new Action<object>(this.PEDCNIDMKMBMCHFOCINIEFEKBHJJJDPMDLGN), new Predicate<object>(this.NCOBOFGCIJCAFFMBFNGDIFOMCBJHKDENPAGH));
 			}
 			return (ICommand)this.JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ;
 		}

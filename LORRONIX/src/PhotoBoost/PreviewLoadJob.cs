@@ -3,6 +3,7 @@ using LORRONIX.ImageProcessor2.Interop;
 using System;
 using System.Windows.Media.Imaging;
 using PhotoBoost;
+using ImageViewModels;
 using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 
@@ -10,8 +11,8 @@ namespace PhotoBoost
 {
     class PreviewLoadJob: AsyncJobExecutor
     {
-        private MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK viewModel;
-        private MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN file;
+        private ImagesViewModel viewModel;
+        private ImageFileItem file;
         private object context;
         private bool isFullImage;
         private string filePath;
@@ -36,7 +37,7 @@ namespace PhotoBoost
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void HandleError(Exception e)
         {
-            DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK error = default(DPNCENLHHGLHEAKLFBOGEGHJAGCCPHDBPGPK);
+            ErrorInformation error = default(ErrorInformation);
             error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.EXECUTING;
             error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
             error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = e;
@@ -60,7 +61,7 @@ namespace PhotoBoost
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal PreviewLoadJob(MCBAPPBFJDFBKKDEECLBANHIMNPCDMNIBNGK viewModel, Dispatcher dispatcher, DDJOBNEKGHHEHLLDEOFJOCBHGPLMPFOLCGEO processor, LIEIHDMBAKOBOAOMHCAJCCDCBMEOOKPMEHGK eventManager, IImageMetadata metadata, MCEMJEHIFECJPHAGEHEHAGNCKEIPMCNJEEGN file, int orientation, bool is_preview, bool load_thumbnails) : base(processor, eventManager, dispatcher)
+        internal PreviewLoadJob(ImagesViewModel viewModel, Dispatcher dispatcher, DDJOBNEKGHHEHLLDEOFJOCBHGPLMPFOLCGEO processor, LIEIHDMBAKOBOAOMHCAJCCDCBMEOOKPMEHGK eventManager, IImageMetadata metadata, ImageFileItem file, int orientation, bool is_preview, bool load_thumbnails) : base(processor, eventManager, dispatcher)
         {
         }
 
