@@ -9,39 +9,39 @@ namespace ImageViewModels
         private IP2ViewModel.IP2BatchType batchType;
         private void OnBatchFinished()
         {
-            if ((object)((ImagesViewModel)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
+            if ((object)((ImagesViewModel)owner).GetCurrentOperation() ==
                 this)
             {
-                ((ImagesViewModel)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                ((ImagesViewModel)owner).SetCurrentOperation(null);
                 ((ImagesViewModel)owner).IsMultiProcessing = false;
             }
-            ((ImagesViewModel)owner).PCMOFJIHKHPCNIFCNOGCBMLGGILMGKCDCJKC(batchType, items);
+            ((ImagesViewModel)owner).ExecuteOnBatchCanceled(batchType, items);
         }
         private void OnBatchStopped()
         {
-            if ((object)((ImagesViewModel)owner).OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() ==
+            if ((object)((ImagesViewModel)owner).GetCurrentOperation() ==
                 this)
             {
-                ((ImagesViewModel)owner).HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                ((ImagesViewModel)owner).SetCurrentOperation(null);
                 ((ImagesViewModel)owner).IsMultiProcessing = false;
             }
-            ((ImagesViewModel)owner).HEDKFALHJCJLEAGLNPFPKLBHPHGPLPEBCMFP(batchType, items);
+            ((ImagesViewModel)owner).ExecuteOnBatchSucceeded(batchType, items);
         }
         private void OnItemProgress(int index, Uri source, 
         LORRONIX.ImageProcessor2.AsyncBatchProcessor.ProcessStage stage, float progress)
         {
-            ((ImagesViewModel)owner).CKNKMFJLCICNNGCCHCNFFAELPKKOPNMOBFNK(batchType, items, index == items.Count ? 
+            ((ImagesViewModel)owner).ExecuteOnBatchProgressed(batchType, items, index == items.Count ? 
                 items[index - 1] : 
                 items[index], 
                 progress);
         }
         private void OnBatchProgress(float progress)
         {
-            ((ImagesViewModel)owner).KNOKKOEJDPHKPBNFIOGCHDDLJLDFOBMOBJJG(batchType, items, progress);
+            ((ImagesViewModel)owner).ExecuteOnBatchOverallProgressed(batchType, items, progress);
         }
         private void OnItemSaved(int index, Uri source, Uri destination)
         {
-            ((ImagesViewModel)owner).GMEHGIDAOHFLDABDIDMEBAKCNIPFCALKLLPH(batchType, items, index == items.Count ? 
+            ((ImagesViewModel)owner).OnWillStartRun(batchType, items, index == items.Count ? 
                 items[index - 1] : 
                 items[index], 
                 destination);
@@ -56,7 +56,7 @@ namespace ImageViewModels
             ImageFileItem item = (ImageFileItem)state;
             if (item != null)
             {
-                ((ImagesViewModel)owner).KOHHKAIPMPAGNGDFLOHFEEHLDNCPPGFMNPNC(items, item, ref job, ref destination, ref destinationFormat);
+                ((ImagesViewModel)owner).OnWillStartJob(items, item, ref job, ref destination, ref destinationFormat);
                 return true;
             }
             return false;
@@ -89,22 +89,22 @@ namespace ImageViewModels
                 }
             }
             error = new ErrorInformation();
-            error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.BATCH;
-            error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
-            error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = exception;
-            error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = item;
-            return ((ImagesViewModel)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, item, error, dispatcher);
+            error.error = IP2ViewModel.IP2Error.BATCH;
+            error.imageProcessorResultCode = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
+            error.ex = exception;
+            error.imageViewModel = item;
+            return ((ImagesViewModel)owner).ExecuteOnBatchError(batchType, items, item, error, dispatcher);
         }
 
         protected override void HandleBatchError(Exception exception)
         {
             ErrorInformation error;
             error = new ErrorInformation();
-            error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.BATCH;
-            error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
-            error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = exception;
-            error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = null;
-            ((ImagesViewModel)owner).OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(batchType, items, null, error, dispatcher);
+            error.error = IP2ViewModel.IP2Error.BATCH;
+            error.imageProcessorResultCode = LORRONIX.ImageProcessor2.Interop.ResultCode.ErrorUnclassified;
+            error.ex = exception;
+            error.imageViewModel = null;
+            ((ImagesViewModel)owner).ExecuteOnBatchError(batchType, items, null, error, dispatcher);
         }
 
         protected override bool HandleWarning(int index, Uri source, 
@@ -157,7 +157,7 @@ namespace ImageViewModels
         {
             if (batchType == IP2ViewModel.IP2BatchType.SAVING)
             {
-                ((ImagesViewModel)owner).MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(items, 
+                ((ImagesViewModel)owner).ExecuteOnApproveSaving(items, 
                     (ImageFileItem)state, ref destination, ref format);
                 return true;
             }

@@ -1214,17 +1214,17 @@ namespace ImageViewModels
 		{
 			string options = this.OptionsToString(false);
 			ImagesViewModel main = (ImagesViewModel)this.mainViewModel;
-			main.KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
-			main.AMJFEDDFJDAANIDHEKOICEIFMNHPKHCAGLMP(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
-			main.PFIMDCHPHAIFNEPCACPHJNGLPJPLCDFFGHHK((ImageFileItem)main.CurrentImage, options);
+			main.RemoveTransformationSucceededHandler(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
+			main.AddTransformationSucceededHandler(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
+			main.PreviewProfile(main.CurrentImage, options);
 		}
 
 		private void OnImageUpdated(object sender, ImageFileItem image, string message)
 		{
 			string options = this.OptionsToString(true);
 			ImagesViewModel main = (ImagesViewModel)this.mainViewModel;
-			main.KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
-			main.INKIHDAFJNNFLLIPDMJHMCLKPNNGEOMFNMJC((ImageFileItem)main.CurrentImage, options);
+			main.RemoveTransformationSucceededHandler(new ImagesViewModel.LoadingEventHandler(this.OnImageUpdated));
+			main.ApplyProfile(main.CurrentImage, options);
 		}
 
 		internal static void RuntimeInitialize()
@@ -1344,7 +1344,7 @@ namespace ImageViewModels
 
 		internal static void AddImageHandler(object target, object handler)
 		{
-			((ImagesViewModel)target).AMJFEDDFJDAANIDHEKOICEIFMNHPKHCAGLMP((ImagesViewModel.LoadingEventHandler)handler);
+			((ImagesViewModel)target).AddTransformationSucceededHandler((ImagesViewModel.LoadingEventHandler)handler);
 		}
 
 		internal static object GetCurrentImage(object target)
@@ -1354,17 +1354,17 @@ namespace ImageViewModels
 
 		internal static void StartImageProcessing(object target, object image, object options)
 		{
-			((ImagesViewModel)target).PFIMDCHPHAIFNEPCACPHJNGLPJPLCDFFGHHK((ImageFileItem)image, (string)options);
+			((ImagesViewModel)target).PreviewProfile((ImageFileItem)image, (string)options);
 		}
 
 		internal static void RemoveImageHandler(object target, object handler)
 		{
-			((ImagesViewModel)target).KFFKPAMGACHAEKCHECPLLMOACGOHOCIPPEMN((ImagesViewModel.LoadingEventHandler)handler);
+			((ImagesViewModel)target).RemoveTransformationSucceededHandler((ImagesViewModel.LoadingEventHandler)handler);
 		}
 
 		internal static void ApplyImageOptions(object target, object image, object options)
 		{
-			((ImagesViewModel)target).INKIHDAFJNNFLLIPDMJHMCLKPNNGEOMFNMJC((ImageFileItem)image, (string)options);
+			((ImagesViewModel)target).ApplyProfile((ImageFileItem)image, (string)options);
 		}
 
 		private object mainViewModel;

@@ -19,23 +19,23 @@ namespace ImageViewModels
         /// values.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public bool MIANCPLFIFFDFAAEKLKLMAMHLKIDEHDMDNOH(IList<ImageFileItem> images, ImageFileItem
+        public bool ExecuteOnApproveSaving(IList<ImageFileItem> images, ImageFileItem
            image, ref Uri outputUri, ref LORRONIX.ImageProcessor2.Interop.ImageFileFormat format)
-        { return KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ?.Invoke(this, images, image, ref outputUri, ref format) == true; }
+        { return approveSaving?.Invoke(this, images, image, ref outputUri, ref format) == true; }
 
         /// <summary>
         /// Progress is passed through unchanged, with no range check here.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void CKNKMFJLCICNNGCCHCNFFAELPKKOPNMOBFNK(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, ImageFileItem image, float progress)
-        { if (EBJMIDBBLKAPIAEAOJKJMKECACFNJJNMHPPI != null)EBJMIDBBLKAPIAEAOJKJMKECACFNJJNMHPPI(this, batchType, images, image, progress); }
+        public void ExecuteOnBatchProgressed(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, ImageFileItem image, float progress)
+        { if (batchProgressed != null)batchProgressed(this, batchType, images, image, progress); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void KNOKKOEJDPHKPBNFIOGCHDDLJLDFOBMOBJJG(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, float progress)
-        { if (ALENEBDEIJEADNIKDHHBAFKKPGOMNGAGDAAL != null)ALENEBDEIJEADNIKDHHBAFKKPGOMNGAGDAAL(this, batchType, images, progress); }
+        public void ExecuteOnBatchOverallProgressed(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, float progress)
+        { if (batchOverallProgressed != null)batchOverallProgressed(this, batchType, images, progress); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void HEDKFALHJCJLEAGLNPFPKLBHPHGPLPEBCMFP(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> imagesViewModel)
+        public void ExecuteOnBatchSucceeded(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> imagesViewModel)
         {
             b outerScope = new b();
             outerScope.imagesViewModel = imagesViewModel;
@@ -60,19 +60,19 @@ namespace ImageViewModels
             }
             // Runs after the merge, so the handler sees the updated Images and gets the full
             // incoming list, including skipped entries.
-            if (FMFKBENACEOONOPOOKOHOEIDGOGLEKAJHIDO != null)
-                FMFKBENACEOONOPOOKOHOEIDGOGLEKAJHIDO(this, batchType, outerScope.imagesViewModel);
+            if (batchSucceeded != null)
+                batchSucceeded(this, batchType, outerScope.imagesViewModel);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void PCMOFJIHKHPCNIFCNOGCBMLGGILMGKCDCJKC(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images)
-        { if (HPBPMDCKJFMBFAEDEGPIDNNJOHGCHAPPELPM != null)HPBPMDCKJFMBFAEDEGPIDNNJOHGCHAPPELPM(this, batchType, images); }
+        public void ExecuteOnBatchCanceled(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images)
+        { if (batchCanceled != null)batchCanceled(this, batchType, images); }
 
         /// <summary>
         /// Returns true when no handler is attached, so processing goes on by default.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public bool OKENEPMBJPJOJLBBKIFOFGPJEKLCOHPIEEFC(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, ImageFileItem image, ErrorInformation options, LORRONIX.ImageProcessor2.SafeDispatcher dispatcher = null)
-        { return OGJNANLCNHPCIKKLJAHLPLLIHIPOAEKBGMDO == null || OGJNANLCNHPCIKKLJAHLPLLIHIPOAEKBGMDO(this, batchType, images, image, options, dispatcher); }
+        public bool ExecuteOnBatchError(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, ImageFileItem image, ErrorInformation options, LORRONIX.ImageProcessor2.SafeDispatcher dispatcher = null)
+        { return batchError == null || batchError(this, batchType, images, image, options, dispatcher); }
     }
 }

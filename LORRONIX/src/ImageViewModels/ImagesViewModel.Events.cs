@@ -24,7 +24,7 @@ namespace ImageViewModels
 			{
 				// Takes a snapshot of the current handler list; the loop below builds the new list
 				// from this snapshot and retries if another thread changes the field in between.
-				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.inputDirChanged;
 				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				do
 				{
@@ -36,13 +36,13 @@ namespace ImageViewModels
 					// CompareExchange returns what it actually found. For example, two threads add
 					// A and B at once to an empty field: both snapshot null, one stores A, and the
 					// other gets A back, sees it differs from null, and retries, storing A+B.
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.inputDirChanged, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.inputDirChanged;
 				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				// Same retry loop as add, so a removal racing with an add or another removal is
 				// not lost.
@@ -53,7 +53,7 @@ namespace ImageViewModels
 					// added leaves the list unchanged. Removing the only handler yields null,
 					// which the raise method treats as having no subscribers.
 					ImagesViewModel.DirectoryChangedEventHandler value2 = (ImagesViewModel.DirectoryChangedEventHandler)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.inputDirChanged, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -63,11 +63,11 @@ namespace ImageViewModels
 		public void OnInputDirChanged(string value)
 		{
 			// Raising with no subscribers does nothing.
-			if (this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD != null)
+			if (this.inputDirChanged != null)
 			{
 				// Sends this instance as sender and the InputDir property value as read at the
 				// moment of the call.
-				this.DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD?.Invoke(this, this.InputDir);
+				this.inputDirChanged?.Invoke(this, this.InputDir);
 			}
 		}
 
@@ -79,25 +79,25 @@ namespace ImageViewModels
 		{
 			add
 			{
-				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.saveDirChanged;
 				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.DirectoryChangedEventHandler value2 = (ImagesViewModel.DirectoryChangedEventHandler)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.saveDirChanged, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
+				ImagesViewModel.DirectoryChangedEventHandler eventHandler = this.saveDirChanged;
 				ImagesViewModel.DirectoryChangedEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.DirectoryChangedEventHandler value2 = (ImagesViewModel.DirectoryChangedEventHandler)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.DirectoryChangedEventHandler>(ref this.saveDirChanged, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -107,10 +107,10 @@ namespace ImageViewModels
 		public void OnSaveDirChanged(string value)
 		{
 			// Raising with no subscribers does nothing.
-			if (this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE != null)
+			if (this.saveDirChanged != null)
 			{
 				// Listeners receive the SaveDir property value current at the time of the call.
-				this.MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE?.Invoke(this, this.SaveDir);
+				this.saveDirChanged?.Invoke(this, this.SaveDir);
 			}
 		}
 
@@ -121,25 +121,25 @@ namespace ImageViewModels
 		{
 			add
 			{
-				ImagesViewModel.LoadingEventHandler eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
+				ImagesViewModel.LoadingEventHandler eventHandler = this.foundAspectRatio;
 				ImagesViewModel.LoadingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.LoadingEventHandler value2 = (ImagesViewModel.LoadingEventHandler)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.LoadingEventHandler>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.LoadingEventHandler>(ref this.foundAspectRatio, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				ImagesViewModel.LoadingEventHandler eventHandler = this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
+				ImagesViewModel.LoadingEventHandler eventHandler = this.foundAspectRatio;
 				ImagesViewModel.LoadingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.LoadingEventHandler value2 = (ImagesViewModel.LoadingEventHandler)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.LoadingEventHandler>(ref this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.LoadingEventHandler>(ref this.foundAspectRatio, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -155,9 +155,9 @@ namespace ImageViewModels
 				this.JobViewModel.ViewProcessed = false;
 			}
 			// Forwards the job and value unchanged to every subscriber.
-			if (this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB != null)
+			if (this.foundAspectRatio != null)
 			{
-				this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB?.Invoke(this, job, value);
+				this.foundAspectRatio?.Invoke(this, job, value);
 			}
 		}
 
@@ -168,25 +168,25 @@ namespace ImageViewModels
 		{
 			add
 			{
-				ImagesViewModel.BatchItemEventHandler eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
+				ImagesViewModel.BatchItemEventHandler eventHandler = this.willStartRun;
 				ImagesViewModel.BatchItemEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.BatchItemEventHandler value2 = (ImagesViewModel.BatchItemEventHandler)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchItemEventHandler>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchItemEventHandler>(ref this.willStartRun, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				ImagesViewModel.BatchItemEventHandler eventHandler = this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
+				ImagesViewModel.BatchItemEventHandler eventHandler = this.willStartRun;
 				ImagesViewModel.BatchItemEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.BatchItemEventHandler value2 = (ImagesViewModel.BatchItemEventHandler)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchItemEventHandler>(ref this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchItemEventHandler>(ref this.willStartRun, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -196,11 +196,11 @@ namespace ImageViewModels
 		public void OnWillStartRun(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> jobs, ImageFileItem job, Uri uri)
 		{
 			// Without subscribers the run notification is skipped entirely.
-			if (this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG != null)
+			if (this.willStartRun != null)
 			{
 				// Passes the batch type, the full job list, a single job and a Uri to each handler
 				// in subscription order.
-				this.MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG?.Invoke(this, batchType, jobs, job, uri);
+				this.willStartRun?.Invoke(this, batchType, jobs, job, uri);
 			}
 		}
 
@@ -212,25 +212,25 @@ namespace ImageViewModels
 		{
 			add
 			{
-				ImagesViewModel.BatchApproveEventHandler eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
+				ImagesViewModel.BatchApproveEventHandler eventHandler = this.willStartJob;
 				ImagesViewModel.BatchApproveEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.BatchApproveEventHandler value2 = (ImagesViewModel.BatchApproveEventHandler)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchApproveEventHandler>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchApproveEventHandler>(ref this.willStartJob, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
 			remove
 			{
-				ImagesViewModel.BatchApproveEventHandler eventHandler = this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
+				ImagesViewModel.BatchApproveEventHandler eventHandler = this.willStartJob;
 				ImagesViewModel.BatchApproveEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.BatchApproveEventHandler value2 = (ImagesViewModel.BatchApproveEventHandler)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchApproveEventHandler>(ref this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.BatchApproveEventHandler>(ref this.willStartJob, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -243,25 +243,25 @@ namespace ImageViewModels
 			// every handler runs in subscription order on the same ref variables, so a later
 			// handler sees what an earlier one assigned. The bool returned is the one from the
 			// last handler invoked; earlier results are discarded.
-			return this.DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL?.Invoke(this, jobs, job, ref frameJob, ref uri, ref format) == true;
+			return this.willStartJob?.Invoke(this, jobs, job, ref frameJob, ref uri, ref format) == true;
 		}
 
 		/// <summary>
-		/// Progress event using the same compare-and-swap add and remove pattern as the others,
+		/// Saving-approval event using the same compare-and-swap add and remove pattern as the others,
 		/// over its own backing field.
 		/// </summary>
-		public event ImagesViewModel.ApproveSavingEventHandler ReportChangedProgress
+		public event ImagesViewModel.ApproveSavingEventHandler ApproveSaving
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			add
 			{
-				ImagesViewModel.ApproveSavingEventHandler eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
+				ImagesViewModel.ApproveSavingEventHandler eventHandler = this.approveSaving;
 				ImagesViewModel.ApproveSavingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.ApproveSavingEventHandler value2 = (ImagesViewModel.ApproveSavingEventHandler)global::System.Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.ApproveSavingEventHandler>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.ApproveSavingEventHandler>(ref this.approveSaving, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}
@@ -270,13 +270,13 @@ namespace ImageViewModels
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				ImagesViewModel.ApproveSavingEventHandler eventHandler = this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
+				ImagesViewModel.ApproveSavingEventHandler eventHandler = this.approveSaving;
 				ImagesViewModel.ApproveSavingEventHandler eventHandler2;
 				do
 				{
 					eventHandler2 = eventHandler;
 					ImagesViewModel.ApproveSavingEventHandler value2 = (ImagesViewModel.ApproveSavingEventHandler)global::System.Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<ImagesViewModel.ApproveSavingEventHandler>(ref this.KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ, value2, eventHandler2);
+					eventHandler = Interlocked.CompareExchange<ImagesViewModel.ApproveSavingEventHandler>(ref this.approveSaving, value2, eventHandler2);
 				}
 				while (eventHandler != eventHandler2);
 			}

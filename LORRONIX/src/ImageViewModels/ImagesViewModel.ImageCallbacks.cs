@@ -8,35 +8,35 @@ namespace ImageViewModels
     internal partial class ImagesViewModel : BaseViewModel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void HDMNFGFKIAIEJJLKCHOBKNIOHLLNKAFDKEKD(LoadingEventHandler value)
+        public void AddLoadingSucceededHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL;
+            LoadingEventHandler current = loadingSucceeded;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
-                current = Interlocked.CompareExchange(ref NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL, combined, original);
+                current = Interlocked.CompareExchange(ref loadingSucceeded, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void JAGPJCJGPKCKGJPAJDFHFMHOJCNBHCAKADJF(LoadingEventHandler value)
+        public void RemoveLoadingSucceededHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL;
+            LoadingEventHandler current = loadingSucceeded;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
-                current = Interlocked.CompareExchange(ref NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL, remaining, original);
+                current = Interlocked.CompareExchange(ref loadingSucceeded, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void NNHGCKIJBLAAMCICIADHKHKAEKCPOLCOJOHG(ImageFileItem image, string text)
+        public void ExecuteOnLoadingSucceeded(ImageFileItem image, string text)
         {
             ImagesViewModel.d closure = new ImagesViewModel.d();
             closure.imageViewModel = image;
@@ -46,143 +46,143 @@ namespace ImageViewModels
                 Images.Add(closure.imageViewModel);
                 OnPropertyChanged("");
             }
-            NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL(this, closure.imageViewModel, text);
+            loadingSucceeded(this, closure.imageViewModel, text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void GJGBJJAFJKPMJJKLAJKODBMHHCDJAPODGAGD(LoadingEventHandler value)
+        public void AddLoadingCanceledHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI;
+            LoadingEventHandler current = loadingCanceled;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
-                current = Interlocked.CompareExchange(ref EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI, combined, original);
+                current = Interlocked.CompareExchange(ref loadingCanceled, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void KJHBAPPEDMKLGACCMKCKJIDEEAHGMLIKNCOF(LoadingEventHandler value)
+        public void RemoveLoadingCanceledHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI;
+            LoadingEventHandler current = loadingCanceled;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
-                current = Interlocked.CompareExchange(ref EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI, remaining, original);
+                current = Interlocked.CompareExchange(ref loadingCanceled, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void GKIKFKGBFNAMFJPIAEMDIHDOCCABMGJHLKFK(ImageFileItem image, string text)
+        public void ExecuteOnLoadingCanceled(ImageFileItem image, string text)
         {
-            EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI(this, image, text);
+            loadingCanceled(this, image, text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void PAPLCAGNLLKNIEDABOJHLJOOCHLMEMEJDJJM(ImagesViewModel.ProgressEventHandler value)
+        public void AddLoadingProgressedHandler(ImagesViewModel.ProgressEventHandler value)
         {
-            ImagesViewModel.ProgressEventHandler current = ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH;
+            ImagesViewModel.ProgressEventHandler current = loadingProgressed;
             ImagesViewModel.ProgressEventHandler original;
             do
             {
                 original = current;
                 ImagesViewModel.ProgressEventHandler combined = (ImagesViewModel.ProgressEventHandler)Delegate.Combine(original, value);
-                current = Interlocked.CompareExchange(ref ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH, combined, original);
+                current = Interlocked.CompareExchange(ref loadingProgressed, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void ENHADFJJMDBPGFHNDOLDAEOCICIKMOLOAHPG(ImagesViewModel.ProgressEventHandler value)
+        public void RemoveLoadingProgressedHandler(ImagesViewModel.ProgressEventHandler value)
         {
-            ImagesViewModel.ProgressEventHandler current = ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH;
+            ImagesViewModel.ProgressEventHandler current = loadingProgressed;
             ImagesViewModel.ProgressEventHandler original;
             do
             {
                 original = current;
                 ImagesViewModel.ProgressEventHandler remaining = (ImagesViewModel.ProgressEventHandler)Delegate.Remove(original, value);
-                current = Interlocked.CompareExchange(ref ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH, remaining, original);
+                current = Interlocked.CompareExchange(ref loadingProgressed, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void CEHPNKEINHCJBPPIJBMBBNPHLADGDGDFPCOB(ImageFileItem image, float amount)
+        public void ExecuteOnLoadingProgressed(ImageFileItem image, float amount)
         {
-            ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH(this, image, amount);
+            loadingProgressed(this, image, amount);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void EIIPFOJBMHAMAOBLJJJGIAKFBJBCPMMLHLMK(LoadingEventHandler value)
+        public void AddTransformationSucceededHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP;
+            LoadingEventHandler current = transformationSucceeded;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
-                current = Interlocked.CompareExchange(ref LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP, combined, original);
+                current = Interlocked.CompareExchange(ref transformationSucceeded, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void EPBHKHKJPDPIGEBPMPAKKJKFEJOLKLJHCJBB(LoadingEventHandler value)
+        public void RemoveTransformationSucceededHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP;
+            LoadingEventHandler current = transformationSucceeded;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
-                current = Interlocked.CompareExchange(ref LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP, remaining, original);
+                current = Interlocked.CompareExchange(ref transformationSucceeded, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void BBEANECHOMMEDMGJMJFCCCPGMJMBGIJNKGMB(ImageFileItem image, string text)
+        public void ExecuteOnTransformationSucceeded(ImageFileItem image, string text)
         {
-            LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP(this, image, text);
+            transformationSucceeded(this, image, text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void MCHKNHEHGHONMJHGGJBCBKLJOCDLBJFILHDI(LoadingEventHandler value)
+        public void AddTransformationCanceledHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA;
+            LoadingEventHandler current = transformationCanceled;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler combined = (LoadingEventHandler)Delegate.Combine(original, value);
-                current = Interlocked.CompareExchange(ref CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA, combined, original);
+                current = Interlocked.CompareExchange(ref transformationCanceled, combined, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void FJBOEKDHMPDHPFACPEPBJMMCDGLLPKPOCPOM(LoadingEventHandler value)
+        public void RemoveTransformationCanceledHandler(LoadingEventHandler value)
         {
-            LoadingEventHandler current = CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA;
+            LoadingEventHandler current = transformationCanceled;
             LoadingEventHandler original;
             do
             {
                 original = current;
                 LoadingEventHandler remaining = (LoadingEventHandler)Delegate.Remove(original, value);
-                current = Interlocked.CompareExchange(ref CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA, remaining, original);
+                current = Interlocked.CompareExchange(ref transformationCanceled, remaining, original);
             }
             while ((object)current != (object)original);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void IJFFKNLBEOEBAAKPNGJLNKFCDNJFMFMBIHGJ(ImageFileItem image, string text)
+        public void ExecuteOnTransformationCanceled(ImageFileItem image, string text)
         {
-            CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA(this, image, text);
+            transformationCanceled(this, image, text);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace ImageViewModels
             {
                 // Takes a snapshot of the current handler list; delegates are immutable, so this
                 // snapshot cannot change while the new list is being built from it.
-                ProgressEventHandler eventHandler = BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA;
+                ProgressEventHandler eventHandler = itemProgressChanged;
                 ProgressEventHandler eventHandler2;
                 do
                 {
@@ -41,14 +41,14 @@ namespace ImageViewModels
                     // read list A while another thread installed list B, the call returns B, B
                     // differs from A, and the loop retries by combining onto B, so neither
                     // subscription is lost.
-                    eventHandler = Interlocked.CompareExchange(ref BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemProgressChanged, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                ProgressEventHandler eventHandler = BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA;
+                ProgressEventHandler eventHandler = itemProgressChanged;
                 ProgressEventHandler eventHandler2;
                 do
                 {
@@ -57,7 +57,7 @@ namespace ImageViewModels
                     // list comes back unchanged, and removing the only handler leaves null, which
                     // the raise method then treats as having no listeners.
                     ProgressEventHandler value2 = (ProgressEventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemProgressChanged, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
@@ -70,7 +70,7 @@ namespace ImageViewModels
             // handler cannot cause a NullReferenceException between the check and the call. If a
             // handler throws, the exception reaches the caller and any handlers after it in the
             // list do not run.
-            BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA?.Invoke(this, e, progress);
+            itemProgressChanged?.Invoke(this, e, progress);
         }
 
         /// <summary>
@@ -82,26 +82,26 @@ namespace ImageViewModels
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                LoadingEventHandler eventHandler = PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC;
+                LoadingEventHandler eventHandler = itemCompleted;
                 LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemCompleted, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                LoadingEventHandler eventHandler = PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC;
+                LoadingEventHandler eventHandler = itemCompleted;
                 LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemCompleted, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
@@ -112,7 +112,7 @@ namespace ImageViewModels
         {
             // The text is handed to every handler unchanged. With no subscribers, the call does
             // nothing.
-            PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC?.Invoke(this, e, text);
+            itemCompleted?.Invoke(this, e, text);
         }
 
         /// <summary>
@@ -124,26 +124,26 @@ namespace ImageViewModels
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                LoadingEventHandler eventHandler = DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP;
+                LoadingEventHandler eventHandler = itemFailed;
                 LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemFailed, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                LoadingEventHandler eventHandler = DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP;
+                LoadingEventHandler eventHandler = itemFailed;
                 LoadingEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     LoadingEventHandler value2 = (LoadingEventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemFailed, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
@@ -154,7 +154,7 @@ namespace ImageViewModels
         {
             // Like the other raise methods, this runs the handlers on whichever thread reports the
             // failure, so handlers that touch UI controls must marshal the call themselves.
-            DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP?.Invoke(this, e, text);
+            itemFailed?.Invoke(this, e, text);
         }
 
         /// <summary>
@@ -166,26 +166,26 @@ namespace ImageViewModels
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                ProgressEventHandler eventHandler = DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL;
+                ProgressEventHandler eventHandler = progressChanged;
                 ProgressEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     ProgressEventHandler value2 = (ProgressEventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref progressChanged, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                ProgressEventHandler eventHandler = DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL;
+                ProgressEventHandler eventHandler = progressChanged;
                 ProgressEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     ProgressEventHandler value2 = (ProgressEventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref progressChanged, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
@@ -197,7 +197,7 @@ namespace ImageViewModels
             // Progress is assigned before the handlers run, so a handler that reads Progress sees
             // the value it was just passed. The value is stored even when no handler is attached.
             Progress = progress;
-            DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL?.Invoke(this, e, progress);
+            progressChanged?.Invoke(this, e, progress);
         }
 
         /// <summary>
@@ -208,26 +208,26 @@ namespace ImageViewModels
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                ImagesEventHandler eventHandler = FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH;
+                ImagesEventHandler eventHandler = itemsReceived;
                 ImagesEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     ImagesEventHandler value2 = (ImagesEventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemsReceived, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
             {
-                ImagesEventHandler eventHandler = FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH;
+                ImagesEventHandler eventHandler = itemsReceived;
                 ImagesEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     ImagesEventHandler value2 = (ImagesEventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref itemsReceived, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
@@ -238,7 +238,7 @@ namespace ImageViewModels
         {
             // Every handler gets the same list instance, so a change one handler makes to the list
             // is visible to the handlers that run after it and to the caller.
-            FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH?.Invoke(this, items);
+            itemsReceived?.Invoke(this, items);
         }
 
         /// <summary>
@@ -250,19 +250,19 @@ namespace ImageViewModels
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
             {
-                ImagesProcessedEventHandler eventHandler = GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+                ImagesProcessedEventHandler eventHandler = imagesProcessed;
                 ImagesProcessedEventHandler eventHandler2;
                 do
                 {
                     eventHandler2 = eventHandler;
                     ImagesProcessedEventHandler value2 = (ImagesProcessedEventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange(ref GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref imagesProcessed, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }
             remove
             {
-                ImagesProcessedEventHandler eventHandler = GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+                ImagesProcessedEventHandler eventHandler = imagesProcessed;
                 ImagesProcessedEventHandler eventHandler2;
                 do
                 {
@@ -271,7 +271,7 @@ namespace ImageViewModels
                     // If another thread changed the field after the snapshot was taken, the
                     // returned value differs, and the loop retries the removal against the newer
                     // list.
-                    eventHandler = Interlocked.CompareExchange(ref GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC, value2, eventHandler2);
+                    eventHandler = Interlocked.CompareExchange(ref imagesProcessed, value2, eventHandler2);
                 }
                 while ((object)eventHandler != eventHandler2);
             }

@@ -13,13 +13,13 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddImagesProcessedHandler(ImagesProcessedEventHandler e)
     {
-      ImagesProcessedEventHandler current = this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+      ImagesProcessedEventHandler current = this.imagesProcessed;
       ImagesProcessedEventHandler comparand;
       do
       {
         comparand = current;
         ImagesProcessedEventHandler combined = (ImagesProcessedEventHandler) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ImagesProcessedEventHandler>(ref this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC, combined, comparand);
+        current = Interlocked.CompareExchange<ImagesProcessedEventHandler>(ref this.imagesProcessed, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -27,7 +27,7 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnImagesProcessed(IList<ImageFileItem> e)
     {
-      ImagesProcessedEventHandler imagesProcessed = this.GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
+      ImagesProcessedEventHandler imagesProcessed = this.imagesProcessed;
       if (imagesProcessed == null)
         return;
       imagesProcessed((object) this, e);
@@ -36,13 +36,13 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RemoveProcessingFinishedHandler(ImagesEventHandler e)
     {
-      ImagesEventHandler current = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
+      ImagesEventHandler current = this.processingFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
         ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB, remaining, comparand);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingFinished, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -50,13 +50,13 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddProcessingFinishedHandler(ImagesEventHandler e)
     {
-      ImagesEventHandler current = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
+      ImagesEventHandler current = this.processingFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
         ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB, combined, comparand);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingFinished, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -64,7 +64,7 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnProcessingFinished(IList<ImageFileItem> e)
     {
-      ImagesEventHandler processingFinished = this.DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
+      ImagesEventHandler processingFinished = this.processingFinished;
       if (processingFinished == null)
         return;
       processingFinished((object) this, e);
@@ -73,13 +73,13 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RemoveProcessingAsyncFinishedHandler(ImagesEventHandler e)
     {
-      ImagesEventHandler current = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
+      ImagesEventHandler current = this.processingAsyncFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
         ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB, remaining, comparand);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingAsyncFinished, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -87,13 +87,13 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddProcessingAsyncFinishedHandler(ImagesEventHandler e)
     {
-      ImagesEventHandler current = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
+      ImagesEventHandler current = this.processingAsyncFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
         ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB, combined, comparand);
+        current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingAsyncFinished, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -101,7 +101,7 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnProcessingAsyncFinished(IList<ImageFileItem> e)
     {
-      ImagesEventHandler eventHandler = this.LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
+      ImagesEventHandler eventHandler = this.processingAsyncFinished;
       if (eventHandler == null)
         return;
       eventHandler((object) this, e);
@@ -110,13 +110,13 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RemoveProgressChangedHandler(ExtractionProgressEventHandler e)
     {
-      ExtractionProgressEventHandler current = this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG;
+      ExtractionProgressEventHandler current = this.extractionProgressed;
       ExtractionProgressEventHandler comparand;
       do
       {
         comparand = current;
         ExtractionProgressEventHandler remaining = (ExtractionProgressEventHandler) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG, remaining, comparand);
+        current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.extractionProgressed, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -124,19 +124,19 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddProgressChangedHandler(ExtractionProgressEventHandler e)
     {
-      ExtractionProgressEventHandler current = this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG;
+      ExtractionProgressEventHandler current = this.extractionProgressed;
       ExtractionProgressEventHandler comparand;
       do
       {
         comparand = current;
         ExtractionProgressEventHandler combined = (ExtractionProgressEventHandler) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG, combined, comparand);
+        current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.extractionProgressed, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProgressChanged(ImageFileItem e, float i)
+    public void ExecuteOnExtractionProgressed(ImageFileItem e, float i)
     {
       f closure = new f();
       closure.imageViewModel = e;
@@ -145,21 +145,21 @@ namespace ImageViewModels
         this.Images.Add(closure.imageViewModel);
         AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object) this, AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(2792));
       }
-      if (this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG == null)
+      if (this.extractionProgressed == null)
         return;
-      kr((object) this.JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG, (object) this, (object) closure.imageViewModel, i);
+      kr((object) this.extractionProgressed, (object) this, (object) closure.imageViewModel, i);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RemoveProcessingErrorHandler(ErrorEventHandler e)
     {
-      ErrorEventHandler current = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
+      ErrorEventHandler current = this.processingError;
       ErrorEventHandler comparand;
       do
       {
         comparand = current;
         ErrorEventHandler remaining = (ErrorEventHandler) kj((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI, remaining, comparand);
+        current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.processingError, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -167,13 +167,13 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddProcessingErrorHandler(ErrorEventHandler e)
     {
-      ErrorEventHandler current = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
+      ErrorEventHandler current = this.processingError;
       ErrorEventHandler comparand;
       do
       {
         comparand = current;
         ErrorEventHandler combined = (ErrorEventHandler) kk((object) comparand, (object) e);
-        current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI, combined, comparand);
+        current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.processingError, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
@@ -181,10 +181,10 @@ namespace ImageViewModels
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnProcessingError(ErrorInformation e, LORRONIX.ImageProcessor2.SafeDispatcher i = null)
     {
-      ResultCode code = e.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL;
+      ResultCode code = e.imageProcessorResultCode;
       if (code == default(ResultCode) || code == ResultCode.WarningIpp || code == ResultCode.WarningLibRaw || code == ResultCode.WarningMetadata)
         return;
-      ErrorEventHandler processingError = this.ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
+      ErrorEventHandler processingError = this.processingError;
       if (processingError == null)
         return;
       processingError(this, e, i);

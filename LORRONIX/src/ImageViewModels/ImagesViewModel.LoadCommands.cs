@@ -24,9 +24,9 @@ namespace ImageViewModels
             {
                 string message = (string)jw(jv(ii(), AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3722)), (object)SaveDir);
                 MessageBoxResult result = MessageBoxResult.None;
-                if (MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN != null)
+                if (messageBoxHandler != null)
                 {
-                    result = AJCPDOHKHKBEIFCOEMHDOPKOKDFFOMBEHMCE(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
+                    result = ShowMessageBox(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
                 }
                 if (result != MessageBoxResult.OK)
                 {
@@ -35,7 +35,7 @@ namespace ImageViewModels
                 ip((object)SaveDir);
             }
 
-            frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
+            frameJob = ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(CurrentXmlProfile, null);
             list = new List<ImageFileItem>();
             enumerator = Images.GetEnumerator();
             try
@@ -43,7 +43,7 @@ namespace ImageViewModels
                 while (iw((object)enumerator))
                 {
                     ImageFileItem cb = enumerator.Current;
-                    cb.PKEHIGFHPDIDIOPPDBEMGMCLFFEAGOCNKOEF = true;
+                    cb.IsMarked = true;
                     list.Add(cb);
                 }
             }
@@ -54,13 +54,13 @@ namespace ImageViewModels
                     ix((object)enumerator);
                 }
             }
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2BatchType.SAVING, list, frameJob, new Uri(SaveDir), TargetFileFormat));
+            SetCurrentOperation(new BatchImageProcessor(this, IP2BatchType.SAVING, list, frameJob, new Uri(SaveDir), TargetFileFormat));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool CanExecuteSave(object e)
         {
-            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null && iy((object)Images) > 0)
+            if (GetCurrentOperation() == null && iy((object)Images) > 0)
             {
                 return true;
             }
@@ -71,13 +71,13 @@ namespace ImageViewModels
         [System.Runtime.CompilerServices.SpecialName]
         public virtual ICommand GetLoadFolderCommand()
         {
-            if (AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN == null)
+            if (loadFolderCommand == null)
             {
-                AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN = new RelayCommand(
+                loadFolderCommand = new RelayCommand(
                     ExecuteLoadFolder,
                     CanExecuteLoadFolder);
             }
-            return (ICommand)AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN;
+            return (ICommand)loadFolderCommand;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -113,7 +113,7 @@ namespace ImageViewModels
 
             list = new List<ImageFileItem>();
             enumerator = ((IEnumerable<string>)AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)InputDir, AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(3974), SearchOption.AllDirectories))
-                .Where(new Func<string, bool>(ICCIGMEKEDDHGNFMNJCFKKBNCGMPLHBPKIAL))
+                .Where(new Func<string, bool>(MatchesOpenFileFilter))
                 .AsEnumerable()
                 .GetEnumerator();
             try
@@ -127,7 +127,7 @@ namespace ImageViewModels
                     kf((object)mainClass, (object)uri);
                     kg((object)mainClass, jc((object)filePath));
                     kh((object)mainClass, jd((object)filePath));
-                    AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(uri));
+                    AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GetImageFileFormat(uri));
                     ki((object)mainClass, (object)relativePath);
                     list.Add(mainClass);
                 }
@@ -139,14 +139,14 @@ namespace ImageViewModels
                     ix((object)enumerator);
                 }
             }
-            ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, list, true));
+            ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(CurrentXmlProfile, null);
+            SetCurrentOperation(new ThumbnailExtractor(this, list, true));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool CanExecuteLoadFolder(object e)
         {
-            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null)
+            if (GetCurrentOperation() == null)
             {
                 return true;
             }
@@ -157,13 +157,13 @@ namespace ImageViewModels
         [System.Runtime.CompilerServices.SpecialName]
         public virtual ICommand GetLoadFilesCommand()
         {
-            if (MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM == null)
+            if (loadFilesCommand == null)
             {
-                MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM = new RelayCommand(
+                loadFilesCommand = new RelayCommand(
                     ExecuteLoadFiles,
                     CanExecuteLoadFiles);
             }
-            return (ICommand)MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM;
+            return (ICommand)loadFilesCommand;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -196,7 +196,7 @@ namespace ImageViewModels
             ko((object)openFileDialog, true);
             kp((object)openFileDialog, true);
 
-            flag = openFileDialog.ShowDialog((Window)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC);
+            flag = openFileDialog.ShowDialog((Window)mainWindow);
             if (!flag.HasValue || !flag.Value)
             {
                 return;
@@ -216,21 +216,21 @@ namespace ImageViewModels
                 kf((object)mainClass, (object)uri);
                 kg((object)mainClass, jc((object)filePath));
                 kh((object)mainClass, jd((object)filePath));
-                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(uri));
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GetImageFileFormat(uri));
                 list.Add(mainClass);
             }
             if (jf((object)list) > 0)
             {
                 InputDir = (string)iq(io(im((object)list.First())));
             }
-            ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, list, true));
+            ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(CurrentXmlProfile, null);
+            SetCurrentOperation(new ThumbnailExtractor(this, list, true));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool CanExecuteLoadFiles(object e)
         {
-            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null)
+            if (GetCurrentOperation() == null)
             {
                 return true;
             }
@@ -242,13 +242,13 @@ namespace ImageViewModels
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                if (JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK == null)
+                if (loadFileCommand == null)
                 {
-                    JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK = new RelayCommand(
+                    loadFileCommand = new RelayCommand(
                         ExecuteLoadFile,
                         CanExecuteLoadFile);
                 }
-                return (ICommand)JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK;
+                return (ICommand)loadFileCommand;
             }
         }
 
@@ -268,8 +268,8 @@ namespace ImageViewModels
                 kf((object)droppedClass, (object)droppedUri);
                 kg((object)droppedClass, jc((object)e.ToString()));
                 kh((object)droppedClass, jd((object)e.ToString()));
-                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)droppedClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(droppedUri));
-                HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageLoader(this, droppedClass));
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)droppedClass, GetImageFileFormat(droppedUri));
+                SetCurrentOperation(new ImageLoader(this, droppedClass));
                 return;
             }
 
@@ -302,7 +302,7 @@ namespace ImageViewModels
             ko((object)openFileDialog, true);
             kp((object)openFileDialog, false);
 
-            flag = openFileDialog.ShowDialog((Window)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC);
+            flag = openFileDialog.ShowDialog((Window)mainWindow);
             if (!flag.HasValue || !flag.Value)
             {
                 return;
@@ -321,14 +321,14 @@ namespace ImageViewModels
             kf((object)mainClass, (object)uri);
             kg((object)mainClass, jc(iu((object)openFileDialog)));
             kh((object)mainClass, jd(iu((object)openFileDialog)));
-            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GIFPDFNCBDLMFONMCJGENCOBPLLFJCLHKDHN(uri));
-            HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageLoader(this, mainClass));
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GetImageFileFormat(uri));
+            SetCurrentOperation(new ImageLoader(this, mainClass));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool CanExecuteLoadFile(object e)
         {
-            if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null)
+            if (GetCurrentOperation() == null)
             {
                 return true;
             }
@@ -339,13 +339,13 @@ namespace ImageViewModels
         [System.Runtime.CompilerServices.SpecialName]
         public ICommand GetExtraCommand()
         {
-            if (OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN == null)
+            if (stopCommand == null)
             {
-                OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN = new RelayCommand(
-                    ALIEGLPFIPGDHDJIOFMIBNNPACBCBOFLMJMC,
-                    LJMGOEMBDJAJOEMIGHJHBBCLLJDLJMJIILEB);
+                stopCommand = new RelayCommand(
+                    ExecuteStop,
+                    CanExecuteStop);
             }
-            return (ICommand)OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN;
+            return (ICommand)stopCommand;
         }
     }
 }

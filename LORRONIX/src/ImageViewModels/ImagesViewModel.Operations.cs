@@ -21,20 +21,20 @@ namespace ImageViewModels
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ExecuteStop(object parameter)
 		{
-			if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() != null)
+			if (GetCurrentOperation() != null)
 			{
-				jh(OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA());
+				jh(GetCurrentOperation());
 			}
-			if (!LNMMDNCHLDAEFIJKKLIGPBINBCDMHPMGMNCK)
+			if (!stopRequested)
 			{
-				LNMMDNCHLDAEFIJKKLIGPBINBCDMHPMGMNCK = true;
+				stopRequested = true;
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool CanExecuteStop(object parameter)
 		{
-			if (OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() != null || IsProcessing)
+			if (GetCurrentOperation() != null || IsProcessing)
 			{
 				return true;
 			}
@@ -46,9 +46,9 @@ namespace ImageViewModels
 		{
 			try
 			{
-				EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA = new HDX4ImageProcessor();
-				PEKKAOIGPNBEFFIMNEPEDNMIBLMAHEBJEIAO = ji(EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA);
-				BBMPAJCMKBHAGMPLDKCMLDOIFJHAMNGKNONM = jj(EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA);
+				hdx4ImageProcessor = new HDX4ImageProcessor();
+				PEKKAOIGPNBEFFIMNEPEDNMIBLMAHEBJEIAO = ji(hdx4ImageProcessor);
+				BBMPAJCMKBHAGMPLDKCMLDOIFJHAMNGKNONM = jj(hdx4ImageProcessor);
 			}
 			catch (COMException)
 			{
@@ -57,10 +57,10 @@ namespace ImageViewModels
 			catch (Exception ex)
 			{
 				ErrorInformation error = default(ErrorInformation);
-				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.INITIALIZE_HDX4IMAGEPROCESSOR2;
-				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
-				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
-				DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, null);
+				error.error = IP2ViewModel.IP2Error.INITIALIZE_HDX4IMAGEPROCESSOR2;
+				error.imageProcessorResultCode = ResultCode.ErrorUnclassified;
+				error.ex = ex;
+				OnProcessingError(error, null);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace ImageViewModels
 		{
 			if (images != null && images.Count > 0)
 			{
-				HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, images, false));
+				SetCurrentOperation(new ThumbnailExtractor(this, images, false));
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace ImageViewModels
 				}
 				images.Add(image);
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ThumbnailExtractor(this, images, true));
+			SetCurrentOperation(new ThumbnailExtractor(this, images, true));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -109,8 +109,8 @@ namespace ImageViewModels
 			image.FileNameWithoutExtension = Path.GetFileNameWithoutExtension(path);
 			image.FileFormat = GetImageFileFormat(uri);
 			images.Add(image);
-			IFrameJob frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.LOADING, images, frameJob, new Uri(SaveDir), TargetFileFormat));
+			IFrameJob frameJob = ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(CurrentXmlProfile, null);
+			SetCurrentOperation(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.LOADING, images, frameJob, new Uri(SaveDir), TargetFileFormat));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -122,7 +122,7 @@ namespace ImageViewModels
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void QueueImageTask(ImageFileItem image)
 		{
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageLoader(this, image));
+			SetCurrentOperation(new ImageLoader(this, image));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -131,21 +131,21 @@ namespace ImageViewModels
 			IFrameJob frameJob;
 			try
 			{
-				frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
+				frameJob = ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(CurrentXmlProfile, null);
 			}
 			catch (Exception ex)
 			{
 				ErrorInformation error = default(ErrorInformation);
-				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.SAVING_IMAGE;
-				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
-				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
-				error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = CurrentImage;
-				DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, null);
+				error.error = IP2ViewModel.IP2Error.SAVING_IMAGE;
+				error.imageProcessorResultCode = ResultCode.ErrorUnclassified;
+				error.ex = ex;
+				error.imageViewModel = CurrentImage;
+				OnProcessingError(error, null);
 				return;
 			}
 			IList<ImageFileItem> images = new List<ImageFileItem>();
 			images.Add(CurrentImage);
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageSaver(this, CurrentImage, path));
+			SetCurrentOperation(new ImageSaver(this, CurrentImage, path));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -161,7 +161,7 @@ namespace ImageViewModels
 			{
 				string message = string.Format(TranslationManager.Instance.GetString(MDKNOLMJIHAOOGKIBPAGIKFJHEMIPPOMFLDL.OBFMIKMJHHLBMPKGNFOFNCICLKNEKPMBHPBE.DNAHBJHLODABAAGAOBNAGFHGEJPDNLFCAIFG(3722)), folder);
 				MessageBoxResult result = MessageBoxResult.None;
-				if (MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN != null)
+				if (messageBoxHandler != null)
 				{
 					result = ShowMessageBox(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
 				}
@@ -174,13 +174,13 @@ namespace ImageViewModels
 					return;
 				}
 			}
-			frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(CurrentXmlProfile, null);
+			frameJob = ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(CurrentXmlProfile, null);
 			batch = new List<ImageFileItem>();
 			foreach (ImageFileItem image in images)
 			{
 				batch.Add(image);
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, batch, frameJob, new Uri(folder), TargetFileFormat));
+			SetCurrentOperation(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, batch, frameJob, new Uri(folder), TargetFileFormat));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -201,20 +201,20 @@ namespace ImageViewModels
 			IImageFrame frame = null;
 			try
 			{
-				frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(xmlProfile, null);
+				frameJob = ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(xmlProfile, null);
 				frame = (IImageFrame)jl(image);
 			}
 			catch (Exception ex)
 			{
 				ErrorInformation error = default(ErrorInformation);
-				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.EXECUTING;
-				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
-				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
-				error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = image;
-				DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, null);
+				error.error = IP2ViewModel.IP2Error.EXECUTING;
+				error.imageProcessorResultCode = ResultCode.ErrorUnclassified;
+				error.ex = ex;
+				error.imageViewModel = image;
+				OnProcessingError(error, null);
 				return;
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new JobExecutor(this, image, frame, frameJob, false));
+			SetCurrentOperation(new JobExecutor(this, image, frame, frameJob, false));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -235,32 +235,32 @@ namespace ImageViewModels
 			IImageFrame frame = null;
 			try
 			{
-				frameJob = ((HDX4ImageProcessor)EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(xmlProfile, null);
+				frameJob = ((HDX4ImageProcessor)hdx4ImageProcessor).CreateFrameJobFromXml(xmlProfile, null);
 				frame = (IImageFrame)jl(image);
 			}
 			catch (Exception ex)
 			{
 				ErrorInformation error = default(ErrorInformation);
-				error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.EXECUTING;
-				error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
-				error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = ex;
-				error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = image;
-				DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, null);
+				error.error = IP2ViewModel.IP2Error.EXECUTING;
+				error.imageProcessorResultCode = ResultCode.ErrorUnclassified;
+				error.ex = ex;
+				error.imageViewModel = image;
+				OnProcessingError(error, null);
 				return;
 			}
-			HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new JobExecutor(this, image, frame, frameJob, true));
+			SetCurrentOperation(new JobExecutor(this, image, frame, frameJob, true));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void AddMessageBoxHandler(ImagesViewModel.MessageBoxEventHandler handler)
 		{
-			ImagesViewModel.MessageBoxEventHandler current = MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN;
+			ImagesViewModel.MessageBoxEventHandler current = messageBoxHandler;
 			ImagesViewModel.MessageBoxEventHandler previous;
 			do
 			{
 				previous = current;
 				ImagesViewModel.MessageBoxEventHandler combined = (ImagesViewModel.MessageBoxEventHandler)Delegate.Combine(previous, handler);
-				current = Interlocked.CompareExchange(ref MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN, combined, previous);
+				current = Interlocked.CompareExchange(ref messageBoxHandler, combined, previous);
 			}
 			while ((object)current != (object)previous);
 		}
@@ -268,13 +268,13 @@ namespace ImageViewModels
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void RemoveMessageBoxHandler(ImagesViewModel.MessageBoxEventHandler handler)
 		{
-			ImagesViewModel.MessageBoxEventHandler current = MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN;
+			ImagesViewModel.MessageBoxEventHandler current = messageBoxHandler;
 			ImagesViewModel.MessageBoxEventHandler previous;
 			do
 			{
 				previous = current;
 				ImagesViewModel.MessageBoxEventHandler remaining = (ImagesViewModel.MessageBoxEventHandler)Delegate.Remove(previous, handler);
-				current = Interlocked.CompareExchange(ref MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN, remaining, previous);
+				current = Interlocked.CompareExchange(ref messageBoxHandler, remaining, previous);
 			}
 			while ((object)current != (object)previous);
 		}
@@ -282,9 +282,9 @@ namespace ImageViewModels
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage icon, MessageBoxResult defaultResult, MessageBoxOptions options)
 		{
-			if (MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN != null)
+			if (messageBoxHandler != null)
 			{
-				return MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN?.Invoke(this, message, buttons, icon, defaultResult, options) ?? MessageBoxResult.None;
+				return messageBoxHandler?.Invoke(this, message, buttons, icon, defaultResult, options) ?? MessageBoxResult.None;
 			}
 			return MessageBoxResult.None;
 		}
@@ -292,13 +292,13 @@ namespace ImageViewModels
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void AddNotificationHandler(ImagesViewModel.DirectoryChangedEventHandler handler)
 		{
-			ImagesViewModel.DirectoryChangedEventHandler current = DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
+			ImagesViewModel.DirectoryChangedEventHandler current = inputDirChanged;
 			ImagesViewModel.DirectoryChangedEventHandler previous;
 			do
 			{
 				previous = current;
 				ImagesViewModel.DirectoryChangedEventHandler combined = (ImagesViewModel.DirectoryChangedEventHandler)Delegate.Combine(previous, handler);
-				current = Interlocked.CompareExchange(ref DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD, combined, previous);
+				current = Interlocked.CompareExchange(ref inputDirChanged, combined, previous);
 			}
 			while ((object)current != (object)previous);
 		}

@@ -23,12 +23,12 @@ namespace ImageViewModels
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
 			{
-				return (string)this.KCLFOEEFKMOCADIAAMBBHGKADODHLGGKBDNJ;
+				return (string)this.currentXmlProfile;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
 			{
-				this.KCLFOEEFKMOCADIAAMBBHGKADODHLGGKBDNJ = value;
+				this.currentXmlProfile = value;
 				this.NotifyPropertyChanged("CurrentXmlProfile");
 			}
 		}
@@ -37,12 +37,12 @@ namespace ImageViewModels
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.LEJHOCGNBEJFGNLJMDAAIAJLOHNGCNHMBCHB;
+				return this.targetFileFormat;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
 			{
-				this.LEJHOCGNBEJFGNLJMDAAIAJLOHNGCNHMBCHB = value;
+				this.targetFileFormat = value;
 				this.NotifyPropertyChanged("TargetFileFormat");
 				this.NotifyPropertyChanged("TargetFileFormatString");
 			}
@@ -52,12 +52,12 @@ namespace ImageViewModels
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.HMOEMAGKFFHAPHDPADHMAALMAFOBLADBCGMI;
+				return this.preventEnteringFromSleep;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
 			{
-				this.HMOEMAGKFFHAPHDPADHMAALMAFOBLADBCGMI = value;
+				this.preventEnteringFromSleep = value;
 				this.NotifyPropertyChanged("PreventEnteringFromSleep");
 			}
 		}
@@ -89,26 +89,26 @@ namespace ImageViewModels
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
 			{
-				return (ImageFileItem)this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM;
+				return (ImageFileItem)this.currentImage;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
 			{
-				if (this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM != null && this.BEFJICILLNPJIALHKFOHNGDMHNHFIIDCCIAC != (object)value)
+				if (this.currentImage != null && this.currentOperation != (object)value)
 				{
-					jq(this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM, null);
-					jr(this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM, null);
-					js(this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM, null);
-					jt(this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM, null);
-					ju(this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM, null);
+					jq(this.currentImage, null);
+					jr(this.currentImage, null);
+					js(this.currentImage, null);
+					jt(this.currentImage, null);
+					ju(this.currentImage, null);
 				}
-				this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM = value;
+				this.currentImage = value;
 				this.NotifyPropertyChanged("CurrentImage");
-				AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL();
-				if (this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM != null)
+				InvalidateCommands();
+				if (this.currentImage != null)
 				{
-					ImageFileItem image = (ImageFileItem)this.JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM;
-					this.FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB?.Invoke(this, image, image.JPBJEHCMNFLJALIDOFHHPBJDLNHFCEECMOEK);
+					ImageFileItem image = (ImageFileItem)this.currentImage;
+					this.foundAspectRatio?.Invoke(this, image, image.FilePath);
 				}
 			}
 		}
@@ -117,12 +117,12 @@ namespace ImageViewModels
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.NABBEEMGDJGPHNAPOHJKBLMIINPPOBAOFEGE;
+				return this.loadThumbnails;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
 			{
-				this.NABBEEMGDJGPHNAPOHJKBLMIINPPOBAOFEGE = value;
+				this.loadThumbnails = value;
 				this.NotifyPropertyChanged("LoadThumbnails");
 			}
 		}
@@ -131,11 +131,11 @@ namespace ImageViewModels
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			get
 			{
-				if (this.PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG == null)
+				if (this.saveFileCommand == null)
 				{
-					this.PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG = new RelayCommand(new Action<object>(this.ExecuteSaveFile), new Predicate<object>(this.CanExecuteSaveFile));
+					this.saveFileCommand = new RelayCommand(new Action<object>(this.ExecuteSaveFile), new Predicate<object>(this.CanExecuteSaveFile));
 				}
-				return (ICommand)this.PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG;
+				return (ICommand)this.saveFileCommand;
 			}
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -147,9 +147,9 @@ namespace ImageViewModels
             {
                 string message = "Files will be written to '" + this.SaveDir + "'";
                 MessageBoxResult result = MessageBoxResult.None;
-                if (this.MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN != null)
+                if (this.messageBoxHandler != null)
                 {
-                    result = AJCPDOHKHKBEIFCOEMHDOPKOKDFFOMBEHMCE(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
+                    result = ShowMessageBox(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
                 }
                 if (result != MessageBoxResult.OK)
                 {
@@ -157,25 +157,25 @@ namespace ImageViewModels
                 }
                 Directory.CreateDirectory(this.SaveDir);
             }
-            frameJob = ((HDX4ImageProcessor)this.EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(this.CurrentXmlProfile, null);
+            frameJob = ((HDX4ImageProcessor)this.hdx4ImageProcessor).CreateFrameJobFromXml(this.CurrentXmlProfile, null);
             images = new List<ImageFileItem>();
             images.Add(this.CurrentImage);
-            this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
+            this.SetCurrentOperation(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
         }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool CanExecuteSaveFile(object e)
 		{
-			return this.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null && this.CurrentImage != null;
+			return this.GetCurrentOperation() == null && this.CurrentImage != null;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Runtime.CompilerServices.SpecialName]
-        public virtual ICommand MEJAJIDKINGOBBDBIBOELIEOIJMDCIJLKGAO()
+        public virtual ICommand GetSaveFileAsCommand()
         {
-            if (this.LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK == null)
+            if (this.saveFileAsCommand == null)
             {
-                this.LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK = new RelayCommand(new Action<object>(this.ExecuteSaveFileAs), new Predicate<object>(this.CanExecuteSaveFileAs));
+                this.saveFileAsCommand = new RelayCommand(new Action<object>(this.ExecuteSaveFileAs), new Predicate<object>(this.CanExecuteSaveFileAs));
             }
-            return (ICommand)this.LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK;
+            return (ICommand)this.saveFileAsCommand;
         }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
  		private void ExecuteSaveFileAs(object e)
@@ -183,7 +183,7 @@ namespace ImageViewModels
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             if (e != null)
             {
-                string directory = FileSystemUtils.GetDirectoryName(this.CurrentImage.JPBJEHCMNFLJALIDOFHHPBJDLNHFCEECMOEK);
+                string directory = FileSystemUtils.GetDirectoryName(this.CurrentImage.FilePath);
                 if (Directory.Exists(directory))
                 {
                     saveFileDialog.InitialDirectory = directory;
@@ -207,7 +207,7 @@ namespace ImageViewModels
                     saveFileDialog.InitialDirectory = this.SaveDir;
                 }
             }
-            saveFileDialog.FileName = Path.GetFileNameWithoutExtension(this.CurrentImage.JPBJEHCMNFLJALIDOFHHPBJDLNHFCEECMOEK);
+            saveFileDialog.FileName = Path.GetFileNameWithoutExtension(this.CurrentImage.FilePath);
             saveFileDialog.FilterIndex = this.SaveFileFilterIndex;
             try
             {
@@ -219,29 +219,29 @@ namespace ImageViewModels
                 saveFileDialog.Filter = this.SaveFileFilter;
             }
             ka(saveFileDialog, it(this.CurrentImage));
-            bool? flag = saveFileDialog.ShowDialog((Window)this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC);
+            bool? flag = saveFileDialog.ShowDialog((Window)this.mainWindow);
             if (!flag.HasValue || !flag.Value)
             {
                 return;
             }
             string fileName = saveFileDialog.FileName;
             new Uri(fileName);
-            this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new ImageSaver(this, this.CurrentImage, fileName));
+            this.SetCurrentOperation(new ImageSaver(this, this.CurrentImage, fileName));
         }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool CanExecuteSaveFileAs(object e)
 		{
-			return this.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == null && this.CurrentImage != null;
+			return this.GetCurrentOperation() == null && this.CurrentImage != null;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Runtime.CompilerServices.SpecialName]
-		public ICommand PPHPKMKAOPJCPFEHBFGHKFENCOCJECPPIBKC()
+		public ICommand GetSaveImagesCommand()
 		{
-			if (this.DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI == null)
+			if (this.saveImagesCommand == null)
 			{
-				this.DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI = new RelayCommand(new Action<object>(this.ExecuteSaveImages), new Predicate<object>(this.CanExecuteSaveImages));
+				this.saveImagesCommand = new RelayCommand(new Action<object>(this.ExecuteSaveImages), new Predicate<object>(this.CanExecuteSaveImages));
 			}
-			return (ICommand)this.DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI;
+			return (ICommand)this.saveImagesCommand;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void ExecuteSaveImages(object e)
@@ -252,9 +252,9 @@ namespace ImageViewModels
 			{
 				string message = "Files will be written to '" + this.SaveDir + "'";
 				MessageBoxResult result = MessageBoxResult.None;
-				if (this.MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN != null)
+				if (this.messageBoxHandler != null)
 				{
-					result = AJCPDOHKHKBEIFCOEMHDOPKOKDFFOMBEHMCE(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
+					result = ShowMessageBox(message, MessageBoxButton.OKCancel, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
 				}
 				if (result != MessageBoxResult.OK)
 				{
@@ -262,21 +262,21 @@ namespace ImageViewModels
 				}
 				Directory.CreateDirectory(this.SaveDir);
 			}
-			frameJob = ((HDX4ImageProcessor)this.EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA).CreateFrameJobFromXml(this.CurrentXmlProfile, null);
+			frameJob = ((HDX4ImageProcessor)this.hdx4ImageProcessor).CreateFrameJobFromXml(this.CurrentXmlProfile, null);
 			images = new List<ImageFileItem>();
 			foreach (ImageFileItem image in this.Images)
 			{
-				if (image.GGCFOEBLMBPGIDFFLLHDCDCGJHGOODIAFPMI())
+				if (image.IsChecked)
 				{
 					images.Add(image);
 				}
 			}
-			this.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
+			this.SetCurrentOperation(new BatchImageProcessor(this, IP2ViewModel.IP2BatchType.SAVING, images, frameJob, new Uri(this.SaveDir), this.TargetFileFormat));
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool CanExecuteSaveImages(object e)
 		{
-			if (this.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() != null)
+			if (this.GetCurrentOperation() != null)
 			{
 				return false;
 			}
@@ -301,13 +301,13 @@ namespace ImageViewModels
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Runtime.CompilerServices.SpecialName]
-		public ICommand AIHHNAILFPPLAOEFDJGKFMEGBEBPHJCPNFDJ()
+		public ICommand GetSaveCommand()
 		{
-			if (this.JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ == null)
+			if (this.saveCommand == null)
 			{
-				this.JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ = new RelayCommand(new Action<object>(this.PEDCNIDMKMBMCHFOCINIEFEKBHJJJDPMDLGN), new Predicate<object>(this.NCOBOFGCIJCAFFMBFNGDIFOMCBJHKDENPAGH));
+				this.saveCommand = new RelayCommand(new Action<object>(this.ExecuteSave), new Predicate<object>(this.CanExecuteSave));
 			}
-			return (ICommand)this.JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ;
+			return (ICommand)this.saveCommand;
 		}
 	}
 }

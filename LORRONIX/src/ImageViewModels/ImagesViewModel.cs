@@ -2,12 +2,12 @@ namespace ImageViewModels
 {
     internal partial class ImagesViewModel : BaseViewModel
 	{
-		public object JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC;
-		public object EDONEJDCPLIPGIAMILEJJAALIOJNNJPHAFCA;
+		public object mainWindow;
+		public object hdx4ImageProcessor;
 		public object PEKKAOIGPNBEFFIMNEPEDNMIBLMAHEBJEIAO;
 		public object BBMPAJCMKBHAGMPLDKCMLDOIFJHAMNGKNONM;
-		internal object BEFJICILLNPJIALHKFOHNGDMHNHFIIDCCIAC;
-		public bool LNMMDNCHLDAEFIJKKLIGPBINBCDMHPMGMNCK;
+		internal object currentOperation;
+		public bool stopRequested;
 		private object _jobViewModel;
 		private System.Collections.ObjectModel.ObservableCollection<ImageFileItem> _images;
 		private double _progress;
@@ -23,58 +23,58 @@ namespace ImageViewModels
 		private object _openFileFilter;
 		private object _openFileFilterDirectory;
 		private uint _thumbnailSize;
-		private object KCLFOEEFKMOCADIAAMBBHGKADODHLGGKBDNJ;
-		private LORRONIX.ImageProcessor2.Interop.ImageFileFormat LEJHOCGNBEJFGNLJMDAAIAJLOHNGCNHMBCHB;
-		private bool HMOEMAGKFFHAPHDPADHMAALMAFOBLADBCGMI;
-		private object JDFDDDHGEFHBPCFKMMEECCCLCJPDDDGANCKM;
-		private bool NABBEEMGDJGPHNAPOHJKBLMIINPPOBAOFEGE;
-		private object PHJAEDBOFIPMHANDNCFOFDONGKNDGMMNALOG;
-		private object LKGFFOFJPALPCELGFCIIPNBHFAKKJBFNKNKK;
-		private object DFJDIDCDCALMFIDFPGMIALHOIBGFCFMGHLJI;
-		private object JKKLNKANOJLKBMKPMIONMICNGFNPLJPGKDOJ;
-		private object AKEOKJBFBJGEMFCJOOEEGCCFANKIHJLEEODN;
-		private object MEMKDBKLNCMDMFIAIHKPAHIAMPCKMKOGAKGM;
-		private object JLNEJKPMNJKGJNKHICENAFLBNLLACLHILKMK;
-		private object OJLKAMIOHANFDMEIPNALPPLBBEINDKEBHJFN;
-		private ImagesViewModel.MessageBoxEventHandler MGMLJBPMODDFDNGIAHMPODJNKGEGODDGCHDN;
-		private ImagesViewModel.DirectoryChangedEventHandler DNBGPGPAOJHEDGFPKPFAJPGMBHOACBFFEMHD;
-		private ImagesViewModel.DirectoryChangedEventHandler MBJCLJKBAOOJPNFHJHNFBGLLOCOAKPGMNLIE;
-		private ImagesViewModel.LoadingEventHandler FDBNHOMDNIMPNELDEFPAAAJJCECODJPMOGCB;
-		private ImagesViewModel.BatchItemEventHandler MIDGBMLABEHMGNGCALDHDMEBCIGJBJDMIBBG;
-		private ImagesViewModel.BatchApproveEventHandler DGJPENLFHAFPGJIPKDGANMNALNGKOKEMFIOL;
-		private ImagesViewModel.ApproveSavingEventHandler KCMKGPKNAHNJKFDKFHONCLLNPDMIDBAOFPLJ;
-		private ImagesViewModel.BatchProgressEventHandler EBJMIDBBLKAPIAEAOJKJMKECACFNJJNMHPPI;
-		private ImagesViewModel.BatchOverallProgressEventHandler ALENEBDEIJEADNIKDHHBAFKKPGOMNGAGDAAL;
-		private ImagesViewModel.BatchEventHandler FMFKBENACEOONOPOOKOHOEIDGOGLEKAJHIDO;
-		private ImagesViewModel.BatchEventHandler HPBPMDCKJFMBFAEDEGPIDNNJOHGCHAPPELPM;
-		private ImagesViewModel.BatchErrorEventHandler OGJNANLCNHPCIKKLJAHLPLLIHIPOAEKBGMDO;
-		private ImagesViewModel.LoadingEventHandler NFKPOIMNLNJDCDFNBMGCEECCDLFCOENOPGNL;
-		private ImagesViewModel.LoadingEventHandler EFMIGBFBMKELECELLILBFLBMFHLJPPJLNAHI;
-		private ImagesViewModel.ProgressEventHandler ABNKPKJEHBBPIDIEKPBBNGGENJHKNNKBHOGH;
-		private ImagesViewModel.LoadingEventHandler LDJBKOHBBGGPPGBOHAMKAHCADBFNJLECMEJP;
-		private ImagesViewModel.LoadingEventHandler CHPKBGIPABNGOBBOLDNDNFMEHKCKPPAJAAFA;
-		private ImagesViewModel.ProgressEventHandler BIFDNBHMHHFDGJKIONEJJDDNAPKEHCOJGHLA;
-		private ImagesViewModel.LoadingEventHandler PENOAFCKFKIKAACAAIAECJAEBIKHBFGHCFJC;
-		private ImagesViewModel.LoadingEventHandler DGLMNKNFEOCILHGIBBJENGJBIHHGFIJBIJPP;
-		private ImagesViewModel.ProgressEventHandler DPLGAJJBMJLPJAKBFFNOEAAEFIGEFEBEDECL;
-		private ImagesViewModel.ImagesEventHandler FKCBCAPMHMFGBLKDCFMMAEFGLJEEMCDAHIMH;
-		private ImagesViewModel.ImagesProcessedEventHandler GIPCIGPPJAHAJPAOBFLENHJEBCDPBGLECHNC;
-		private ImagesViewModel.ImagesEventHandler DAGENLLNGHAFAEBDJAMLJLLJFICHJCMECHOB;
-		private ImagesViewModel.ImagesEventHandler LAMMCANJENBNBNLCKIAIAEMHGOMJMBIOMEBB;
-		private ImagesViewModel.ExtractionProgressEventHandler JENPDOIPAHMFCPPLPJEGEDHFABNMCEKJHMFG;
-		private ImagesViewModel.ErrorEventHandler ICDIDPGOKIFBKLIEDFADGKLGLOPCBPHJNFBI;
+		private object currentXmlProfile;
+		private LORRONIX.ImageProcessor2.Interop.ImageFileFormat targetFileFormat;
+		private bool preventEnteringFromSleep;
+		private object currentImage;
+		private bool loadThumbnails;
+		private object saveFileCommand;
+		private object saveFileAsCommand;
+		private object saveImagesCommand;
+		private object saveCommand;
+		private object loadFolderCommand;
+		private object loadFilesCommand;
+		private object loadFileCommand;
+		private object stopCommand;
+		private ImagesViewModel.MessageBoxEventHandler messageBoxHandler;
+		private ImagesViewModel.DirectoryChangedEventHandler inputDirChanged;
+		private ImagesViewModel.DirectoryChangedEventHandler saveDirChanged;
+		private ImagesViewModel.LoadingEventHandler foundAspectRatio;
+		private ImagesViewModel.BatchItemEventHandler willStartRun;
+		private ImagesViewModel.BatchApproveEventHandler willStartJob;
+		private ImagesViewModel.ApproveSavingEventHandler approveSaving;
+		private ImagesViewModel.BatchProgressEventHandler batchProgressed;
+		private ImagesViewModel.BatchOverallProgressEventHandler batchOverallProgressed;
+		private ImagesViewModel.BatchEventHandler batchSucceeded;
+		private ImagesViewModel.BatchEventHandler batchCanceled;
+		private ImagesViewModel.BatchErrorEventHandler batchError;
+		private ImagesViewModel.LoadingEventHandler loadingSucceeded;
+		private ImagesViewModel.LoadingEventHandler loadingCanceled;
+		private ImagesViewModel.ProgressEventHandler loadingProgressed;
+		private ImagesViewModel.LoadingEventHandler transformationSucceeded;
+		private ImagesViewModel.LoadingEventHandler transformationCanceled;
+		private ImagesViewModel.ProgressEventHandler itemProgressChanged;
+		private ImagesViewModel.LoadingEventHandler itemCompleted;
+		private ImagesViewModel.LoadingEventHandler itemFailed;
+		private ImagesViewModel.ProgressEventHandler progressChanged;
+		private ImagesViewModel.ImagesEventHandler itemsReceived;
+		private ImagesViewModel.ImagesProcessedEventHandler imagesProcessed;
+		private ImagesViewModel.ImagesEventHandler processingFinished;
+		private ImagesViewModel.ImagesEventHandler processingAsyncFinished;
+		private ImagesViewModel.ExtractionProgressEventHandler extractionProgressed;
+		private ImagesViewModel.ErrorEventHandler processingError;
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal LORRONIX.ImageProcessor2.CancelableOperation OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA()
+		internal LORRONIX.ImageProcessor2.CancelableOperation GetCurrentOperation()
 		{
-			return (LORRONIX.ImageProcessor2.CancelableOperation)BEFJICILLNPJIALHKFOHNGDMHNHFIIDCCIAC;
+			return (LORRONIX.ImageProcessor2.CancelableOperation)currentOperation;
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal void HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(
+		internal void SetCurrentOperation(
 			LORRONIX.ImageProcessor2.CancelableOperation e)
 		{
-			this.BEFJICILLNPJIALHKFOHNGDMHNHFIIDCCIAC = e;
-			if (this.BEFJICILLNPJIALHKFOHNGDMHNHFIIDCCIAC == null)
+			this.currentOperation = e;
+			if (this.currentOperation == null)
 			{
 				this.IsSingleProcessing = false;
 			}
@@ -82,7 +82,7 @@ namespace ImageViewModels
 			{
 				this.IsSingleProcessing = true;
 			}
-			AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL();
+			InvalidateCommands();
 		}
 		
 		public ImageJobViewModel JobViewModel
@@ -142,7 +142,7 @@ namespace ImageViewModels
 			{
 				this._isProcessing = value;
 				OnPropertyChanged(nameof(IsProcessing));
-				AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL();
+				InvalidateCommands();
 			}
 		}
 		
@@ -158,7 +158,7 @@ namespace ImageViewModels
 			{
 				this._isMultiProcessing = value;
 				OnPropertyChanged(nameof(IsMultiProcessing));
-				AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL();
+				InvalidateCommands();
 				this.IsProcessing = value;
 			}
 		}
@@ -176,7 +176,7 @@ namespace ImageViewModels
 				this._isSingleProcessing = value;
 				this.Progress = 0.0;
 				OnPropertyChanged(nameof(IsSingleProcessing));
-				AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL();
+				InvalidateCommands();
 				this.IsProcessing = value;
 			}
 		}
@@ -192,7 +192,7 @@ namespace ImageViewModels
 			set
 			{
 				this._saveDir = value;
-				IIONLBDHPCODFLGGHAPDKONNBJJFNLPKIAJN((string)this._saveDir);
+				OnSaveDirChanged((string)this._saveDir);
 				OnPropertyChanged(nameof(SaveDir));
 			}
 		}
@@ -208,7 +208,7 @@ namespace ImageViewModels
 			set
 			{
 				this._inputDir = value;
-				FNEOPGIPNPIMNJFOEDJBLMPDGAJJHNHMDJCB((string)this._inputDir);
+				OnInputDirChanged((string)this._inputDir);
 				OnPropertyChanged(nameof(InputDir));
 			}
 		}

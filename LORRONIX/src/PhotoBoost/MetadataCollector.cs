@@ -13,7 +13,7 @@ namespace PhotoBoost
         public MetadataCollector()
         {
             this.Metadata = new Dictionary<string, Object>();
-            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
+            InitializeInstance(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

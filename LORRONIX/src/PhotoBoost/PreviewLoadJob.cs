@@ -38,14 +38,14 @@ namespace PhotoBoost
         protected override void HandleError(Exception e)
         {
             ErrorInformation error = default(ErrorInformation);
-            error.JOOAIALNNLBIOFMHMOFBNFLCCJKGHLKCCPHK = IP2ViewModel.IP2Error.EXECUTING;
-            error.HDHIPFBGOPFFFKJPLNGLHFDJEBACIBHEDBAL = ResultCode.ErrorUnclassified;
-            error.JNJHCNOLOOFGNNFPMPNHAEHALLAJNCKBKHOA = e;
-            error.MBNFJBFJFPPLDPJEEHOMOFGAJLDBDFHNJGIN = file;
-            viewModel.DIBGCBKHGEEPMFPCAJILNPNCIMJHOACOKJHG(error, this.dispatcher);
-            if (viewModel.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == this)
+            error.error = IP2ViewModel.IP2Error.EXECUTING;
+            error.imageProcessorResultCode = ResultCode.ErrorUnclassified;
+            error.ex = e;
+            error.imageViewModel = file;
+            viewModel.OnProcessingError(error, this.dispatcher);
+            if (viewModel.GetCurrentOperation() == this)
             {
-                viewModel.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                viewModel.SetCurrentOperation(null);
             }
         }
 
@@ -68,26 +68,26 @@ namespace PhotoBoost
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReportProgress(float progress)
         {
-            viewModel.PKGLOIJIFBACFHHOLDNCOGBMCMINIJFOHKMM(file, progress);
+            viewModel.ExecuteOnTransformationProgressed(file, progress);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CancelJob()
         {
-            viewModel.PNBJJKLHNEGKIJMLHAELNCHNEGPNPIFMKAGC(file, filePath);
-            if (viewModel.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == this)
+            viewModel.ExecuteOnTransformationCanceled(file, filePath);
+            if (viewModel.GetCurrentOperation() == this)
             {
-                viewModel.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                viewModel.SetCurrentOperation(null);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CompleteJob()
         {
-            viewModel.MJIEIHENKGPCNKNILIKFEOJJJMOFBIALNJEJ(file, filePath);
-            if (viewModel.OGDPFJFBMFADJKFDDLDOPODMHGKAIGJGNBAA() == this)
+            viewModel.ExecuteOnTransformationSucceeded(file, filePath);
+            if (viewModel.GetCurrentOperation() == this)
             {
-                viewModel.HGKMGLCIGENNNCEKNIOLAPGOGGIKDOFFECIH(null);
+                viewModel.SetCurrentOperation(null);
             }
         }
     }

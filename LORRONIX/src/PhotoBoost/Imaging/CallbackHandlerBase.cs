@@ -24,7 +24,7 @@ namespace PhotoBoost.Imaging
 		public CallbackHandlerBase(uint primary, uint secondary)
 		{
 			InitializeRuntime();
-			AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
+			InitializeInstance(this);
 			secondaryTrait = secondary;
 			primaryTrait = primary;
 		}

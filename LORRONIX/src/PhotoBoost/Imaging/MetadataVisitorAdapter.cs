@@ -12,7 +12,7 @@ namespace PhotoBoost.Imaging
 		public MetadataVisitorAdapter(IMetadataVisitor visitor)
 		{
 			InitializeRuntime();
-			AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
+			InitializeInstance(this);
 			metadataVisitor = visitor;
 		}
 

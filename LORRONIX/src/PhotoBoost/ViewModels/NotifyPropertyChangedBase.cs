@@ -56,7 +56,7 @@ namespace PhotoBoost.ViewModels
 		public NotifyPropertyChangedBase()
 		{
 			InitializeRuntime();
-			AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
+			InitializeInstance(this);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
