@@ -136,10 +136,10 @@ namespace ImageViewModels
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void ExecuteOnExtractionProgressed(ImageFileItem e, float i)
+    public void ExecuteOnExtractionProgressed(ImageFileItem image, float progress)
     {
       f closure = new f();
-      closure.imageViewModel = e;
+      closure.imageViewModel = image;
       if (!this.Images.Contains(closure.imageViewModel) && Enumerable.Count<ImageFileItem>(Enumerable.Where<ImageFileItem>((IEnumerable<ImageFileItem>) this.Images, new Func<ImageFileItem, bool>(closure.cj))) == 0)
       {
         this.Images.Add(closure.imageViewModel);
@@ -147,7 +147,7 @@ namespace ImageViewModels
       }
       if (this.extractionProgressed == null)
         return;
-      kr((object) this.extractionProgressed, (object) this, (object) closure.imageViewModel, i);
+      kr((object) this.extractionProgressed, (object) this, (object) closure.imageViewModel, progress);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -179,21 +179,21 @@ namespace ImageViewModels
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProcessingError(ErrorInformation e, LORRONIX.ImageProcessor2.SafeDispatcher i = null)
+    public void OnProcessingError(ErrorInformation error, LORRONIX.ImageProcessor2.SafeDispatcher dispatcher = null)
     {
-      ResultCode code = e.imageProcessorResultCode;
+      ResultCode code = error.imageProcessorResultCode;
       if (code == default(ResultCode) || code == ResultCode.WarningIpp || code == ResultCode.WarningLibRaw || code == ResultCode.WarningMetadata)
         return;
       ErrorEventHandler processingError = this.processingError;
       if (processingError == null)
         return;
-      processingError(this, e, i);
+      processingError(this, error, dispatcher);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private bool MatchesOpenFileFilter(string e)
+    private bool MatchesOpenFileFilter(string fileName)
     {
-      return kl((object) e, jo((object) new string[5]
+      return kl((object) fileName, jo((object) new string[5]
       {
         (string) AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(4094),
         this.OpenFileFilterDirectory,

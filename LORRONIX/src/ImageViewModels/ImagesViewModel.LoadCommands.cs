@@ -42,9 +42,9 @@ namespace ImageViewModels
             {
                 while (iw((object)enumerator))
                 {
-                    ImageFileItem cb = enumerator.Current;
-                    cb.IsMarked = true;
-                    list.Add(cb);
+                    ImageFileItem image = enumerator.Current;
+                    image.IsMarked = true;
+                    list.Add(image);
                 }
             }
             finally
@@ -121,15 +121,15 @@ namespace ImageViewModels
                 while (iw((object)enumerator))
                 {
                     string filePath = enumerator.Current;
-                    ImageFileItem mainClass = new ImageFileItem();
+                    ImageFileItem image = new ImageFileItem();
                     Uri uri = new Uri(filePath);
                     string relativePath = (string)ke(AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(iq((object)filePath), 0, jb((object)InputDir)), (object)new char[] { '\\' });
-                    kf((object)mainClass, (object)uri);
-                    kg((object)mainClass, jc((object)filePath));
-                    kh((object)mainClass, jd((object)filePath));
-                    AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GetImageFileFormat(uri));
-                    ki((object)mainClass, (object)relativePath);
-                    list.Add(mainClass);
+                    kf((object)image, (object)uri);
+                    kg((object)image, jc((object)filePath));
+                    kh((object)image, jd((object)filePath));
+                    AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)image, GetImageFileFormat(uri));
+                    ki((object)image, (object)relativePath);
+                    list.Add(image);
                 }
             }
             finally
@@ -170,7 +170,7 @@ namespace ImageViewModels
         private void ExecuteLoadFiles(object e)
         {
             OpenFileDialog openFileDialog;
-            bool? flag;
+            bool? dialogResult;
             IList<ImageFileItem> list;
             string[] array;
 
@@ -196,8 +196,8 @@ namespace ImageViewModels
             ko((object)openFileDialog, true);
             kp((object)openFileDialog, true);
 
-            flag = openFileDialog.ShowDialog((Window)mainWindow);
-            if (!flag.HasValue || !flag.Value)
+            dialogResult = openFileDialog.ShowDialog((Window)mainWindow);
+            if (!dialogResult.HasValue || !dialogResult.Value)
             {
                 return;
             }
@@ -211,13 +211,13 @@ namespace ImageViewModels
             for (int i = 0; i < array.Length; i++)
             {
                 string filePath = array[i];
-                ImageFileItem mainClass = new ImageFileItem();
+                ImageFileItem image = new ImageFileItem();
                 Uri uri = new Uri(filePath);
-                kf((object)mainClass, (object)uri);
-                kg((object)mainClass, jc((object)filePath));
-                kh((object)mainClass, jd((object)filePath));
-                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GetImageFileFormat(uri));
-                list.Add(mainClass);
+                kf((object)image, (object)uri);
+                kg((object)image, jc((object)filePath));
+                kh((object)image, jd((object)filePath));
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)image, GetImageFileFormat(uri));
+                list.Add(image);
             }
             if (jf((object)list) > 0)
             {
@@ -257,19 +257,19 @@ namespace ImageViewModels
             object e)
         {
             OpenFileDialog openFileDialog;
-            bool? flag;
-            ImageFileItem mainClass;
+            bool? dialogResult;
+            ImageFileItem image;
             Uri uri;
 
             if (e != null)
             {
-                ImageFileItem droppedClass = new ImageFileItem();
+                ImageFileItem droppedImage = new ImageFileItem();
                 Uri droppedUri = new Uri(e.ToString());
-                kf((object)droppedClass, (object)droppedUri);
-                kg((object)droppedClass, jc((object)e.ToString()));
-                kh((object)droppedClass, jd((object)e.ToString()));
-                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)droppedClass, GetImageFileFormat(droppedUri));
-                SetCurrentOperation(new ImageLoader(this, droppedClass));
+                kf((object)droppedImage, (object)droppedUri);
+                kg((object)droppedImage, jc((object)e.ToString()));
+                kh((object)droppedImage, jd((object)e.ToString()));
+                AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)droppedImage, GetImageFileFormat(droppedUri));
+                SetCurrentOperation(new ImageLoader(this, droppedImage));
                 return;
             }
 
@@ -302,8 +302,8 @@ namespace ImageViewModels
             ko((object)openFileDialog, true);
             kp((object)openFileDialog, false);
 
-            flag = openFileDialog.ShowDialog((Window)mainWindow);
-            if (!flag.HasValue || !flag.Value)
+            dialogResult = openFileDialog.ShowDialog((Window)mainWindow);
+            if (!dialogResult.HasValue || !dialogResult.Value)
             {
                 return;
             }
@@ -316,13 +316,13 @@ namespace ImageViewModels
                 OpenFileFilterIndex = jg((object)openFileDialog);
             }
 
-            mainClass = new ImageFileItem();
+            image = new ImageFileItem();
             uri = new Uri((string)iu((object)openFileDialog));
-            kf((object)mainClass, (object)uri);
-            kg((object)mainClass, jc(iu((object)openFileDialog)));
-            kh((object)mainClass, jd(iu((object)openFileDialog)));
-            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)mainClass, GetImageFileFormat(uri));
-            SetCurrentOperation(new ImageLoader(this, mainClass));
+            kf((object)image, (object)uri);
+            kg((object)image, jc(iu((object)openFileDialog)));
+            kh((object)image, jd(iu((object)openFileDialog)));
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)image, GetImageFileFormat(uri));
+            SetCurrentOperation(new ImageLoader(this, image));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

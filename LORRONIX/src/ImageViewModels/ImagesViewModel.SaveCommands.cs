@@ -219,8 +219,8 @@ namespace ImageViewModels
                 saveFileDialog.Filter = this.SaveFileFilter;
             }
             ka(saveFileDialog, it(this.CurrentImage));
-            bool? flag = saveFileDialog.ShowDialog((Window)this.mainWindow);
-            if (!flag.HasValue || !flag.Value)
+            bool? dialogResult = saveFileDialog.ShowDialog((Window)this.mainWindow);
+            if (!dialogResult.HasValue || !dialogResult.Value)
             {
                 return;
             }

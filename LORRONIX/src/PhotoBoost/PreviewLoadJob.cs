@@ -50,12 +50,12 @@ namespace PhotoBoost
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void AsyncBeforeReceive(ref IImageMetadata e, ref IImageFrame i)
+        protected override void AsyncBeforeReceive(ref IImageMetadata metadata, ref IImageFrame frame)
         {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool HandleWarning(string e, ResultCode i)
+        protected override bool HandleWarning(string message, ResultCode code)
         {
             return true;
         }
