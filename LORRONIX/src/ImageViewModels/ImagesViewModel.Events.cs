@@ -115,7 +115,7 @@ namespace ImageViewModels
 		}
 
 		/// <summary>
-		/// Handlers receive the sender, the job concerned and a string value for that job.
+		/// Handlers receive the sender, the image concerned and a string value for that image.
 		/// </summary>
 		public event ImagesViewModel.LoadingEventHandler FoundAspectRatio
 		{
@@ -146,7 +146,7 @@ namespace ImageViewModels
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void OnFoundAspectRatio(ImageFileItem job, string value)
+		public void OnFoundAspectRatio(ImageFileItem image, string value)
 		{
 			// Clears the view model's ViewProcessed flag before any listener runs, so handlers
 			// already observe it as false; the flag is cleared even when nobody is subscribed.
@@ -154,15 +154,15 @@ namespace ImageViewModels
 			{
 				this.JobViewModel.ViewProcessed = false;
 			}
-			// Forwards the job and value unchanged to every subscriber.
+			// Forwards the image and value unchanged to every subscriber.
 			if (this.foundAspectRatio != null)
 			{
-				this.foundAspectRatio?.Invoke(this, job, value);
+				this.foundAspectRatio?.Invoke(this, image, value);
 			}
 		}
 
 		/// <summary>
-		/// Raised once before a batch begins, with the whole job list, rather than once per job.
+		/// Raised for each image a batch has written, with the whole image list and its destination.
 		/// </summary>
 		public event ImagesViewModel.BatchItemEventHandler WillStartRun
 		{
@@ -193,14 +193,14 @@ namespace ImageViewModels
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void OnWillStartRun(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> jobs, ImageFileItem job, Uri uri)
+		public void OnWillStartRun(IP2ViewModel.IP2BatchType batchType, IList<ImageFileItem> images, ImageFileItem image, Uri uri)
 		{
 			// Without subscribers the run notification is skipped entirely.
 			if (this.willStartRun != null)
 			{
-				// Passes the batch type, the full job list, a single job and a Uri to each handler
+				// Passes the batch type, the full image list, a single image and a Uri to each handler
 				// in subscription order.
-				this.willStartRun?.Invoke(this, batchType, jobs, job, uri);
+				this.willStartRun?.Invoke(this, batchType, images, image, uri);
 			}
 		}
 
@@ -237,13 +237,13 @@ namespace ImageViewModels
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool OnWillStartJob(IList<ImageFileItem> jobs, ImageFileItem job, ref IFrameJob frameJob, ref Uri uri, ref ImageFileFormat format)
+		public bool OnWillStartJob(IList<ImageFileItem> images, ImageFileItem image, ref IFrameJob frameJob, ref Uri uri, ref ImageFileFormat format)
 		{
 			// With no subscribers this returns false without touching the ref arguments. Otherwise
 			// every handler runs in subscription order on the same ref variables, so a later
 			// handler sees what an earlier one assigned. The bool returned is the one from the
 			// last handler invoked; earlier results are discarded.
-			return this.willStartJob?.Invoke(this, jobs, job, ref frameJob, ref uri, ref format) == true;
+			return this.willStartJob?.Invoke(this, images, image, ref frameJob, ref uri, ref format) == true;
 		}
 
 		/// <summary>

@@ -64,13 +64,13 @@ namespace ImageViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnItemProgressChanged(ImageFileItem e, float progress)
+        public void OnItemProgressChanged(ImageFileItem image, float progress)
         {
             // The null-conditional reads the field once, so a concurrent removal of the last
             // handler cannot cause a NullReferenceException between the check and the call. If a
             // handler throws, the exception reaches the caller and any handlers after it in the
             // list do not run.
-            itemProgressChanged?.Invoke(this, e, progress);
+            itemProgressChanged?.Invoke(this, image, progress);
         }
 
         /// <summary>
@@ -108,11 +108,11 @@ namespace ImageViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnItemCompleted(ImageFileItem e, string text)
+        public void OnItemCompleted(ImageFileItem image, string text)
         {
             // The text is handed to every handler unchanged. With no subscribers, the call does
             // nothing.
-            itemCompleted?.Invoke(this, e, text);
+            itemCompleted?.Invoke(this, image, text);
         }
 
         /// <summary>
@@ -150,11 +150,11 @@ namespace ImageViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnItemFailed(ImageFileItem e, string text)
+        public void OnItemFailed(ImageFileItem image, string text)
         {
             // Like the other raise methods, this runs the handlers on whichever thread reports the
             // failure, so handlers that touch UI controls must marshal the call themselves.
-            itemFailed?.Invoke(this, e, text);
+            itemFailed?.Invoke(this, image, text);
         }
 
         /// <summary>
@@ -192,12 +192,12 @@ namespace ImageViewModels
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OnProgressChanged(ImageFileItem e, float progress)
+        public void OnProgressChanged(ImageFileItem image, float progress)
         {
             // Progress is assigned before the handlers run, so a handler that reads Progress sees
             // the value it was just passed. The value is stored even when no handler is attached.
             Progress = progress;
-            progressChanged?.Invoke(this, e, progress);
+            progressChanged?.Invoke(this, image, progress);
         }
 
         /// <summary>
