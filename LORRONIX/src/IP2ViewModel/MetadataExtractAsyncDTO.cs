@@ -83,14 +83,14 @@ namespace IP2ViewModel {
             }
         }
 
-        protected override void ReceiveFrame(uint frameIndex, IImageMetadata metaData, IImageFrame frame, WriteableBitmap cm, WriteableBitmap fm)
+        protected override void ReceiveFrame(uint frameIndex, IImageMetadata metaData, IImageFrame frame, WriteableBitmap bitmap, WriteableBitmap thumbnail)
         {
             if (request.Frame == null)
             {
                 request.Frame = frame ?? request.Frame;
             }
 
-            request.Bitmap = cm;
+            request.Bitmap = bitmap;
         }
 
         #endregion ImageLoadRequest
