@@ -11,125 +11,125 @@ namespace ImageViewModels
   internal partial class ImagesViewModel : BaseViewModel
   {
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddImagesProcessedHandler(ImagesProcessedEventHandler e)
+    public void AddImagesProcessedHandler(ImagesProcessedEventHandler handler)
     {
       ImagesProcessedEventHandler current = this.imagesProcessed;
       ImagesProcessedEventHandler comparand;
       do
       {
         comparand = current;
-        ImagesProcessedEventHandler combined = (ImagesProcessedEventHandler) kk((object) comparand, (object) e);
+        ImagesProcessedEventHandler combined = (ImagesProcessedEventHandler) kk((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ImagesProcessedEventHandler>(ref this.imagesProcessed, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnImagesProcessed(IList<ImageFileItem> e)
+    public void OnImagesProcessed(IList<ImageFileItem> images)
     {
       ImagesProcessedEventHandler imagesProcessed = this.imagesProcessed;
       if (imagesProcessed == null)
         return;
-      imagesProcessed((object) this, e);
+      imagesProcessed((object) this, images);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProcessingFinishedHandler(ImagesEventHandler e)
+    public void RemoveProcessingFinishedHandler(ImagesEventHandler handler)
     {
       ImagesEventHandler current = this.processingFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) e);
+        ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingFinished, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProcessingFinishedHandler(ImagesEventHandler e)
+    public void AddProcessingFinishedHandler(ImagesEventHandler handler)
     {
       ImagesEventHandler current = this.processingFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) e);
+        ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingFinished, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProcessingFinished(IList<ImageFileItem> e)
+    public void OnProcessingFinished(IList<ImageFileItem> images)
     {
       ImagesEventHandler processingFinished = this.processingFinished;
       if (processingFinished == null)
         return;
-      processingFinished((object) this, e);
+      processingFinished((object) this, images);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProcessingAsyncFinishedHandler(ImagesEventHandler e)
+    public void RemoveProcessingAsyncFinishedHandler(ImagesEventHandler handler)
     {
       ImagesEventHandler current = this.processingAsyncFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) e);
+        ImagesEventHandler remaining = (ImagesEventHandler) kj((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingAsyncFinished, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProcessingAsyncFinishedHandler(ImagesEventHandler e)
+    public void AddProcessingAsyncFinishedHandler(ImagesEventHandler handler)
     {
       ImagesEventHandler current = this.processingAsyncFinished;
       ImagesEventHandler comparand;
       do
       {
         comparand = current;
-        ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) e);
+        ImagesEventHandler combined = (ImagesEventHandler) kk((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ImagesEventHandler>(ref this.processingAsyncFinished, combined, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnProcessingAsyncFinished(IList<ImageFileItem> e)
+    public void OnProcessingAsyncFinished(IList<ImageFileItem> images)
     {
       ImagesEventHandler eventHandler = this.processingAsyncFinished;
       if (eventHandler == null)
         return;
-      eventHandler((object) this, e);
+      eventHandler((object) this, images);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProgressChangedHandler(ExtractionProgressEventHandler e)
+    public void RemoveProgressChangedHandler(ExtractionProgressEventHandler handler)
     {
       ExtractionProgressEventHandler current = this.extractionProgressed;
       ExtractionProgressEventHandler comparand;
       do
       {
         comparand = current;
-        ExtractionProgressEventHandler remaining = (ExtractionProgressEventHandler) kj((object) comparand, (object) e);
+        ExtractionProgressEventHandler remaining = (ExtractionProgressEventHandler) kj((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.extractionProgressed, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProgressChangedHandler(ExtractionProgressEventHandler e)
+    public void AddProgressChangedHandler(ExtractionProgressEventHandler handler)
     {
       ExtractionProgressEventHandler current = this.extractionProgressed;
       ExtractionProgressEventHandler comparand;
       do
       {
         comparand = current;
-        ExtractionProgressEventHandler combined = (ExtractionProgressEventHandler) kk((object) comparand, (object) e);
+        ExtractionProgressEventHandler combined = (ExtractionProgressEventHandler) kk((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ExtractionProgressEventHandler>(ref this.extractionProgressed, combined, comparand);
       }
       while ((object) current != (object) comparand);
@@ -151,28 +151,28 @@ namespace ImageViewModels
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void RemoveProcessingErrorHandler(ErrorEventHandler e)
+    public void RemoveProcessingErrorHandler(ErrorEventHandler handler)
     {
       ErrorEventHandler current = this.processingError;
       ErrorEventHandler comparand;
       do
       {
         comparand = current;
-        ErrorEventHandler remaining = (ErrorEventHandler) kj((object) comparand, (object) e);
+        ErrorEventHandler remaining = (ErrorEventHandler) kj((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.processingError, remaining, comparand);
       }
       while ((object) current != (object) comparand);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddProcessingErrorHandler(ErrorEventHandler e)
+    public void AddProcessingErrorHandler(ErrorEventHandler handler)
     {
       ErrorEventHandler current = this.processingError;
       ErrorEventHandler comparand;
       do
       {
         comparand = current;
-        ErrorEventHandler combined = (ErrorEventHandler) kk((object) comparand, (object) e);
+        ErrorEventHandler combined = (ErrorEventHandler) kk((object) comparand, (object) handler);
         current = Interlocked.CompareExchange<ErrorEventHandler>(ref this.processingError, combined, comparand);
       }
       while ((object) current != (object) comparand);
