@@ -7,7 +7,7 @@ namespace ImageViewModels
         private IList<ImageFileItem> items;
         private object owner;
         private IP2ViewModel.IP2BatchType batchType;
-        private void OnBatchFinished()
+        private void OnBatchCanceled()
         {
             if ((object)((ImagesViewModel)owner).GetCurrentOperation() ==
                 this)
@@ -17,7 +17,7 @@ namespace ImageViewModels
             }
             ((ImagesViewModel)owner).ExecuteOnBatchCanceled(batchType, items);
         }
-        private void OnBatchStopped()
+        private void OnBatchSucceeded()
         {
             if ((object)((ImagesViewModel)owner).GetCurrentOperation() ==
                 this)
