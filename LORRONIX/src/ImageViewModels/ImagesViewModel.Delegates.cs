@@ -24,7 +24,7 @@ namespace ImageViewModels
 {
     internal partial class ImagesViewModel : BaseViewModel
     {
-        #region WrapperClasses
+        #region Delegates
 
         /// <summary>
         /// The bool result goes back to the invoker, and the trailing dispatcher defaults to null,
