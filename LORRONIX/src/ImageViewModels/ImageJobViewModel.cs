@@ -1324,7 +1324,7 @@ namespace ImageViewModels
 
 		internal static object InterpolationName(IP2ViewModel.IP2INTERPOLATIONS interpolation)
 		{
-			return IP2ViewModel.IP2INTERPOLATIONSEXTENSIONS.GetInterpolationCommand(interpolation);
+			return IP2ViewModel.IP2InterpolationsExtensions.GetInterpolationCommand(interpolation);
 		}
 
 		internal static object GetEffectCommand(object effect)
